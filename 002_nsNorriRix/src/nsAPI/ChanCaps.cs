@@ -1,0 +1,9 @@
+namespace nsNorriRix.nsAPI
+{
+	public struct ChanCaps 
+	{
+		public ChanModes[] Mode;
+		public GateCapabilities[] GateCaps;
+	}
+
+}

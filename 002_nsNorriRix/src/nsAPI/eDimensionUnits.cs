@@ -1,0 +1,7 @@
+namespace nsNorriRix.nsAPI
+{
+	/// <summary>
+	/// dimensional units of Ultrasonic SourceParams struct
+	/// </summary>
+	public enum eDimensionUnits { um, mm, cm, meter, mil, inch };
+}

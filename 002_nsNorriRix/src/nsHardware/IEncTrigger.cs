@@ -1,0 +1,7 @@
+namespace nsNorriRix.nsHardware
+{
+	public interface IEncTrigger
+	{
+		EncTrigger EncTrigger {get; set;}
+	}
+}

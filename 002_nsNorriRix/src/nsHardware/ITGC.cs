@@ -1,0 +1,7 @@
+namespace nsNorriRix.nsHardware
+{
+	public interface ITGC
+	{
+		TGC TGC	{get; set;}
+	}
+}

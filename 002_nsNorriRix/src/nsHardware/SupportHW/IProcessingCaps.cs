@@ -1,0 +1,10 @@
+namespace nsNorriRix.nsHardware.SupportHW
+{
+    public interface IProcessingCaps
+    {
+        int NumFollowers {  get;  }
+        int NumPeakDetectors {  get;  }
+        int NumSPPeakDetectors {  get;  }
+        int NumGatesPerPeakDetector {  get;  }
+    }
+}

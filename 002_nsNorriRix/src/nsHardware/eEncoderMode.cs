@@ -1,0 +1,4 @@
+namespace nsNorriRix.nsHardware
+{
+	public enum eEncoderMode { Quadrature, StepDirection, CWCCW };
+}

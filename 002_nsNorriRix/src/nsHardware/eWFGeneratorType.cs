@@ -1,0 +1,4 @@
+namespace nsNorriRix.nsHardware
+{
+	public enum eWFGeneratorType { Sine=0, Triangle, Square };
+}
