@@ -236,7 +236,7 @@ namespace nsNorriRix
 
 				protected override string ConfigTagName(UInt16 DeviceID)
 				{
-					if ((DeviceID == ((UInt16)ALSDEVICES.AL1G_LG)) || (DeviceID == ((UInt16)ALSDEVICES.AL1G4_LG))) 
+					if ((DeviceID == 0x10A8) || (DeviceID == 0x90A8)) 
 						return "AL1G_LG_RBFFileName"; 
 					else 
 						return "AL1G4_LG_RBFFileName";  
@@ -247,7 +247,7 @@ namespace nsNorriRix
 
 				protected override string RBFResourceName(UInt16 DeviceID)
 				{
-                    if ((DeviceID == ((UInt16)ALSDEVICES.AL1G_LG)) || (DeviceID == ((UInt16)ALSDEVICES.AL1G4_LG)))
+                    if ((DeviceID == 0x10A8) || (DeviceID == 0x90A8))
                         return "nsLG_Assembly.ALN_Hardware.RBF_Files.al81g_f_0_7_1.rbf";
                     else
                         return "nsLG_Assembly.ALN_Hardware.RBF_Files.al81g_f_400_0_7_1.rbf";

@@ -211,30 +211,30 @@ namespace nsNorriRix
                                 {
                                     switch (hpd[gateCnt].GateReference)
                                     {
-                                        case nsAPI.eReference.FSF1:
+                                        case nsHardware.eReference.FSF1:
                                             offset = hpf[0].TOF + hpd[gateCnt].Start - pSetup.NegativeOffsetDelay;
                                             if (!hpf[0].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
-                                        case nsAPI.eReference.FSF2:
+                                        case nsHardware.eReference.FSF2:
                                             offset = (!hpf[1].FollowerCrossingFound && hpf[1].FollowerReference == 0 ? hpf[0].TOF + hpf[1].Start + hpd[gateCnt].Start 
                                                 : hpf[1].TOF + hpd[gateCnt].Start) - pSetup.NegativeOffsetDelay;
                                             if (!hpf[1].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
-                                        case nsAPI.eReference.FSF3:
+                                        case nsHardware.eReference.FSF3:
                                             offset = hpf[2].TOF + hpd[gateCnt].Start - pSetup.NegativeOffsetDelay;
                                             if (!hpf[2].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
-                                        case nsAPI.eReference.FSF4:
+                                        case nsHardware.eReference.FSF4:
                                             offset = (!hpf[3].FollowerCrossingFound && hpf[3].FollowerReference == 0 ? hpf[2].TOF + hpf[3].Start + hpd[gateCnt].Start
                                                 : hpf[3].TOF + hpd[gateCnt].Start) - pSetup.NegativeOffsetDelay;
                                             if (!hpf[3].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
                                         default:
-                                        case nsAPI.eReference.Absolute:
+                                        case nsHardware.eReference.Absolute:
                                             offset = hpd[gateCnt].Start;
                                             break;
                                     }
@@ -244,19 +244,19 @@ namespace nsNorriRix
                                     offset = prevGateLen + curFollCount + hpd[gateCnt].Start;
                                     switch (hpd[gateCnt].GateReference)
                                     {
-                                        case nsAPI.eReference.FSF1:
+                                        case nsHardware.eReference.FSF1:
                                             if (!hpf[0].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
-                                        case nsAPI.eReference.FSF2:
+                                        case nsHardware.eReference.FSF2:
                                             if (!hpf[1].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
-                                        case nsAPI.eReference.FSF3:
+                                        case nsHardware.eReference.FSF3:
                                             if (!hpf[2].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;
-                                        case nsAPI.eReference.FSF4:
+                                        case nsHardware.eReference.FSF4:
                                             if (!hpf[3].FollowerCrossingFound)
                                                 GateWillBeValid = false;
                                             break;

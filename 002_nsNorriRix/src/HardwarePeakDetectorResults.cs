@@ -31,7 +31,7 @@ namespace nsNorriRix
                 public int Start;
                 public string ParentGateName;
                 public byte FollowerReference;
-                public nsAPI.eReference GateReference;
+                public nsHardware.eReference GateReference;
                 public byte Channel;
 
                 public HardwarePeakDetectorResults(FollowerSetup f)

@@ -232,8 +232,8 @@ namespace nsAG_Assembly_ALN
 
 		protected override string ConfigTagName(ushort DeviceID)
 		{
-			if (DeviceID == (ushort)nsNorriRix.nsHardware.nsAL8200.DeviceID.Board ||
-				DeviceID == (ushort)nsNorriRix.nsHardware.nsAL8200.DeviceID.BoardV5)
+			if (DeviceID == 0x1028 ||
+				DeviceID == 0x102c)
 				return "AL8200_AG_RBFFileName";
 			else
 				return "AL82004_AG_RBFFileName";
@@ -241,8 +241,8 @@ namespace nsAG_Assembly_ALN
 
 		protected override string RBFResourceName(ushort DeviceID)
 		{
-			if (DeviceID == (ushort)nsNorriRix.nsHardware.nsAL8200.DeviceID.Board ||
-				DeviceID == (ushort)nsNorriRix.nsHardware.nsAL8200.DeviceID.BoardV5)
+			if (DeviceID == 0x1028 ||
+				DeviceID == 0x102c)
 				return "AG_Assembly.ALN_Hardware.RBF_Files.al8200_sdi_A_1_27.rbf";
 			else
 				return "AG_Assembly.ALN_Hardware.RBF_Files.al8200_sdi_400_A_1_27.rbf";

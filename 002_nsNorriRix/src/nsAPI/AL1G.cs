@@ -428,7 +428,7 @@ namespace nsNorriRix.nsAPI
 						follower.Channel = (byte)gate.Channel;
 						follower.AbsValue = gate.RectifyPeakData;
 						follower.Enable = true;
-						follower.PosThresCross = gate.Mode == GateMode.Positive ? true : false;
+						follower.PosThresCross = gate.Mode == eEdgeMode.Rising ? true : false;
 						follower.GateName = followers[i].ID;
 						follower.ParentName = gateName;
 					}

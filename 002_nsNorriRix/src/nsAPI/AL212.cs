@@ -3,7 +3,6 @@ using System.Runtime.Serialization.Formatters.Soap;
 using System.Runtime.Remoting.Messaging;
 using nsNorriRix.nsHardware;
 using nsNorriRix.nsHardware.nsAL212;
-using nsNorriRix.nsHardware.AL212Firmware;
 using nsNorriRix.nsHardware.SupportHW;
 using System.Timers;
 
@@ -908,7 +907,7 @@ namespace nsNorriRix.nsAPI
         protected virtual AcqResult AcqResultFromHW(Result rHW)
         {
             AcqResult acqResult = BuildAcqResult(rHW, m_AP);
-            nsHardware.AcqParams ap = rHW.ap;
+            nsHardware.AcqParams ap = (nsHardware.AcqParams)rHW.ap;
             acqResult.Status = rHW.Status;
 
             acqResult.Waveforms = new Waveform[rHW.Waveforms.Length];

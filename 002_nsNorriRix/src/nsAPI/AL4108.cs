@@ -806,7 +806,7 @@ namespace nsNorriRix.nsAPI
 							foll.Channel	= (byte) gflnode.Channel;
 							foll.AbsValue	= gflnode.RectifyPeakData;
 							foll.Enable = true;
-							foll.PosThresCross	= gflnode.Mode == GateNode.eMode.Pos ? true : false;
+							foll.PosThresCross	= gflnode.Mode == eEdgeMode.Rising ? true : false;
 						}
 						catch {}
 					}

@@ -1,12 +1,8 @@
 using System;
-using nsUtils;
 using nsNorriRix.nsHardware;
-using nsNorriRix.nsHardware.nsUSB;
 using nsNorriRix.nsHardware.nsAL8xGT;
 using nsNorriRix.nsHardware.SupportHW;
 using SWS = nsNorriRix.nsHardware.SupportHW;
-using SAVG = nsNorriRix.nsHardware.SupportAverages;
-using nsNorriRix.nsHardware.nsAL8xGT.EepromData;
 
 
 namespace nsNorriRix.nsAPI
@@ -1264,7 +1260,7 @@ namespace nsNorriRix.nsAPI
 						follower.Channel = (byte)child.Channel;
 						follower.AbsValue = child.RectifyPeakData;
 						follower.Enable = true;
-						follower.PosThresCross = child.Mode == Gate.eMode.RisingEdge;
+						follower.PosThresCross = child.Mode == eEdgeMode.Rising;
 						follower.GateName = child.ID;
 					}
 					catch

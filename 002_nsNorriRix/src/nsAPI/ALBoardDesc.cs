@@ -1,7 +1,5 @@
 using nsNorriRix.nsHardware;
 using nsNorriRix.nsHardware.nsALShell;
-using nsNorriRix.nsHardware.nsALPR;
-using nsNorriRix.nsHardware.nsAL2ALU;
 
 namespace nsNorriRix.nsAPI
 {

@@ -1,7 +1,6 @@
 using System;
 using nsNorriRix.nsAPI;
 using nsNorriRix.nsHardware.nsALShell;
-using nsNorriRix.nsHardware.nsALPR;
 
 namespace nsNorriRix.nsAPI {
 
@@ -436,7 +435,7 @@ namespace nsNorriRix.nsAPI {
 		protected virtual AcqResult AcqResultFromHW(nsNorriRix.nsHardware.Result rHW){
 			AcqResult ar = BuildAcqResult(rHW, m_AP);
 			
-			nsNorriRix.nsHardware.AcqParams ap = rHW.ap;
+			nsNorriRix.nsHardware.AcqParams ap = (nsNorriRix.nsHardware.AcqParams)rHW.ap;
 			ar.Status = rHW.Status;
 			ar.NumberOfTriggerOverruns = rHW.NumberOfTriggerOverruns;
 			ar.EncoderValue = rHW.EncoderValue;
@@ -775,7 +774,7 @@ namespace nsNorriRix.nsAPI {
 						cFoll.Channel = (byte) cfn.Channel;
 						cFoll.AbsValue = cfn.RectifyPeakData;
 						cFoll.Enable = true;
-						cFoll.PosThresCross = (cfn.Mode == eGateMode.FirstPositivePeak) ? true : false;
+						cFoll.PosThresCross = (cfn.Mode == eEdgeMode.Rising) ? true : false;
 						cFoll.GateName = cfn.ID;
 					}catch{}
 				}else{

@@ -6,7 +6,6 @@
 using System;
 using System.Runtime.InteropServices;
 
-using nsNorriRix.nsHardware.ALRESI;
 
 namespace nsNorriRix.nsAPI
 {

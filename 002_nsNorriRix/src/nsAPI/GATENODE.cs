@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 
-using nsTimeLib;
 
 namespace nsNorriRix.nsAPI
 {

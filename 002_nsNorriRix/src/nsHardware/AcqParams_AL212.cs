@@ -22,8 +22,8 @@ namespace nsNorriRix.nsHardware
 			TriggerPol = 1;
 			AcqStart = 0;
 			AcqLength = 4;  
-			WaveformStart = (long) 0;
-			WaveformLength = (long) 4;  
+			WaveformStart = 0;
+			WaveformLength = 4;  
 			BNCThreshold = (int) 2048;
 			ClockSource = eClockSource_AL212.Internal_OutputOff;
 			_EncTrigger = new EncTrigger ();

@@ -17,19 +17,19 @@ namespace nsNorriRix.nsHardware
 		public IALBoard board;
 		public ALBoard()
 		{
-			nsNorriRix.nsHardware.nsALDriver.ALDriver driver = new nsNorriRix.nsHardware.nsALDriver.ALDriver();
+			nsNorriRix.nsAPI.ALDriver driver = new nsNorriRix.nsAPI.ALDriver();
 			switch(driver.boards[0].BoardType)
 			{
-				case nsNorriRix.nsHardware.nsALDriver.eBoardType.AL4108:
+				case nsNorriRix.nsAPI.eBoardType.AL4108:
 					board = new nsNorriRix.nsHardware.nsAL4108.AL4108(0);
 					break;
-				case nsNorriRix.nsHardware.nsALDriver.eBoardType.AL212:
+				case nsNorriRix.nsAPI.eBoardType.AL212:
 					board = new nsNorriRix.nsHardware.nsAL212.AL212(0);
 				break;
-				case nsNorriRix.nsHardware.nsALDriver.eBoardType.AL8200:
+				case nsNorriRix.nsAPI.eBoardType.AL8200:
 					board = new nsNorriRix.nsHardware.nsAL8200.AL8200(0);
 					break;
-				case nsNorriRix.nsHardware.nsALDriver.eBoardType.AL1G:
+				case nsNorriRix.nsAPI.eBoardType.AL1G:
 					board = new nsNorriRix.nsHardware.nsAL1G.AL1G(0);
 					break;
 				default:

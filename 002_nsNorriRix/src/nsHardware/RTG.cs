@@ -8,7 +8,6 @@
 using System;
 using nsNorriRix.nsHardware.SupportHW;
 using nsNorriRix.nsHardware;
-using nsNorriRix.SupportGeneral;
 
 namespace nsNorriRix.nsHardware
 {

@@ -25,7 +25,7 @@ namespace nsNorriRix.nsHardware.SupportHW
         {
             // write address byte and write bit
             i2c.Data = addr;
-            if (!i2c.send_cmd((int)SensI2C.CMD_BIT.START_BIT))
+            if (!i2c.send_cmd(I2C_CMD.START))
                 throw new exAD5315("I2C Addressing of ADS7830 address "
                     + addr.ToString("X2")
                     + " Failed");
@@ -34,20 +34,20 @@ namespace nsNorriRix.nsHardware.SupportHW
             byte cmd = (byte)(0x80 + 0x0C + ((chan << 3) & 0x30));
             cmd += (byte)((chan << 6) & 0x40);
             i2c.Data = cmd;
-            if (!i2c.send_cmd((int)SensI2C.CMD_BIT.WRITE_BIT))
+            if (!i2c.send_cmd(I2C_CMD.WRITE))
                 throw new exAD5315("I2C Write to ADS7830 address "
                     + addr.ToString("X2")
                     + " Failed");
 
             // write address byte and read bit
             i2c.Data = (byte)(addr | 0x01);
-            if (!i2c.send_cmd((int)SensI2C.CMD_BIT.START_BIT))
+            if (!i2c.send_cmd(I2C_CMD.START))
                 throw new exAD5315("I2C Write to ADS7830 address for Read "
                     + addr.ToString("X2")
                     + " Failed");
 
             // get data back
-            i2c.send_cmd((int)SensI2C.CMD_BIT.READ_BIT | (int)SensI2C.CMD_BIT.NO_ACK_BIT);
+            i2c.send_cmd(I2C_CMD.READ_NA);
             return i2c.Data;
         }
 

@@ -66,32 +66,32 @@ namespace nsNorriRix.nsHardware.SupportHW
 		private void Read()
 		{
 			i2c.Data		= WADDR;
-			if(!i2c.send_cmd(I2Ccmd.START_WITH_DATA))
+			if(!i2c.send_cmd(I2C_CMD.START))
 			{
-				i2c.send_cmd(I2Ccmd.STOP);
+				i2c.send_cmd(I2C_CMD.STOP);
 				throw new exEEPROM24xx02("EEPROM Read Failed");
 			}
 			i2c.Data = 0;
-			if(!i2c.send_cmd(I2Ccmd.NO_START_WITH_WRITE))
+			if(!i2c.send_cmd(I2C_CMD.WRITE))
 			{
-				i2c.send_cmd(I2Ccmd.STOP);
+				i2c.send_cmd(I2C_CMD.STOP);
 				throw new exEEPROM24xx02("EEPROM Read Failed");
 			}
 
 			i2c.Data		= RADDR;
-			if(!i2c.send_cmd(I2Ccmd.START_WITH_DATA))
+			if(!i2c.send_cmd(I2C_CMD.START))
 			{
-				i2c.send_cmd(I2Ccmd.STOP);
+				i2c.send_cmd(I2C_CMD.STOP);
 				throw new exEEPROM24xx02("EEPROM Read Failed");
 			}
 			// Bytes 0 to 254 are read with ACK so the device keeps sending. The final byte is read
 			// with NACK to end the transfer.
 			for(int i=0;i<EEPROM_SIZE-1;i++)
 			{
-				i2c.send_cmd(I2Ccmd.READ_AND_ACK);
+				i2c.send_cmd(I2C_CMD.READ | I2C_CMD.SEND_ACK);
 				this.Data[i] = i2c.Data;
 			}
-			i2c.send_cmd(I2Ccmd.READ_AND_NACK);
+			i2c.send_cmd(I2C_CMD.READ_NA);
 			this.Data[EEPROM_SIZE-1] = i2c.Data;
 		}
 	}

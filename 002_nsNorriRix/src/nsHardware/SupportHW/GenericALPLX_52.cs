@@ -331,25 +331,25 @@ namespace nsNorriRix.nsHardware.SupportHW
 			RETURN_CODE ret = Find(ref key,(sbyte) BoardNumber);
 			if (ret != RETURN_CODE.ApiSuccess)
 			{
-				throw new nsNorriRix.nsHardware.exPLXNotFound();
+				throw new exPLXNotFound();
 			}
 
 			// A found device whose ApiIndex is 9 is treated as absent, and GetNumberofBoards
 			// leaves such devices out of its count.
 			if (key.ApiIndex == 9)
 			{
-				throw new nsNorriRix.nsHardware.exPLXNotFound();
+				throw new exPLXNotFound();
 			}
 			// Open writes the whole Device through out, replacing the arrays allocated above with
 			// the driver's handle and data.
 			ret = Open(ref key, out Device);
 			if (ret != RETURN_CODE.ApiSuccess)
 			{
-				throw new nsNorriRix.nsHardware.exPLXOpenFailed();
+				throw new exPLXOpenFailed();
 			}
 			if (ret != RETURN_CODE.ApiSuccess)
 			{
-				throw new nsNorriRix.nsHardware.exPLXResetFailed();
+				throw new exPLXResetFailed();
 			}
 			return ;
 		}

@@ -67,6 +67,16 @@ namespace nsNorriRix.nsHardware.SupportHW
         ///</summary>
         public const byte WRITE = 0x00;  // Write Only
 
+        ///<summary>
+        /// Start condition, then write.
+        ///</summary>
+        public const byte START_WRITE = START | WRITE;
+
+        ///<summary>
+        /// Read without Ack (last byte of a read).
+        ///</summary>
+        public const byte READ_NA = READ;
+
 
     }
 }

@@ -1,8 +1,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using nsNorriRix.nsStreamIO;
-using nsNorriRix.nsMeas;
 
 namespace nsNorriRix.nsHardware.SupportHW
 {

@@ -1372,7 +1372,7 @@ namespace nsNorriRix.nsHardware.nsAL1G
                                     offset = r.Followers[1].TOF;
                                 else
                                 {
-                                    if (setup.Followers[1].Reference == eReference.FSF1)
+                                    if (setup.Followers[1].Reference == (byte)eReference.FSF1)
                                     {
                                         if (r.Followers[0].Found)
                                             offset = r.Followers[0].TOF + setup.Followers[1].Offset;
@@ -1394,7 +1394,7 @@ namespace nsNorriRix.nsHardware.nsAL1G
                             case eReference.FSF4:
                                 if (r.Followers[3].Found)
                                     offset = r.Followers[3].TOF;
-                                else if (setup.Followers[3].Reference == eReference.FSF3)
+                                else if (setup.Followers[3].Reference == (byte)eReference.FSF3)
                                 {
                                     if (r.Followers[2].Found)
                                         offset = r.Followers[2].TOF + setup.Followers[3].Offset;

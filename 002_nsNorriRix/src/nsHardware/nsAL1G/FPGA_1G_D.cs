@@ -6,7 +6,6 @@
 using System;
 using System.Runtime.Serialization.Formatters.Soap;
 
-using nsNorriRix.nsUserClasses;
 
 
 namespace nsNorriRix.nsHardware.nsAL1G

@@ -489,7 +489,7 @@ namespace nsNorriRix.nsHardware.nsAL212
 			
 				ret += "   DEBUG Build\n";
 				ret += "------------------\n";
-				ALNet2.Version v = new ALNet2.Version();
+				Version v = new Version();
 				string ss = v.FullName();
 				string[] s = ss.Split(new char[]{','}, 4);
 				ret += string.Format("ALN_Hardware{0}\n\n", s[1]);
@@ -1812,7 +1812,7 @@ namespace nsNorriRix.nsHardware.nsAL212
 			ParseWaveformData(data, Offset+FullDownloadOffset, FullDownloadLen, r, ap, FullDownload);
 
 			//Add Additional Data from Registers
-			r.SampleRate = (decimal)hardware.BaseRate.CalcBaseRate()*
+			r.SampleRate = (decimal)hardware.BaseRate*
 				((decimal)ap.InterpolationFactor/((decimal)ap.SampleRateDivisor+1));
 			r.Status = MarkerDword;
 			

@@ -3069,7 +3069,7 @@ namespace nsNorriRix.nsHardware.nsAL212
             if (!SecondaryProfile)
             {
                 TGCAPADDR = 0;
-                TGCFOLLOW = (byte)(Mode == eTGCMode.NoFollow ? 0 : 1);
+                TGCFOLLOW = (byte)(Mode == eTGCMode.Absolute ? 0 : 1);
                 TGCTHRES = (byte)(Mode == eTGCMode.Gated_Rising ? 1 : 0);
                 TGCAPTW = GateStart;
                 TGCAPH = Holdoff;

@@ -984,7 +984,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
 
             if (ret.FullWaveFormDownloads > 254)
             {
-                throw new nsNorriRix.exInvalidAcqParam("<AL4108.validate> FullWaveFormDownloads must be less than 255");
+                throw new exInvalidAcqParam("<AL4108.validate> FullWaveFormDownloads must be less than 255");
             }
             int mod = ap.WaveformLength % Granularity;
             if (mod > 0)
@@ -1153,7 +1153,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
                     LogDataBlock(data,Offset, MDOffset - Offset + 4);
                 }
 
-                throw new nsNorriRix.exInvalidMarkerDWord(t);
+                throw new exInvalidMarkerDWord(t);
             }
 
             int NoOfGates = ap.Processing.NumberOfGatesOnChannel(0) + ap.Processing.NumberOfGatesOnChannel(1) + ap.Processing.NumberOfGatesOnChannel(2) + ap.Processing.NumberOfGatesOnChannel(3);

@@ -4,9 +4,7 @@ using System.Text;
 using System.IO;
 using System.Threading;
 
-using nsNorriRix.nsDevice.nsPassive;
 using nsNorriRix.nsHardware.SupportHW;
-using nsNorriRix.nsForms.nsUtilities;
 namespace nsNorriRix.nsHardware.nsAL4108
 {
     /// <summary>
@@ -2716,7 +2714,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
         {
             TGCENABLE = 0;
             TGCAPADDR = 0;
-            TGCFOLLOW   = (byte) ( Mode == eTGCMode.Normal ? 0 : 1 );
+            TGCFOLLOW   = (byte) ( Mode == eTGCMode.Absolute ? 0 : 1 );
             TGCTHRES = ( byte ) ( Mode == eTGCMode.Gated_Rising ? 1 : 0 );
 
             TGCAPTW = GateStart;

@@ -6,7 +6,6 @@ namespace nsNorriRix.nsHardware.nsAL4108
 {
 	using System;
 	using nsNorriRix.nsHardware.SupportHW;
-	using nsNorriRix.nsHardware.nsAL5200;
 
 	[Serializable]
 	public class FPGA_4108_C : FPGA_4108

@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization.Formatters.Soap;
 using System.Threading;
-using nsNorriRix.nsCommon.nsIO;
 using nsNorriRix.nsHardware.nsAL1G;
 using nsNorriRix.nsHardware.SupportHW;
 

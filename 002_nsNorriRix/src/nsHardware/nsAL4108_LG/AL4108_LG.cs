@@ -10,7 +10,6 @@
 using System;
 using nsNorriRix.nsHardware;
 using nsNorriRix.nsHardware.nsAL4108;
-using nsNorriRix.nsHardware.nsAL4108.nsOperations;
 
 namespace nsNorriRix.nsHardware.nsAL4108_LG
 {

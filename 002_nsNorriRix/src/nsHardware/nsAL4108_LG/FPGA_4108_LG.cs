@@ -6,7 +6,6 @@ namespace nsNorriRix.nsHardware.nsAL4108_LG
 {
 	using System.Reflection;
 	using nsNorriRix.nsHardware.SupportHW;
-	using nsNorriRix.nsHardware.nsAL5200;
 	using nsNorriRix.nsHardware.nsAL4108;
 
     public class FPGA_4108_LG : FPGA_4108

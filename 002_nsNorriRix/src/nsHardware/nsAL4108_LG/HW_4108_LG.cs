@@ -1,5 +1,4 @@
 using System.Runtime.Serialization.Formatters.Soap;
-using nsNorriRix.nsCommon.nsIO;
 using nsNorriRix.nsHardware.nsAL4108;
 
 namespace nsNorriRix.nsHardware.nsAL4108_LG

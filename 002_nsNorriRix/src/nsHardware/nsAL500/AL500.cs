@@ -1,5 +1,4 @@
 using nsNorriRix.nsHardware.nsAL1G;
-using nsNorriRix.nsCommon.nsIO;
 
 
 namespace nsNorriRix.nsHardware.nsAL500

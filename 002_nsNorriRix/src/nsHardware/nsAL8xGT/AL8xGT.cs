@@ -1564,6 +1564,16 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
 		}
 
 		/// <summary>
+		/// DMA transfer followed by the averaging of the results that the transfer holds.
+		/// </summary>
+		public unsafe void DoHWAveragedDMATransfer(void * ptr, int size)
+		{
+			DoDMATransfer(ptr, size);
+			AcqParams_AL8xGT ap = HWAvgMgr.AP;
+			HWAvgMgr.doHWAveraging(ptr, ptr, size / (ap.isDMAWaveformLength + ap.isDMAResultSize));
+		}
+
+		/// <summary>
 		/// Function that given some information, parses out the waveforms. called from the base-class implementation
 		/// of ParseReturnData
 		/// It can be overridden in any for of a derived class.
@@ -2069,7 +2079,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
 							throw new exHardware("Timeout Waiting for PreTrigger Fill. ARM");
 						}
 					}
-					while(hardware.FPGA.ACS != (byte)DDRC.DDRCFSM.std)
+					while(hardware.FPGA.ACS != 0xB)
 					{
 						if (hardware.FPGA.TIMER < 0) 
 						{ 
@@ -2158,7 +2168,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
 			if(ValidAP.NumberOfResultsToHWAverage>0)
 			{
 				numResults = numTriggers / ValidAP.NumberOfResultsToHWAverage;
-				this.HWAvgMgr.doHWAveraging(TheResults,TheResults,numTriggers);
+				unsafe { fixed (byte* p = TheResults) this.HWAvgMgr.doHWAveraging(p,p,numTriggers); }
 			}
 
 			if(tsMainTrace.TraceVerbose)

@@ -163,7 +163,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
             System.Threading.Thread.Sleep(t); 
             
             // Fire the trigger and start an acquisition
-            board.hardware.FPGA.SWTRIG = (UInt32)1;
+            board.hardware.FPGA.SWTRIG = 1;
 
             // Now read the data back
             wf0 = new sbyte[length];

@@ -29,6 +29,13 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 		{
 			get {return 1;}
 		}
+		/// <summary>
+		/// Bytes of one gate result: 5 32-bit words.
+		/// </summary>
+		public virtual int TotalResultsSize
+		{
+			get {return 20;}
+		}
 		public virtual int PrePostBoundary_AR
 		{
 			get {return 0;}

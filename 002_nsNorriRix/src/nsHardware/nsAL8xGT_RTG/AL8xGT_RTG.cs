@@ -1,5 +1,4 @@
 using nsNorriRix.nsHardware.nsAL8xGT;
-using nsNorriRix.nsHardware.nsBS;
 
 namespace nsNorriRix.nsHardware.nsAL8xGT_RTG
 {

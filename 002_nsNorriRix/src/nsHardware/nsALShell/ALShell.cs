@@ -318,17 +318,6 @@ namespace nsNorriRix.nsHardware.nsALShell
                 return Value;
         }
 
-        public enum eTriggerMode
-        {
-            Undefined = 0,
-            InternalRepRate,				// This should be number one
-            ExternalRepRate,
-            ScanLineEncoderInternalRepRate,
-            ScanLineEncoderExternalRepRate,
-            SoftwareSMCLock,
-            SoftwareSMCOutDisable
-        }
-
         private eTriggerMode TriggerSource
         {
             get { return eTriggerMode.Undefined; }
@@ -563,7 +552,7 @@ namespace nsNorriRix.nsHardware.nsALShell
             return nap;
         }
 
-        protected virtual int CalcDMASize(nsNorriRix.nsHardware.nsALShell.AcqParams_ALShell ap, int numTriggers)
+        protected virtual int CalcDMASize(AcqParams_ALShell ap, int numTriggers)
         {
             int DMAPerTriggerSize = ap.isDMAWaveformLength + ap.isDMAResultSize;
             int DMASize = DMAPerTriggerSize * numTriggers;

@@ -1,0 +1,22 @@
+namespace nsNorriRix.nsAPI
+{
+	/// <summary>
+	/// What every API board class offers, whatever its acquisition parameter type.
+	/// Counterpart of nsHardware.IALBoard.
+	/// </summary>
+	public interface IALAPI
+	{
+		string BoardType {get;}
+		int SerialNumber {get;}
+		int FPGAVersion {get;}
+		string Diagnostics {get;}
+		string DiagnosticsBurnin {get;}
+		string DumpFPGARegs {get;}
+		int BitsPerSample {get;}
+		uint TriggerCount {get;}
+		uint NumWFInMemory {get;}
+		void EncTrigMultiShotStart();
+		AcqResult[] CollectFreeRunning(int triggerCount);
+		void StopCollection();
+	}
+}
