@@ -329,20 +329,20 @@ namespace zaltaRel
                 case 9://Encoder AB
                     _AP.TrigMode = "Encoder";
                     _AP.TriggerPol = 1;
-                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.AB;
+                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.Quadrature;
                     break;
 
                 case 10://Encoder CW
                     _AP.TrigMode = "Encoder";
                     _AP.TriggerPol = 1;
-                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.CW;
+                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.CWCCW;
                     break;
 
                 case 11://Enc Custom
                     _AP.TrigMode = "Advanced";
                     _AP.AdvancedTriggerValue = 0x3B0B;
                     _AP.TriggerPol = 1;
-                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.AB;
+                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.Quadrature;
                     break;
 
                 case 12: //Manual

@@ -4,7 +4,6 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Xml;
 using System.IO;
-using nsAL;
 
 namespace zaltaRel
 {
@@ -130,7 +129,7 @@ namespace zaltaRel
 		/// <remarks>
 		///	This property sets the DisplayMode property on the child's ALScopeControl2.
 		/// </remarks>
-		public nsAL.eDisplayMode	DisplayMode
+		public eDisplayMode	DisplayMode
 		{
 			get	{
 				return alScopeControl21.DisplayMode;
@@ -315,7 +314,7 @@ namespace zaltaRel
 		/// </summary>
 		protected void InitializeComponent()
 		{
-			nsAL.ALGateTree alGateTree1 = new nsAL.ALGateTree();
+			ALGateTree alGateTree1 = new ALGateTree();
 			this.mnuPopup = new System.Windows.Forms.ContextMenu();
 			this.mnuSeperator = new System.Windows.Forms.MenuItem();
 			this.mnuShowGateControl = new System.Windows.Forms.MenuItem();
@@ -551,7 +550,7 @@ namespace zaltaRel
 			this.alScopeControl21.DataPointsEnabled = false;
 			this.alScopeControl21.DiagsFont = new System.Drawing.Font("Lucida Console", 15F);
 			this.alScopeControl21.DiagText = null;
-			this.alScopeControl21.DisplayMode = nsAL.eDisplayMode.Single;
+			this.alScopeControl21.DisplayMode = eDisplayMode.Single;
 			this.alScopeControl21.DistanceUnits = "mm";
 			this.alScopeControl21.DivideDistanceByTwo = false;
 			this.alScopeControl21.EndCursorColor = System.Drawing.Color.FromArgb(((System.Byte)(0)), ((System.Byte)(255)), ((System.Byte)(255)));

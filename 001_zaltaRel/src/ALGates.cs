@@ -796,3 +796,104 @@ namespace zaltaRel
         }
     }
 }
+
+namespace zaltaRel
+{
+    // ==================================================================================================
+    /// <summary>
+    /// Saves and loads the public fields of a gate part as the key/value pairs of a Config node named after its class.
+    /// </summary>
+    public abstract class ALGateFields: IXML
+    {
+        public string ToXML()
+        {
+            Config MyConfigWorker = new Config("<" + GetType().Name + "/>");
+            foreach (System.Reflection.FieldInfo f in GetType().GetFields())
+                MyConfigWorker[f.Name] = Convert.ToString(f.GetValue(this), System.Globalization.CultureInfo.InvariantCulture);
+            return MyConfigWorker.ToXML();
+        }
+
+        public void FromXML(string Xml)
+        {
+            Config MyConfigWorker = new Config(Xml);
+            foreach (System.Reflection.FieldInfo f in GetType().GetFields())
+            {
+                string s = MyConfigWorker[f.Name];
+                if (s == "") continue;
+                f.SetValue(this, f.FieldType.IsEnum ? Enum.Parse(f.FieldType, s)
+                    : Convert.ChangeType(s, f.FieldType, System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+    }
+
+    /// <summary>
+    /// The settings of one gate that the user can select.
+    /// </summary>
+    public class ALGateSettings: ALGateFields
+    {
+        public decimal StartInSeconds;
+        public decimal LengthInSeconds;
+        public decimal ThresholdVoltage;
+        public bool AbsoluteThreshold;
+        public ALPeakMode PeakMode;
+        public int Channel;
+
+        public ALGateSettings() {}
+
+        public ALGateSettings(decimal StartInSeconds, decimal LengthInSeconds, decimal ThresholdVoltage,
+            bool AbsoluteThreshold, ALPeakMode PeakMode, int Channel)
+        {
+            this.StartInSeconds = StartInSeconds;
+            this.LengthInSeconds = LengthInSeconds;
+            this.ThresholdVoltage = ThresholdVoltage;
+            this.AbsoluteThreshold = AbsoluteThreshold;
+            this.PeakMode = PeakMode;
+            this.Channel = Channel;
+        }
+    }
+
+    /// <summary>
+    /// The results of one gate from the last scan.
+    /// </summary>
+    public class ALGateResults: ALGateFields
+    {
+        public decimal PositivePeakVoltage;
+        public decimal NegativePeakVoltage;
+        public bool PositivePeakFound;
+        public bool NegativePeakFound;
+        public decimal PositivePeakTOFSeconds;
+        public decimal NegativePeakTOFSeconds;
+        public bool RisingEdgeFound;
+        public decimal RisingEdgeTOFSeconds;
+        public bool FallingEdgeFound;
+        public decimal FallingEdgeTOFSeconds;
+
+        public void Clear()
+        {
+            PositivePeakVoltage = NegativePeakVoltage = 0;
+            PositivePeakTOFSeconds = NegativePeakTOFSeconds = RisingEdgeTOFSeconds = FallingEdgeTOFSeconds = 0;
+            PositivePeakFound = NegativePeakFound = RisingEdgeFound = FallingEdgeFound = false;
+        }
+    }
+
+    /// <summary>
+    /// Which values of a gate a scan collects.
+    /// </summary>
+    public class ALGateCollectionSettings: ALGateFields
+    {
+        public bool CollectWF;
+        public bool CollectAbsolutePeak;
+        public bool CollectPositivePeak;
+        public bool CollectNegativePeak;
+        public bool CollectAbsoluteTOF;
+        public bool CollectPositiveTOF;
+        public bool CollectNegativeTOF;
+        public bool CollectTOFRisingEdge;
+        public bool CollectTOFFallingEdge;
+        public bool CollectThicknessAbsoluteTOF;
+        public bool CollectThicknessPositiveTOF;
+        public bool CollectThicknessNegativeTOF;
+        public bool CollectThicknessTOFRisingEdge;
+        public bool CollectThicknessTOFFallingEdge;
+    }
+}

@@ -904,18 +904,18 @@ namespace zaltaRel
 				case 9:
 					_AP.TrigMode="Encoder";
 					_AP.TriggerPol=1; //positive
-					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.emNative;
+					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.Quadrature;
 					break;
 				case 10:
 					_AP.TrigMode="Encoder";
 					_AP.TriggerPol=1; //positive
-					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.emWindow;
+					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.StepDirection;
 					break;
                 case 11:
                     _AP.TrigMode = "Advanced";
                     _AP.AdvancedTriggerValue = 15115;
                     _AP.TriggerPol = 1; //positive
-                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.emNative;
+                    _AP.EncTrigger.Mode = EncTrigger.eEncoderMode.Quadrature;
                     break;
                 case 12:
 					_AP.TrigMode = "Manual";
@@ -1117,9 +1117,9 @@ namespace zaltaRel
         private void chkHWAvg_CheckedChanged(object sender, EventArgs e)
         {
             if (chkHWAvg.Checked)
-                _AP.AveragingMode = AcqParams.eAveragingMode.emHW;
+                _AP.AveragingMode = AcqParams.eAveragingMode.Hardware;
             else
-                _AP.AveragingMode = AcqParams.eAveragingMode.emSW;
+                _AP.AveragingMode = AcqParams.eAveragingMode.Software;
         }
 
         private void chkDTEnable_CheckedChanged(object sender, EventArgs e)

@@ -898,7 +898,7 @@ namespace zaltaRel
 
 			CP.InputRange = new nsNorriRix.nsAPI.Voltage(1);
 			CP.ADOffset = 0;
-			CP.InputChannel = nsNorriRix.nsAPI.eInputChannel.InputA;
+			CP.InputChannel = nsNorriRix.nsAPI.eInputChannel.A;
 			CP.ACCoupled = true;
 			CP.InputOffset = 0;
 			CP.TGC.GainProfile = new nsNorriRix.nsAPI.Voltage[0];
@@ -1099,12 +1099,12 @@ namespace zaltaRel
 				case 9:
 					_AP.TrigMode = "Encoder";
 					_AP.TriggerPol = 1;
-					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.Single;
+					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.StepDirection;
 					break;
 				case 10:
 					_AP.TrigMode = "Encoder";
 					_AP.TriggerPol = 1;
-					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.Alternate;
+					_AP.EncTrigger.Mode = EncTrigger.eEncoderMode.CWCCW;
 					break;
 				case 11:
 					_AP.TrigMode = "Manual";
@@ -1147,9 +1147,9 @@ namespace zaltaRel
 			nsNorriRix.nsAPI.ChanParams_AL212 CP = (nsNorriRix.nsAPI.ChanParams_AL212) _AP.ChanParams[0];
 
 			if(cbInputChan.SelectedIndex == 0)
-				CP.InputChannel = nsNorriRix.nsAPI.eInputChannel.InputA;
+				CP.InputChannel = nsNorriRix.nsAPI.eInputChannel.A;
 			else
-				CP.InputChannel = nsNorriRix.nsAPI.eInputChannel.InputB;
+				CP.InputChannel = nsNorriRix.nsAPI.eInputChannel.B;
 		}
 
 		void ApplyTGC()
@@ -1166,7 +1166,7 @@ namespace zaltaRel
 					double endGain = (double) nTGCEndGain.Value;
 
 					CP.TGC.Holdoff = new nsNorriRix.nsAPI.Time(holdoff);
-					CP.TGC.Mode = nsNorriRix.nsAPI.TGC.eTGCMode.Linear;
+					CP.TGC.Mode = nsNorriRix.nsAPI.TGC.eTGCMode.Absolute;
 					CP.TGC.ApplyFilter = cbFilter.Checked;
 
 					if(cbUseProfile.Checked == false)	// Use Linear Profile

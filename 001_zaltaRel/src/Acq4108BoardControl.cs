@@ -1,9 +1,7 @@
 using System;
 using System.Threading;
 using System.Windows.Forms;
-using nsALUIControls;
 
-using nsNorriRix.ALCommon;
 
 
 using nsNorriRix.nsAPI;
@@ -452,7 +450,7 @@ namespace zaltaRel
 				}
             if (freeRunSoftwareTrigger)
                 {
-                p.TriggerMode = nsNorriRix.nsAPI.AcqParams.eTriggerMode.Force;
+                p.TriggerMode = nsNorriRix.nsAPI.AcqParams.eTriggerMode.Software;
                 }
 			return p;
 			}

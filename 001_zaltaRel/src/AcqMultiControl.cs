@@ -20,11 +20,6 @@ using System.Xml;
 
 namespace zaltaRel
 {
-    //Event delegates
-    public delegate void delegateOpenFFT(IFormInterface cnt);
-    public delegate void delegateOpenResult(IFormInterface cnt);
-    public delegate void delegateFreeRunResult(AcqResult r);
-
     /// <summary>
     /// Index i in boards, gateControls, acqControls, boardControls and both waveform slot arrays
     /// refers to the same board; all six arrays are sized together in CreateACObject.
@@ -827,7 +822,7 @@ namespace zaltaRel
         {
             double SperS = acqControls[chan].AcqParams.SampleRate.Hz;
             ALGate abs = GateControls[chan].GateTree.GetGate("Absolute");
-            Time el = new Time(1e6 * abs.LengthInSeconds);
+            Time el = new Time(1e6 * (double)abs.LengthInSeconds);
             // The int cast truncates toward zero, so a product of 2000.9 gives 2000.
             int el_S = (int)((double)el.sec * SperS);
             return el_S;
@@ -857,13 +852,13 @@ namespace zaltaRel
                 {
                     // The controller slot gets a Clone of the parameters shown in the board
                     // control, and the gates below are added to that Clone.
-                    acqController.AcqParams[i] = (AcqParams)acqControls[i].AcqParams.Clone();
+                    acqController.AcqParams[i] = (nsNorriRix.nsAPI.AcqParams)acqControls[i].AcqParams.Clone();
 
                     // ALShell parameters also take waveform settings built from the ALShell board
                     // control.
-                    if (acqController.AcqParams[i] is AcqParams_ALShell)
+                    if (acqController.AcqParams[i] is nsNorriRix.nsAPI.AcqParams_ALShell)
                     {
-                        (acqController.AcqParams[i] as AcqParams_ALShell).wfParams = new WFParams_ALShell((boardControls[i] as AcqShellBoardControl).WaveformSettings);
+                        (acqController.AcqParams[i] as nsNorriRix.nsAPI.AcqParams_ALShell).wfParams = new WFParams_ALShell((boardControls[i] as AcqShellBoardControl).WaveformSettings);
                     }
                     // add gates to AcqManager
                     Voltage InputRange = acqController.AcqParams[i].ChanParams[0].InputRange;
@@ -876,15 +871,15 @@ namespace zaltaRel
                         if (nam == "Absolute")
                         {
                             ALGate gte = GateControls[i].GateTree.GetGate("Absolute");
-                            Time ST = new Time(1e6 * gte.AbsoluteStartInSeconds);
-                            Time el = new Time(1e6 * gte.LengthInSeconds);
+                            Time ST = new Time(1e6 * (double)gte.AbsoluteStartInSeconds);
+                            Time el = new Time(1e6 * (double)gte.LengthInSeconds);
                             // With waveforms not saved and a MultiTriggerCount below 2, the ABS
                             // length is cut to 0.01 in place of the gate's real length.
                             if (!boardControls[i].SaveWaveforms && acqController.AcqParams[i].MultiTriggerCount < 2)
                             {
                                 el = new Time(0.01); // 10 ns gate for waveforms.
                             }
-                            acqController.AcqParams[i].AddGate("ABS", ST, el, 0, "ABS", eEdgeMode.RisingEdgeCrossing, 0, false);
+                            acqController.AcqParams[i].AddGate("ABS", ST, el, 0, "ABS", eEdgeMode.Rising, 0, false);
                         }
                         else
                         {
@@ -892,8 +887,8 @@ namespace zaltaRel
                             ALGateTreeNode gnode = GateControls[i].GateTree.GetGateTreeNode(nam);
                             if (gnode != null)
                             {
-                                Time ST = new Time(1e6 * gnode.StartInSeconds);
-                                Time el = new Time(1e6 * gnode.LengthInSeconds);
+                                Time ST = new Time(1e6 * (double)gnode.StartInSeconds);
+                                Time el = new Time(1e6 * (double)gnode.LengthInSeconds);
                                 // Threshold relative to half the input range of channel 0, e.g.
                                 // 0.25 V with a 1 V range gives 0.25 / 0.5 = 0.5.
                                 double thresh = (double)gnode.ThresholdVoltage / (InputRange.V / 2);
@@ -912,14 +907,14 @@ namespace zaltaRel
                                 {
                                     eEdgeMode EM;
                                     if (gnode.PeakMode == ALPeakMode.RisingEdgeCrossing)
-                                        EM = eEdgeMode.RisingEdgeCrossing;
+                                        EM = eEdgeMode.Rising;
                                     else
-                                        EM = eEdgeMode.PeakMagnitude;
+                                        EM = eEdgeMode.Falling;
                                     acqController.AcqParams[i].AddGate(nam, ST, el, thresh, fg, EM, 0, false);
                                 }
                                 else
                                 {
-                                    acqController.AcqParams[i].AddGate(nam, ST, el, thresh, fg, eEdgeMode.RisingEdgeCrossing, 0, false);
+                                    acqController.AcqParams[i].AddGate(nam, ST, el, thresh, fg, eEdgeMode.Rising, 0, false);
                                 }
                             }
                         }

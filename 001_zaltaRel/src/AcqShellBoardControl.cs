@@ -532,9 +532,9 @@ namespace zaltaRel
             }
             if (this.freeRunSoftwareTrigger)
             {
-                this.ap.TriggerMode = nsNorriRix.nsAPI.AcqParams.eTriggerMode.SingleSoftwareUp;
+                this.ap.TriggerMode = nsNorriRix.nsAPI.AcqParams.eTriggerMode.Software;
             }
-            this.ap.DecimationMode = AcqParams_ALShell.eDecimationMode.Off;
+            this.ap.DecimationMode = AcqParams_ALShell.eDecimationMode.Secondary;
             this.ap.wfParams = new WFParams_ALShell(this.wfp);
             return this.ap;
         }
@@ -1400,7 +1400,7 @@ namespace zaltaRel
         {
             if (this.rbSine.Checked)
             {
-                this.wfp.type = WFParams_ALShell.WFType.Sin;
+                this.wfp.type = WFParams_ALShell.WFType.Sine;
             }
         }
 

@@ -215,7 +215,7 @@ namespace zaltaRel
 						startTime	= new nsNorriRix.nsAPI.Time((double)g.AbsoluteStartInSeconds*1e6);
 						length	= new nsNorriRix.nsAPI.Time((double)g.LengthInSeconds*1e6);
 					}
-					a.AddGate("ABS", startTime, length, 0.0, "ABS", nsNorriRix.nsAPI.eEdgeMode.eRise, 0, false);
+					a.AddGate("ABS", startTime, length, 0.0, "ABS", nsNorriRix.nsAPI.eEdgeMode.Rising, 0, false);
 				}
 				else
 				{
@@ -247,18 +247,18 @@ namespace zaltaRel
 							nsNorriRix.nsAPI.eEdgeMode em;
 							if(g.PeakMode == ALPeakMode.RisingEdgeCrossing)
 							{
-								em = nsNorriRix.nsAPI.eEdgeMode.eRise;
+								em = nsNorriRix.nsAPI.eEdgeMode.Rising;
 							}
 							else 
 							{
-								em = nsNorriRix.nsAPI.eEdgeMode.eFall;
+								em = nsNorriRix.nsAPI.eEdgeMode.Falling;
 							}
 
 							a.AddGate(s, s1, l1, t, f, em, 0, false);
 						}
 						else
 						{
-							a.AddGate(s, s1, l1, t, f, nsNorriRix.nsAPI.eEdgeMode.eRise, 0, g.AbsoluteThreshold);
+							a.AddGate(s, s1, l1, t, f, nsNorriRix.nsAPI.eEdgeMode.Rising, 0, g.AbsoluteThreshold);
 						}
 					}
 				}
@@ -315,7 +315,7 @@ namespace zaltaRel
         decimal scale = (decimal)r.ap.ChanParams[i].InputRange.V;
         gateControl.scope.SetVoltageRange(i, r.Waveforms.Length, scale);
 
-        if (r.Waveforms[i].DataType == nsNorriRix.nsHardware.Waveform.eDataType.IData)
+        if (r.Waveforms[i].DataType == nsNorriRix.nsHardware.Waveform.eDataType.Signed16Bit)
         {
           short[] dat = new short[r.Waveforms[i].NumDataPoints];
           // convert to shorts due to 212 firmware bug
@@ -575,7 +575,7 @@ namespace zaltaRel
 					decimal scale = (decimal)rin.ap.ChanParams[i].InputRange.V;
 					this.gateControl.scope.SetVoltageRange(i, rin.Waveforms.Length, scale); 
 
-					if (rin.Waveforms[i].DataType == nsNorriRix.nsHardware.Waveform.eDataType.IData)
+					if (rin.Waveforms[i].DataType == nsNorriRix.nsHardware.Waveform.eDataType.Signed16Bit)
 					{
 						short[] dat = new short[rin.Waveforms[i].NumDataPoints];
 						// convert to shorts due to 212 firmware bug

@@ -14,8 +14,8 @@ namespace zaltaRel {
 		public bool ErrorHappened = false;
 		public string ErrorString = "";
 
-		public DataCollection_4108(int BoardNumber, nsNorriRix.nsHardware.IBoard brd, nsNorriRix.nsAPI.AcqParams a, int t, int n, bool SlowDMA, bool STF, bool HardwareReturnType): base(BoardNumber, brd, a, t, n, SlowDMA, STF, HardwareReturnType) {
-			board_4108 = (nsNorriRix.nsAPI.AL4108)((nsNorriRix.nsHardware.AL4108Board)brd).Board;
+		public DataCollection_4108(int BoardNumber, IBoard brd, nsNorriRix.nsAPI.AcqParams a, int t, int n, bool SlowDMA, bool STF, bool HardwareReturnType): base(BoardNumber, brd, a, t, n, SlowDMA, STF, HardwareReturnType) {
+			board_4108 = (nsNorriRix.nsAPI.AL4108)((AL4108Board)brd).Board;
 		}
 
 		public override void CollectData() {

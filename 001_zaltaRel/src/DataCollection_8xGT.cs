@@ -55,7 +55,7 @@ namespace zaltaRel
         /// <param name="SlowDMA">Slow down the start of DMA.</param>
         /// <param name="STF">Switch to fast DMA at the end of the collection.</param>
         /// <param name="HardwareReturnType">Indicates if the type of data that will be produced. <c>true</c> for hardware and <c>false</c> for library mode.</param>
-        public DataCollection_8xGT(int BoardNumber, IBoard brd, AcqParams a,
+        public DataCollection_8xGT(int BoardNumber, IBoard brd, nsNorriRix.nsAPI.AcqParams a,
             int t, int n, bool SlowDMA, bool STF, bool HardwareReturnType) 
             : base(BoardNumber, brd, a, t, n, SlowDMA, STF, HardwareReturnType)
         {
@@ -79,8 +79,8 @@ namespace zaltaRel
             {
                 while ((NumTotalCollected < this.TotalToCollect) && this.OKtoContinue)
                 {
-                    board_8xGT.board.hardware.FPGA.LED2 = LedColors.Clear;
-                    board_8xGT.SetProfileRegister(eProfileRegister.diagnostic);
+                    board_8xGT.board.hardware.FPGA.LED2 = LedColors.Black;
+                    board_8xGT.SetProfileRegister(eProfileRegister.ScanManWait);
 
                     // Calculate the number to collect per transfer and 
                     // get the last few when we are close to the end.
@@ -115,7 +115,7 @@ namespace zaltaRel
 
                         NumTotalFired = NumTotalFired + Current;   // Update count
 
-                        board_8xGT.SetProfileRegister(eProfileRegister.UserData);
+                        board_8xGT.SetProfileRegister(eProfileRegister.DataEvent);
                         bool ok = false;
                         if (this.hardwareReturnType)
                         {
@@ -125,7 +125,7 @@ namespace zaltaRel
                         {
                             ok = FireDataEvent(BoardNumber, resultsAL, AcceptedTriggers, MaxAcqInMemory);
                         }
-                        board_8xGT.SetProfileRegister(eProfileRegister.moreUserData);
+                        board_8xGT.SetProfileRegister(eProfileRegister.EventDone);
                         if (ok == false)  // Indicates user does NOT want any more data
                         {
                             this.OKtoContinue = false;
@@ -166,7 +166,7 @@ namespace zaltaRel
                     }
                 } // End main while loop
             } // End Try
-            catch (exDMATimeout timeout) // No waveform got caught in DMA.
+            catch (nsNorriRix.nsAPI.exDMATimeout timeout) // No waveform got caught in DMA.
             {
                 this.OKtoContinue = false;  // Quit after this one
                 this.FireDisplayErrorEvent("No Triggers found.");   // Trigger send it down.
@@ -182,7 +182,7 @@ namespace zaltaRel
                 ErrorString = "Error Data " + e.Message;
 
             }
-            board_8xGT.SetProfileRegister(eProfileRegister.OffButton);
+            board_8xGT.SetProfileRegister(eProfileRegister.IDLE);
         } // End CollectData
     }
 }

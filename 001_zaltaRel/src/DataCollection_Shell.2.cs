@@ -10,7 +10,7 @@ namespace zaltaRel
         public bool ErrorHappened = false;
         public string ErrorString = "";
 
-        public DataCollection_Shell(int BoardNumber, IBoard brd, AcqParams a, int t, int n, bool SlowDMA, bool STF, bool HardwareReturnType)
+        public DataCollection_Shell(int BoardNumber, IBoard brd, nsNorriRix.nsAPI.AcqParams a, int t, int n, bool SlowDMA, bool STF, bool HardwareReturnType)
             : base(BoardNumber, brd, a, t, n, SlowDMA, STF, HardwareReturnType)
         {
             board_Shell = (ALShell)((ALShellBoard)brd).Board;

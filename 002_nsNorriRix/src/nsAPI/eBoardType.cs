@@ -11,6 +11,8 @@ namespace nsNorriRix.nsAPI
 							 AL8xGTS3, AL8xGTS15, AL8xGTS05, // rev
 							 AL8xGT05A, AL8xGT052A, AL8xGT10A, // 05MHz rev
 							 AL8xGTS05A, AL8xGTS052A, AL8xGTS10A, // 05Mhz Rev
-							 Unknown 
+							 Unknown,
+							 AL8810, AL8300, AL8500, AL8360, AL8860, AL8510, AL8370, AL8870, AL8125, // models
+							 AL8100, AL8145, AL8215, AL810P // high speed models
 	}
 }
