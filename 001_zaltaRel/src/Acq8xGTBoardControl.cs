@@ -83,19 +83,31 @@ namespace zaltaRel
 
 			pnlMiscControls = new Panel();
 			pnlMiscControls.Size = new Size(160, 204);
-			tbEncoderPosition = Readout("Encoder", 0);
-			tbTemp = Readout("Temp", 24);
-			cbEnable = Check("Enabled", 0, 48, 78, cbEnable_CheckedChanged);
-			cbChan = Check("2 Channels", 80, 48, 80, cbChan_CheckedChanged);
-			bOpenFFT = AddButton("FFT", 0, 72, 76, bOpenFFT_Click);
-			AddButton("Results", 80, 72, 76, bOpenResults_Click);
-			AddButton("Prog. Gates", 0, 100, 156, bProgGates_Click);
-			cbExtClock = Check("External 10 MHz Clock", 0, 128, 158, cbExtClock_CheckedChanged);
+			Place(new Label(), "Encoder", 0, 3, 52);
+			tbEncoderPosition = Place(new TextBox(), "", 54, 0, 104);
+			Place(new Label(), "Temp", 0, 27, 52);
+			tbTemp = Place(new TextBox(), "", 54, 24, 104);
+			tbEncoderPosition.ReadOnly = tbTemp.ReadOnly = true;
+			cbEnable = Place(new CheckBox(), "Enabled", 0, 48, 72);
+			cbEnable.CheckedChanged += new EventHandler(cbEnable_CheckedChanged);
+			cbChan = Place(new CheckBox(), "2 Channels", 72, 48, 88);
+			cbChan.CheckedChanged += new EventHandler(cbChan_CheckedChanged);
+			bOpenFFT = Place(new Button(), "FFT", 0, 72, 76);
+			bOpenFFT.Click += new EventHandler(bOpenFFT_Click);
+			Place(new Button(), "Results", 80, 72, 76).Click += new EventHandler(bOpenResults_Click);
+			Place(new Button(), "Prog. Gates", 0, 100, 156).Click += new EventHandler(bProgGates_Click);
+			cbExtClock = Place(new CheckBox(), "External 10 MHz Clock", 0, 128, 158);
+			cbExtClock.CheckedChanged += new EventHandler(cbExtClock_CheckedChanged);
 			cbExtClock.Visible = false;
-			lDispMode = Caption("Display", 154);
-			cbMode = Combo(152, cbMode_SelectedIndexChanged, "Single", "All Same", "All Own");
-			lDisChan = Caption("Channel", 180);
-			cbChannel = Combo(178, cbChannel_SelectedIndexChanged, "A", "B");
+			lDispMode = Place(new Label(), "Display", 0, 155, 52);
+			cbMode = Place(new ComboBox(), "", 54, 152, 104);
+			cbMode.Items.AddRange(new object[] { "Single", "All Same", "All Own" });
+			cbMode.SelectedIndexChanged += new EventHandler(cbMode_SelectedIndexChanged);
+			lDisChan = Place(new Label(), "Channel", 0, 181, 52);
+			cbChannel = Place(new ComboBox(), "", 54, 178, 104);
+			cbChannel.Items.AddRange(new object[] { "A", "B" });
+			cbChannel.SelectedIndexChanged += new EventHandler(cbChannel_SelectedIndexChanged);
+			cbMode.DropDownStyle = cbChannel.DropDownStyle = ComboBoxStyle.DropDownList;
 
 			Controls.Add(gateControl);
 			Controls.Add(acqControl);
@@ -104,57 +116,16 @@ namespace zaltaRel
 			Name = "Acq8xGTBoardControl";
 			Size = new Size(760, 732);
 			Resize += new EventHandler(Acq8xGTBoardControl_Resize);
+			DoSizing();
 			ResumeLayout(false);
 		}
 
-		Label Caption(string text, int y)
+		T Place<T>(T c, string text, int x, int y, int w) where T : Control
 		{
-			Label l = new Label();
-			l.Text = text;
-			l.SetBounds(0, y + 3, 52, 16);
-			pnlMiscControls.Controls.Add(l);
-			return l;
-		}
-
-		TextBox Readout(string caption, int y)
-		{
-			Caption(caption, y);
-			TextBox tb = new TextBox();
-			tb.ReadOnly = true;
-			tb.SetBounds(54, y, 104, 20);
-			pnlMiscControls.Controls.Add(tb);
-			return tb;
-		}
-
-		ComboBox Combo(int y, EventHandler h, params object[] items)
-		{
-			ComboBox cb = new ComboBox();
-			cb.DropDownStyle = ComboBoxStyle.DropDownList;
-			cb.Items.AddRange(items);
-			cb.SetBounds(54, y, 104, 21);
-			cb.SelectedIndexChanged += h;
-			pnlMiscControls.Controls.Add(cb);
-			return cb;
-		}
-
-		CheckBox Check(string text, int x, int y, int w, EventHandler h)
-		{
-			CheckBox c = new CheckBox();
 			c.Text = text;
-			c.SetBounds(x, y, w, 20);
-			c.CheckedChanged += h;
+			c.SetBounds(x, y, w, c is Button ? 24 : c is Label ? 16 : 20);
 			pnlMiscControls.Controls.Add(c);
 			return c;
-		}
-
-		Button AddButton(string text, int x, int y, int w, EventHandler h)
-		{
-			Button b = new Button();
-			b.Text = text;
-			b.SetBounds(x, y, w, 24);
-			b.Click += h;
-			pnlMiscControls.Controls.Add(b);
-			return b;
 		}
 
 		private void Acq8xGTBoardControl_Resize(object sender, EventArgs e)
@@ -168,9 +139,9 @@ namespace zaltaRel
 			pnlMiscControls.Visible = !_hideControls;
 			if (gateControl.LockingPersist) return;
 			acqControl.Location = new Point(12, Height - 12 - acqControl.Height);
-			pnlMiscControls.Location = new Point(acqControl.Right + 6, acqControl.Top);
+			pnlMiscControls.Location = new Point(acqControl.Right + 6, Height - 12 - pnlMiscControls.Height);
 			gateControl.Width = Width - 12 - 12;
-			gateControl.Height = _hideControls ? Height - 12 - 12 - 10 : acqControl.Top - 12 - 12;
+			gateControl.Height = _hideControls ? Height - 12 - 12 - 10 : Math.Min(acqControl.Top, pnlMiscControls.Top) - 12 - 12;
 		}
 		#endregion
 
@@ -261,12 +232,17 @@ namespace zaltaRel
 			ap = (AcqParams_AL8xGT)acqControl.AcqParams;
 			MyName = board.BoardType + " SN:" + board.SerialNumber;
 			gateControl.BoardInfo = MyName;
+			StatusThread = StartThread(CollectStatus, "Status");
+		}
 
-			StatusThread = new Thread(CollectStatus);
-			StatusThread.Name = MyName + " Status";
-			StatusThread.Priority = ThreadPriority.Lowest;
-			StatusThread.IsBackground = true;
-			StatusThread.Start();
+		private Thread StartThread(ThreadStart body, string what)
+		{
+			Thread t = new Thread(body);
+			t.Name = MyName + " " + what;
+			t.Priority = ThreadPriority.Lowest;
+			t.IsBackground = true;
+			t.Start();
+			return t;
 		}
 
 		private AcqParams_AL8xGT BuildParams()
@@ -378,11 +354,7 @@ namespace zaltaRel
 				FreeRunningThread.Abort();
 			CollectFreeRunning = true;
 			Collecting = false;
-			FreeRunningThread = new Thread(FreeRunningCollect);
-			FreeRunningThread.Name = MyName + " FreeRunning";
-			FreeRunningThread.Priority = ThreadPriority.Lowest;
-			FreeRunningThread.IsBackground = true;
-			FreeRunningThread.Start();
+			FreeRunningThread = StartThread(FreeRunningCollect, "FreeRunning");
 		}
 
 		public void StopFreeRunningCollect()

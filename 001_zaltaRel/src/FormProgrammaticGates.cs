@@ -39,7 +39,7 @@ namespace zaltaRel
 			mode.Items.AddRange(Enum.GetNames(typeof(ALPeakMode)));
 			grid.Columns.Add(mode);
 			grid.Columns.Add("Channel", "Channel");
-			int[] widths = { 90, 90, 80, 80, 80, 120, 60 };
+			int[] widths = { 86, 86, 74, 74, 80, 120, 56 };
 			for (int i = 0; i < widths.Length; i++)
 				grid.Columns[i].Width = widths[i];
 			Controls.Add(grid);
