@@ -932,6 +932,7 @@ namespace nsNorriRix.nsHardware.nsALShell
             System.Threading.Thread.Sleep(tssleep);
 
             // Enable Trigger Generation
+            requestedTriggers = 1;
             if (ap.TriggerMode == eTriggerMode.InternalRepRate)
             {
             }
