@@ -1,0 +1,43 @@
+using System;
+using System.IO;
+using System.Linq;
+using nsNorriRix.nsAPI;
+
+// The boards of the PlxApi631 stand-in (stubs/plx) that the tests use: one settings file for the
+// whole test run, because the stand-in reads it once, when it is first called.
+public static class Boards
+{
+	// device, subsystem, serial, revision, sample file
+	static readonly string[] Lines =
+	{
+		"device=0x102C subsystem=0x0000 serial=2120 revision=2 samples=wave16.txt",
+		"device=0x1028 subsystem=0x0000 serial=8200 revision=2 samples=wave8.txt",
+	};
+
+	/// <summary>The waveform in the sample files: a decaying sine of 50 samples a period.</summary>
+	public static int Sample(int i, int amplitude)
+	{
+		return (int)(amplitude * Math.Sin(2 * Math.PI * i / 50) * Math.Exp(-i / 300.0));
+	}
+
+	static readonly ALDriver driver = Setup();
+
+	static ALDriver Setup()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "plx-boards-" + System.Diagnostics.Process.GetCurrentProcess().Id);
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "wave16.txt"), string.Join(" ", Enumerable.Range(0, 2000).Select(i => Sample(i, 1500))));
+		File.WriteAllText(Path.Combine(dir, "wave8.txt"), string.Join(" ", Enumerable.Range(0, 2000).Select(i => Sample(i, 100))));
+		File.WriteAllLines(Path.Combine(dir, "boards.txt"), Lines);
+		Environment.SetEnvironmentVariable("PLX_BOARDS", Path.Combine(dir, "boards.txt"));
+		return new ALDriver();
+	}
+
+	public static ALDriver Driver { get { return driver; } }
+
+	/// <summary>The board number of the stand-in board with this serial number.</summary>
+	public static int Index(int serial)
+	{
+		return Array.FindIndex(driver.boards, b => b.SerialNumber == serial);
+	}
+}
