@@ -12,6 +12,16 @@ public static class Boards
 	{
 		"device=0x102C subsystem=0x0000 serial=2120 revision=2 samples=wave16.txt",
 		"device=0x1028 subsystem=0x0000 serial=8200 revision=2 samples=wave8.txt",
+		"device=0x102C subsystem=0x0000 serial=2110 revision=1 samples=wave16.txt",
+		"device=0x902C subsystem=0x0005 serial=2121 revision=2 samples=wave16.txt",
+		"device=0x10A8 subsystem=0x0000 serial=1001 revision=1 samples=wave8.txt",
+		"device=0x90A8 subsystem=0x0000 serial=1004 revision=1 samples=wave8.txt features=0000000000000101",
+		"device=0x1058 subsystem=0x0000 serial=5001 revision=1 samples=wave8.txt",
+		"device=0x4018 subsystem=0x0000 serial=41080 revision=1 samples=wave8.txt",
+		"device=0x4018 subsystem=0x0001 serial=41081 revision=1 samples=wave8.txt features=0000000000000101",
+		"device=0x20F7 subsystem=0x0003 serial=8003 revision=1 samples=wave8.txt features=00000000000F0001",
+		"device=0x20F7 subsystem=0x1002 serial=8005 revision=1 samples=wave8.txt",
+		"device=0x20F7 subsystem=0x2001 serial=8010 revision=1 samples=wave8.txt",
 	};
 
 	/// <summary>The waveform in the sample files: a decaying sine of 50 samples a period.</summary>

@@ -6,7 +6,9 @@
  * board a line ('#' starts a comment), for example
  *     device=0x102C subsystem=0x0000 serial=1234 revision=2 samples=wave.txt
  * A sample file holds whitespace-separated integers, one a sample; a relative path is taken from
- * the settings file's folder. PlxPci_DeviceFind offers exactly these boards, for vendor 0x1832.
+ * the settings file's folder. features=0000000000000101 (8 bytes in hex, the last the stamp 01)
+ * gives a board the feature map its user EEPROM holds. PlxPci_DeviceFind offers exactly these
+ * boards, for vendor 0x1832.
  *
  * BAR 0 (PLX registers) and BAR 3 (FPGA registers) are mapped as PROT_NONE pages. A SIGSEGV
  * handler decodes each load or store the caller makes into them (x86-64 and arm64), answers it
@@ -59,8 +61,8 @@ typedef struct {
 	uint32_t Flags;
 } DMA_PARAMS;
 
-extern const family x200_family;
-static const family *families[] = { &x200_family, NULL };
+extern const family x200_family, al1g_family, al4108_family, al8xgt_family;
+static const family *families[] = { &x200_family, &al1g_family, &al4108_family, &al8xgt_family, NULL };
 
 static board boards[MAXBOARDS];
 static int nboards;
@@ -147,6 +149,8 @@ __attribute__((constructor)) static void init(void)
 			else if (!strcmp(t, "serial")) b->serial = strtol(v, NULL, 0);
 			else if (!strcmp(t, "revision")) b->rev = strtol(v, NULL, 0);
 			else if (!strcmp(t, "samples")) load_samples(b, dir, v);
+			else if (!strcmp(t, "features"))   /* the user EEPROM's feature map: 8 bytes in hex */
+				for (int i = 0; i < 8 && sscanf(v + 2 * i, "%2hhx", b->features + i) == 1; i++) ;
 			else fprintf(stderr, "plxstub: unknown setting '%s' in %s\n", t, fn);
 		}
 		if (any)
@@ -406,8 +410,8 @@ int PlxPci_DmaTransferUserBuffer(DEV *d, int8_t ch, DMA_PARAMS *p, uint64_t time
 		b->dma_status = ApiDmaInProgress;
 		return ApiFailed;
 	}
-	b->fam->dma(b, (uint8_t *)(uintptr_t)p->UserVa, p->ByteCount);
 	b->dma_status = ApiDmaDone;
+	b->fam->dma(b, (uint8_t *)(uintptr_t)p->UserVa, p->ByteCount);
 	return ApiSuccess;
 }
 

@@ -15,12 +15,14 @@ typedef struct family {
 	void (*reset)(board *b);                  /* PlxPci_DeviceReset */
 	void (*read)(board *b, int off, int len); /* before a load from BAR 3: bring status bytes up to date */
 	void (*write)(board *b, int off, int len);/* after a store into BAR 3: act on it */
-	void (*dma)(board *b, uint8_t *buf, uint32_t n); /* fill a DMA buffer from the FPGA's data FIFO */
+	void (*dma)(board *b, uint8_t *buf, uint32_t n); /* fill a DMA buffer from the FPGA's data FIFO;
+	                                          * a transfer that cannot end sets b->dma_status */
 } family;
 
 struct board {
 	uint16_t dev, sub;          /* PCI device id and subsystem id */
 	int serial, rev;
+	uint8_t features[8];        /* feature map of its user EEPROM (ALFeatureMap), all 0: none */
 	int *samples, nsamples;     /* the waveform its input sees, from its sample file */
 	const family *fam;          /* NULL: a kind the stand-in has no model for (BAR 3 is plain memory) */
 	void *fs;                   /* the family's own state */

@@ -2,14 +2,24 @@
  * Board stand-in, x200 family (AL212, AL8200/AL8250, AL8200_AG): the FPGA register model behind
  * BAR 3 for the PlxApi631 stand-in (plxstub.c). Plain memory except what the code waits on or
  * checks: FPGA configuration status (FCC), the TIMER countdown, the clock PLL's status pin, the
- * DAC busy bit, the bit-banged I2C user EEPROM (24xx64), and the data FIFO read by DMA.
+ * DAC busy bit, the test A/D (a healthy board's supply voltages), the bit-banged I2C user EEPROM
+ * (24xx64), and the data FIFO read by DMA, which holds a frame for each software trigger when the
+ * trigger source is software.
  */
 #include <stdlib.h>
 #include <string.h>
 #include "plxstub.h"
 
 enum { MCR = 0, NGPR = 3, WDGOFF = 4, WDGLEN = 8, WDGNA = 12, PDMODE = 14, PDTRANS = 15, TRIGCNT = 104,
-	TIMER = 108, ACQLEN = 140, SMCCON = 150, SAMPLERATE = 151, UPROM = 159, CCR = 196, MAXPLL = 244, FCC = 252 };
+	TIMER = 108, ACQLEN = 140, ATC = 148, SMCCON = 150, SAMPLERATE = 151, ADC = 156, ADCSEL = 158,
+	UPROM = 159, MTCNT = 164, CCR = 196, MAXPLL = 244, FCC = 252 };
+
+/* Test A/D inputs in mV (supplies, PLL tune, trigger levels, gain DAC, calibration) and their dividers
+ * x1000; the converter reads 2048 - (mV - 2048) / divider */
+static const int adc_mv[16] = { 12000, -12000, 5000, 3300, 2500, 1800, 4500, -5000, 2500, 7200, 3300, 2500,
+	0, 0, 0, 2048 };
+static const int adc_div[16] = { 11200, 11200, 1665, 1000, 1000, 1000, 1665, 4650, 1665, 3000, 1665, 2000,
+	1665, 1665, 1100, 1665 };
 
 struct x200 {
 	int conf;                  /* FPGA: 0 in reset, 1 taking its image, 2 running */
@@ -20,6 +30,7 @@ struct x200 {
 	uint8_t port[2];           /* and their last written byte */
 	int mux;                   /* what the PLL drives on its status pin */
 	int gates, pdoff;          /* enabled gates, peak detectors already closed */
+	int trig;                  /* software triggers whose frames are not yet read */
 	/* the 24xx64 on the I2C lines of UPROM */
 	uint8_t rom[8192];
 	int scl, master_low, out, st, bit, in, ptr, nack;
@@ -89,7 +100,11 @@ static void pll(struct x200 *x, int k, uint8_t v, int clk, int dat, int le)
 static void x200_init(board *b)
 {
 	struct x200 *x = b->fs;
+	int i;
 	memcpy(x->rom + 5, &b->serial, 4);         /* the user EEPROM holds the serial too */
+	memcpy(x->rom + 8184, b->features, 8);     /* and its feature map at the end */
+	for (i = 0; i < 128; i++)                  /* input range calibration, channel A then B: the */
+		x->rom[0x119 + 2 * i] = i & 63;        /* gain DAC code of each of 64 ranges, 256 x its index */
 	x->mux = 1;                                /* the PLL powers up showing its lock, locked */
 }
 
@@ -128,6 +143,11 @@ static void x200_read(board *b, int off, int len)
 		r[SMCCON] &= 0x7F;                     /* DACBUSY: the DAC takes its word at once */
 	if (hit(off, len, UPROM, 1))
 		r[UPROM] = (r[UPROM] & ~0x0C) | sda(x) << 3 | x->scl << 2;
+	if (hit(off, len, ADC, 2)) {               /* converted at once: ADCBUSY clear */
+		int k = r[ADCSEL] & 15, v = 2048 - (adc_mv[k] - 2048) * 1000 / adc_div[k];
+		r[ADC] = v;
+		r[ADC + 1] = v >> 8 & 0x0F;
+	}
 }
 
 static void x200_write(board *b, int off, int len)
@@ -139,7 +159,11 @@ static void x200_write(board *b, int off, int len)
 			x->tconf = plx_now();              /* FCCDATA: a byte of the image */
 		else if (r[MCR] & 1)
 			r[MCR] &= ~1, x->gates = 0, x->pdoff = 0; /* PDADDCLR */
+		if (x->conf != 1 && r[MCR] & 0x10)
+			x->trig = 0;                       /* FIFOCLR */
 	}
+	if (hit(off, len, ATC, 1) && r[ATC] & 0x80)
+		r[ATC] &= ~0x80, x->trig++;            /* SWTRIG */
 	if (off == PDTRANS && len == 1 && !(x->pdoff >> (r[PDTRANS] & 7) & 1)) {
 		if (r[PDMODE] & 2)
 			x->gates++;                        /* a gate enabled on this peak detector */
@@ -169,20 +193,23 @@ static void x200_write(board *b, int off, int len)
  * bytes of encoder data with EXTFORMAT, 4 follower dwords and 5 dwords a gate, results all zero.
  * Every WDGNA-th trigger (counted in TRIGCNT) brings the whole acquisition instead of the window:
  * ACQLEN + 2 samples taken, divided down by SAMPLERATE + 1, interpolated by 2^INTPMODE; in it the
- * window starts at WDGOFF. */
+ * window starts at WDGOFF. Samples beyond the A/D's range clip. With the software trigger source
+ * (TRIGSRC 0, no multi-trigger) only as many frames come as SWTRIG was written: for more, the DMA
+ * does not end. */
 static void x200_dma(board *b, uint8_t *buf, uint32_t n)
 {
 	static const int lag8200[4] = { 0, -26, -60, -122 }; /* interpolation filter, AL8200 */
 	struct x200 *x = b->fs;
 	uint8_t *r = b->reg[1], *frame;
 	int bps = (b->dev & 0x0FFF) == 0x028 ? 1 : 2, spd = 4 / bps, ip = r[MCR] >> 6, full;
-	uint32_t wl, woff, every, acqlen, trig, tail, size, i, k;
+	int sw = !(r[ATC] & 7) && !r[MTCNT];  /* software trigger source */
+	uint32_t wl, woff, every, acqlen, trig, trig0, tail, size, i, k;
 	int64_t len[2], s;
 	memcpy(&woff, r + WDGOFF, 4);
 	memcpy(&wl, r + WDGLEN, 4);
 	memcpy(&every, r + WDGNA, 4);
 	memcpy(&acqlen, r + ACQLEN, 4);
-	memcpy(&trig, r + TRIGCNT, 4);
+	memcpy(&trig0, r + TRIGCNT, 4);
 	tail = 4 + (r[MCR] & 8 ? 12 : 0) + 16 + 20 * (x->gates < 200 ? x->gates : 200);
 	len[0] = wl;
 	len[1] = ((((int64_t)acqlen + 1) / (r[SAMPLERATE] + 1) + 1) << ip) + (bps == 1 ? lag8200[ip] : 0);
@@ -190,19 +217,26 @@ static void x200_dma(board *b, uint8_t *buf, uint32_t n)
 		len[k] = len[k] < 0 ? 0 : len[k] > n ? n : len[k];
 	if (!(frame = malloc((len[0] > len[1] ? len[0] : len[1]) * bps + 4 + tail)))
 		return;
-	for (i = 0; i < n; i += size, trig++) {
+	for (i = 0, trig = trig0; i < n; i += size, trig++) {
 		full = every && (trig + 1) % every == 0;
 		size = (len[full] + spd - 1) / spd * 4 + tail;
 		memset(frame, 0, size);
 		for (k = 0; k < len[full]; k++) {
-			int16_t v = (s = full ? (int64_t)k - woff : k) >= 0 && s < b->nsamples ? b->samples[s] : 0;
+			int v = (s = full ? (int64_t)k - woff : k) >= 0 && s < b->nsamples ? b->samples[s] : 0;
+			int lim = bps == 1 ? 128 : 32768;
+			v = v < -lim ? -lim : v >= lim ? lim - 1 : v;
 			memcpy(frame + k * bps, &v, bps);
 		}
 		memcpy(frame + size - tail, "\x00\x09\x44\x00", 4);
 		memcpy(buf + i, frame, n - i < size ? n - i : size);
 	}
-	memcpy(r + TRIGCNT, &trig, 4);
 	free(frame);
+	if (sw && trig - trig0 > (uint32_t)x->trig) {
+		b->dma_status = 538;                   /* ApiDmaInProgress: the triggers never came */
+		return;
+	}
+	x->trig -= sw ? trig - trig0 : 0;
+	memcpy(r + TRIGCNT, &trig, 4);
 }
 
 static const uint16_t x200_ids[] = { 0x102C, 0x902C, 0x1028, 0x9028, 0 };

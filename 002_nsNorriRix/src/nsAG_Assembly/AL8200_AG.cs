@@ -12,6 +12,7 @@ namespace nsAG_Assembly
 			board = new nsAG_Assembly_ALN.AL8200_AG(boardnumber);
 			m_APHW  = new nsAG_Assembly_ALN.AcqParams_AL8200_AG(board);
 			m_AP = new AcqParams_AL8200_AG();
+			BaseRate = board.hardware.BaseRate;
 		}
 
 		protected override nsHardware.AcqParams_AL212 BuildapHW(nsHardware.nsAL212.AL212 board)

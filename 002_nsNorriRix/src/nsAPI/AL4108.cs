@@ -177,8 +177,8 @@ namespace nsNorriRix.nsAPI
 		{
 			Capabilities caps = new Capabilities();
 			caps.SampleRates = new Frequency[258];
-			caps.SampleRates[0] = new Frequency( 400 );
-			caps.SampleRates[1] = new Frequency( 200 );
+			caps.SampleRates[0] = new Frequency( 400.0 );
+			caps.SampleRates[1] = new Frequency( 200.0 );
 			for(int i=0;i<256;i++)
 			{
 				caps.SampleRates[i+2] = new Frequency( (double) (100)/(i+1));
@@ -223,7 +223,7 @@ namespace nsNorriRix.nsAPI
 		{
 			Capabilities caps = new Capabilities();
 			caps.SampleRates = new Frequency[1];
-			caps.SampleRates[0] = new Frequency( 200 );
+			caps.SampleRates[0] = new Frequency( 200.0 );
 
 			string[] ScopeGates = new string[] { "ABS" };
 			string[] EchoGates = new string[] { "ABS", "FA" };
@@ -251,7 +251,7 @@ namespace nsNorriRix.nsAPI
 		{
 			Capabilities caps = new Capabilities();
 			caps.SampleRates = new Frequency[1];
-			caps.SampleRates[0] = new Frequency( 400 );
+			caps.SampleRates[0] = new Frequency( 400.0 );
 
 			string[] ScopeGates = new string[] { "ABS" };
 			string[] EchoGates = new string[] { "ABS", "FA" };

@@ -22,7 +22,7 @@ namespace nsNorriRix.nsAPI
         protected override Capabilities MakeCaps()
         {
             Capabilities retVal = base.MakeCaps();
-            retVal.SampleRates = new Frequency[256];
+            retVal.SampleRates = new Frequency[255];
             for (int i = 1; i < 256; i++)
             {
                 retVal.SampleRates[i-1] = new Frequency(1000.0 / ((double)i + 1.0));

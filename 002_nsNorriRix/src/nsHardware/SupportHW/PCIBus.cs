@@ -596,8 +596,8 @@ namespace nsNorriRix.nsHardware.SupportHW
 				else
 				{
 					string path = c["RBFPath"];
-					if (path == "") path = ".\\"; 
-					FileInfo f = new FileInfo(path + "\\" + t);
+					if (path == "") path = "."; 
+					FileInfo f = new FileInfo(Path.Combine(path, t));
 					if (!f.Exists)
 						throw new exRBFFile(f.FullName);
 					FileStream fs = new FileStream(f.FullName, FileMode.Open, FileAccess.Read);

@@ -129,7 +129,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
 
 		protected override Result BuildNewResult(AcqParams_AL4108 ap, int WaveformLength, int NumGates)
 		{
-			return new Result(ap, WaveformLength, 2, NumGates, 1);
+			return new Result(ap, WaveformLength, 4, NumGates, 1);
 		}
 
 		public override int NumBytesPerSample => 1;
