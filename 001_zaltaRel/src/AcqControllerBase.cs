@@ -161,6 +161,14 @@ namespace zaltaRel
 					case eBoardType.AL8370:
 					case eBoardType.AL8870:
 					case eBoardType.AL8125:
+					// the names nsAPI.ALDriver gives the 8xGT boards
+					case eBoardType.AL82G: case eBoardType.AL83G:
+					case eBoardType.AL8xGT1: case eBoardType.AL8xGT2: case eBoardType.AL8xGT3:
+					case eBoardType.AL8xGT15: case eBoardType.AL8xGT05: case eBoardType.AL8xGTS1:
+					case eBoardType.AL8xGTS2: case eBoardType.AL8xGTS3: case eBoardType.AL8xGTS15:
+					case eBoardType.AL8xGTS05: case eBoardType.AL8xGT05A: case eBoardType.AL8xGT052A:
+					case eBoardType.AL8xGT10A: case eBoardType.AL8xGTS05A: case eBoardType.AL8xGTS052A:
+					case eBoardType.AL8xGTS10A:
 						AL8xGT a8xgt = new AL8xGT(CardNumber,1,false);
 						boards[i] = new AL8xGTBoard(a8xgt);
 						AcqParams[i] = new nsNorriRix.nsAPI.AcqParams_AL8xGT();

@@ -2,18 +2,27 @@
  * Board stand-in, 4108 family (AL4108 and its 1C, 2C and C variants, AL4108_LG): the FPGA register
  * model behind BAR 3 for the PlxApi631 stand-in (plxstub.c). Plain memory except what the code
  * waits on or checks: FPGA configuration status (FCC) and FPGAVERSION, the TIMER countdown, the
- * clock PLL's status pin, the DAC busy bit, the pre-trigger state, the I2C controller with the user
- * EEPROM (24xx64) and the two DACs behind it, the peak detector sizes, and the data FIFO read by DMA.
+ * clock PLL's status pin, the DAC busy bit, the test A/D (a healthy board's supply voltages), the
+ * pre-trigger state, the I2C controller with the user EEPROM (24xx64) and the two DACs behind it, the
+ * peak detector sizes, and the data FIFO read by DMA.
  */
 #include <string.h>
 #include <stdlib.h>
 #include "plxstub.h"
 
 enum { MCR = 0x00, NGPR = 0x03, WDGOFF = 0x04, WDGLEN = 0x08, WDGNA = 0x0C, PDMODE = 0x0E, PDTRANS = 0x0F,
-	TRIGCNT = 0x68, TIMER = 0x6C, MAXDMATFERCNT = 0x70, FPGAVERSION = 0x7C, ACR = 0x80, AMR = 0x81, ACQLEN = 0x8C, SMCCON = 0x96, SAMPLERATE = 0x97,
-	I2CCMD = 0xAC, I2CDATA = 0xAD, CCR = 0xC4, FCC = 0xFC, DMACSR0 = 0xA8 /* BAR 0 */ };
+	TRIGCNT = 0x68, TIMER = 0x6C, MAXDMATFERCNT = 0x70, FPGAVERSION = 0x7C, ACR = 0x80, AMR = 0x81, ACQLEN = 0x8C,
+	SMCCON = 0x96, SAMPLERATE = 0x97, ADC = 0x9C, ADCSEL = 0x9E, I2CCMD = 0xAC, I2CDATA = 0xAD, CCR = 0xC4,
+	FCC = 0xFC, DMACSR0 = 0xA8 /* in BAR 0 */ };
 
 enum { IMAGE = 4 };            /* bytes of configuration image the FPGA takes: the placeholders' size */
+
+/* Test A/D inputs in mV (supplies, PLL tune voltage, A/D common mode) and their dividers x1000; the
+ * converter reads 2048 - (mV - 2048) / divider */
+static const int adc_mv[16] = { 12000, -12000, 5000, 3300, 3300, 1500, 4500, -5500, 2500, 2500, 3300, 1650,
+	1250, 3300, 2048, 2048 };
+static const int adc_div[16] = { 11200, 11200, 1665, 1000, 1000, 1000, 1665, 4650, 1000, 1665, 1665, 2458,
+	1350, 1665, 1000, 1000 };
 
 struct al4108 {
 	int conf, nconf;           /* FPGA: 0 in reset, 1 taking its image (nconf bytes so far), 2 running */
@@ -101,6 +110,11 @@ static void al4108_read(board *b, int off, int len)
 		r[CCR] = (r[CCR] & 0x7F) | (x->mux == 1 || x->mux == 3) << 7;
 	if (hit(off, len, SMCCON, 1))
 		r[SMCCON] &= 0x7F;                     /* DACBUSY: the DAC takes its word at once */
+	if (hit(off, len, ADC, 2)) {               /* converted at once: ADCBUSY clear */
+		int k = r[ADCSEL] & 15, v = 2048 - (adc_mv[k] - 2048) * 1000 / adc_div[k];
+		r[ADC] = v;
+		r[ADC + 1] = (r[ADC + 1] & 0x40) | (v >> 8 & 0x0F); /* beside DACSEL2 */
+	}
 }
 
 static void al4108_write(board *b, int off, int len)
@@ -158,7 +172,7 @@ static void al4108_write(board *b, int off, int len)
  * TRIGCNT) brings the whole acquisition instead of the window: ACQLEN + 2 samples taken, divided
  * down by SAMPLERATE + 1, interpolated by 2^INTPMODE; in it the window starts at WDGOFF.
  * The PLX's DMA channel 0 shows itself busy (BAR 0 DMACSR0 bit 0) until the acquisition is
- * enabled: the data come only then. */
+ * enabled: the data come only then; without it, the DMA does not end. */
 static void al4108_dma(board *b, uint8_t *buf, uint32_t n)
 {
 	static const int lag[4] = { 0, -27, -63, 0 }; /* interpolation filter */
@@ -182,7 +196,11 @@ static void al4108_dma(board *b, uint8_t *buf, uint32_t n)
 	len[1] = ((((int64_t)acqlen + 2) / (r[SAMPLERATE] + 1)) << ip) + lag[ip];
 	for (k = 0; k < 2; k++)
 		len[k] = len[k] < 0 ? 0 : len[k] > n ? n : len[k];
-	if (!(r[ACR] & 4) || !(frame = malloc((len[0] > len[1] ? len[0] : len[1]) * bps + 4 + tail)))
+	if (!(r[ACR] & 4)) {
+		b->dma_status = 538;                   /* ApiDmaInProgress: the acquisition never started */
+		return;
+	}
+	if (!(frame = malloc((len[0] > len[1] ? len[0] : len[1]) * bps + 4 + tail)))
 		return;
 	for (i = 0; i < n; i += size, trig++) {
 		full = r[WDGNA] && (trig + 1) % r[WDGNA] == 0;

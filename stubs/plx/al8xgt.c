@@ -2,12 +2,12 @@
  * Board stand-in, 8xGT family (AL8xGT, AL8xGT_RTG; device id 0x20F7, the subsystem id gives the
  * speed and style): the FPGA register model behind BAR 3 for the PlxApi631 stand-in (plxstub.c).
  * Plain memory except what the code waits on or checks: FPGA configuration status (FCC), the TIMER
- * countdown, the PLL lock bits, the busy bits of the A/D serial port, gains and I/O, the A/D's own
- * calibration (CALCOMMAND), memory ready, A/D power and temperature alarm (PCR), the armed state
- * (ARM, ACS), the peak detector sizes and gates, and the data FIFO (read through DATA with AOFEMPTY, or by
- * DMA). Two I2C buses: the controller at I2CCMD/I2CDATA (user EEPROM 24xx64, ADM1032, AD5315 DAC,
- * three ADS7830 test A/Ds) and the bit-banged lines of MI2C (ADM1032, two memory module SPD
- * EEPROMs 24xx02).
+ * countdown, the PLL lock bits (an external reference is present too), the busy bits of the A/D
+ * serial port, gains and I/O, the A/D's own calibration (CALCOMMAND), memory ready, A/D power and
+ * temperature alarm (PCR), the armed state (ARM, ACS), the peak detector sizes and gates, and the
+ * data FIFO (read through DATA with AOFEMPTY, or by DMA). Two I2C buses: the controller at
+ * I2CCMD/I2CDATA (user EEPROM 24xx64, ADM1032, AD5315 DAC, three ADS7830 test A/Ds) and the
+ * bit-banged lines of MI2C (ADM1032, two memory module SPD EEPROMs 24xx02).
  */
 #include <stdlib.h>
 #include <string.h>
@@ -15,7 +15,7 @@
 
 enum { MCR = 0, NGPR = 3, PDMODE = 14, PDTRANS = 15, DATA = 64, TRIGCNT = 104, TIMER = 108, ACR = 128, AMR = 129, ATC = 148,
 	MEMORY = 152, WDEC = 157, I2CCMD = 172, I2CDATA = 173, AGAIN = 192, BGAIN = 193, IOCR = 208, DEMUX = 209,
-	IOANALOG = 216, IOCLOCK = 219, ADCTL = 224, MI2C = 244, PCR = 248, FCC = 252, WDGLEN = 8 };
+	IOANALOG = 216, ADCTL = 224, PLLRST = 225, MI2C = 244, PCR = 248, FCC = 252, WDGLEN = 8 };
 
 /* The supplies and the analog section's temperature as the three ADS7830 see them (codes of
  * TestADConverters' scale): nominal rails, 30 degrees C. */
@@ -270,10 +270,10 @@ static void gt_read(board *b, int off, int len)
 		r[MEMORY] = (r[MEMORY] & ~0x40) | (r[MEMORY] & 0x80) >> 1; /* MEMORYREADY follows MEMORYEN */
 	if (hit(off, len, AGAIN, 2))
 		r[AGAIN] &= 0x7F, r[BGAIN] &= 0x7F;
-	if (hit(off, len, IOCR, 1))                /* IOBUSY clear, the PLL locked on its reference */
-		r[IOCR] = (r[IOCR] & 0x7D) | ((r[IOCR] & 1) || (r[IOCLOCK] & 0x18) != 0x18 ? 2 : 0);
-	if (hit(off, len, DEMUX, 1))
-		r[DEMUX] &= 0x7F;                      /* MEMORYLOCK */
+	if (hit(off, len, IOCR, 1))                /* IOBUSY clear, the PLL locked (on either reference) */
+		r[IOCR] = (r[IOCR] & 0x7D) | 2;
+	if (hit(off, len, DEMUX, 1))               /* memory and receive PLLs locked unless held in reset */
+		r[DEMUX] = (r[DEMUX] & 0x75) | (r[PLLRST] & 1 ? 0 : 0x80) | (r[PLLRST] & 2 ? 0 : 0x0A);
 	if (hit(off, len, ADCTL, 1))               /* PLL locks; ADBUSY clear; the A/D's calibration is done */
 		r[ADCTL] = (r[ADCTL] & 0x2D) | 0xC0;
 	if (hit(off, len, PCR, 1))

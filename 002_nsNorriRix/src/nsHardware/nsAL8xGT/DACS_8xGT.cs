@@ -36,10 +36,10 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 					SettleTime = d.SettleTime;
 				d.SettleTime = 0;
 			}
-			//Dac SettleTime is in 10ms units
+			//Dac SettleTime is in ns, as the DACs' own waits take it
 			if (SettleTime>0)
 			{
-				TimeSpan ts = new TimeSpan(0,0,0,0,10*SettleTime);
+				TimeSpan ts = new TimeSpan(10*SettleTime);
 				System.Threading.Thread.Sleep(ts);
 			}
 		}

@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using nsNorriRix.nsAPI;
+using hw = nsNorriRix.nsHardware;
+using Xunit;
+
+// The 8xGT family (AL8xGT, AL8xGT_RTG) on the board stand-in: boards 8003 (1.5 GHz style, feature
+// map with interleave, dual channel and both PLLs), 8005 (0.5 GHz style, no feature map) and 8010
+// (the unsupported 1 GHz style), whose inputs see wave8.txt on both channels.
+public class AL8xGTTests
+{
+	static readonly int GT3 = Boards.Index(8003), GT05 = Boards.Index(8005), D1000 = Boards.Index(8010);
+
+	static AcqParams_AL8xGT Params(AcqParams_AL8xGT ap)
+	{
+		ap.AddGate("ABS", new Time(0.0), new Time(0.4), 0, "ABS", eEdgeMode.Rising, 0, false);
+		ap.AddGate("G1", new Time(0.01), new Time(0.05), 0.01, "ABS", eEdgeMode.Rising, 0, false);
+		return ap;
+	}
+
+	// the channel's waveform holds the sample file's first n samples
+	static void AssertSampleFile(AcqResult r, int channel, int n)
+	{
+		for (int i = 0; i < n; i++)
+			Assert.Equal(Boards.Sample(i, 100), r.GetWaveformSByte(channel, i));
+	}
+
+	[Fact]
+	public void DriverFindsAndOpensThe8xGTs()
+	{
+		Assert.Equal(new[] { eBoardType.AL8xGT3, eBoardType.AL8xGT05A }, new[] { Boards.Driver.boards[GT3].BoardType, Boards.Driver.boards[GT05].BoardType });
+		AL8xGT a = new AL8xGT(GT3, 2, true);
+		Assert.Equal(new object[] { "AL8xGT", 8003, 3 }, new object[] { a.BoardType, a.SerialNumber, a.subSystemID });
+		Assert.Equal(2, a.GetCapabilities.Channels.Length);
+		Assert.Contains("PLL Speed     : 1.5 GHz", a.Diagnostics);
+		Assert.DoesNotContain("UNLOCKED", a.Diagnostics);           // the memory and receive PLLs locked at open
+		Assert.Contains("Memory Size   : 536,870,912", a.Diagnostics); // two 256 MB modules from their SPD EEPROMs
+		Assert.Contains("0F0: ", a.DumpFPGARegs);
+		AL8xGT b = new AL8xGT(GT05, 1);
+		Assert.Equal(new object[] { 1, 8005 }, new object[] { b.GetCapabilities.Channels.Length, b.SerialNumber });
+		Assert.Contains("Unsupported Board Type", Assert.ThrowsAny<Exception>(() => new AL8xGT(D1000, 1)).Message);
+		AL8xGT_RTG rtg = new AL8xGT_RTG(GT3, 1, false);
+		Assert.Equal(new object[] { "AL8xGT RTG", 8003 }, new object[] { rtg.BoardType, rtg.SerialNumber });
+	}
+
+	[Fact]
+	public void CollectAcquisitionGivesBothChannelsTheInputWithSoftwareGates()
+	{
+		AcqParams_AL8xGT ap = Params(new AcqParams_AL8xGT());
+		ap.NumberOfResultsToAverage = 1;
+		AcqResult[] rs = new AL8xGT(GT3, 2).CollectAcquisition(ap, 2);
+		Assert.Equal(2, rs.Length);
+		AssertSampleFile(rs[1], 0, 38);
+		AssertSampleFile(rs[1], 1, 38);
+		GateResultElement g = rs[1].GateResults.Single(x => x.Name == "G1");
+		Assert.True(g.PPF);
+		Assert.Equal(Enumerable.Range(g.Start, g.Length).Max(i => Boards.Sample(i, 100)), g.PPA >> 8);
+	}
+
+	[Fact]
+	public void StreamingPullsFramesAsTheyCome()
+	{
+		AL8xGT a = new AL8xGT(GT3, 2);
+		a.StartCollection(Params(new AcqParams_AL8xGT()), 0);
+		AcqResult[] r = a.CollectFreeRunning(3);
+		hw.Result[] h = a.CollectFreeRunningHW(3);
+		a.StopCollection();
+		Assert.Equal(new[] { 3, 3 }, new[] { r.Length, h.Length });
+		AssertSampleFile(r[2], 1, 38);
+		Assert.Equal(0x447B00, h[2].Status & 0xFFFF00);
+		Assert.Equal(Boards.Sample(5, 100), (sbyte)h[2].Waveforms[0].Data[5]);
+	}
+
+	[Fact]
+	public void HardwareAveragingAndRTGResults()
+	{
+		AcqParams_AL8xGT ap = Params(new AcqParams_AL8xGT());
+		ap.AveragingMode = AcqParams.eAveragingMode.Hardware;
+		ap.NumberOfResultsToAverage = 4;
+		AcqResult[] rs = new AL8xGT(GT3, 2).CollectAcquisition(ap, 2);
+		Assert.Equal(2, rs.Length);
+		AssertSampleFile(rs[1], 0, 38);                               // the average of four equal frames
+
+		AcqResult[] rr = new AL8xGT_RTG(GT3, 1, false).CollectAcquisition(Params(new AcqParams_AL8xGT_RTG()), 2);
+		Assert.IsType<AcqResult_RTG>(rr[1]);
+		AssertSampleFile(rr[1], 0, 38);
+	}
+
+	[Fact]
+	public void ClockSourceIDLedAndProfileRegister()
+	{
+		AL8xGT a = new AL8xGT(GT3, 2);
+		a.UseExternal10MHz();
+		Assert.True(a.PLLLocked);
+		Assert.Contains("Clock Type    : External", a.board.Diagnostics);
+		a.UseInternalClock();
+		Assert.Contains("Clock Type    : Internal", a.board.Diagnostics);
+		Assert.Contains("500 KHz", Assert.Throws<hw.exHardware>(() => a.UseExternalClock(new Frequency(10.25))).Message);
+		a.SetIDLed();
+		Assert.Equal(hw.nsAL8xGT.LedColors.Green, a.board.hardware.FPGA.LED1);
+		a.ClearIDLed();
+		Assert.Equal(hw.nsAL8xGT.LedColors.Black, a.board.hardware.FPGA.LED1);
+		a.SetProfileRegister(hw.nsAL8xGT.eProfileRegister.APIDone);
+		Assert.Equal((byte)hw.nsAL8xGT.eProfileRegister.APIDone, a.board.hardware.FPGA.PROFILE);
+	}
+
+	[Fact]
+	public void MonitorsEepromsAndCalibrationPhase()
+	{
+		AL8xGT a = new AL8xGT(GT3, 2);
+		string d = a.Diagnostics;
+		Assert.Contains("FPGA Temperature : 45 deg C", d);            // the ADM1032s on both I2C buses
+		Assert.Contains("Brd  Temperature : 35 deg C", d);
+		Assert.Contains("+5 Volts bus Supply   4.99 Volts", d);       // the ADS7830 test A/Ds
+		Assert.Contains("Dual Channel", d);                          // the feature map of the user EEPROM
+		Assert.DoesNotContain("Dual Channel", new AL8xGT(GT05, 1).Diagnostics);
+
+		hw.SupportHW.EEPROM_24xx64 rom = a.board.hardware.userEEPROM;
+		rom.Data[12] = 7;                                            // customer number
+		rom.Write();
+		Assert.Equal(7, new hw.SupportHW.EEPROM_24xx64(a.board.hardware.FPGA.i2c_1).Data[12]);
+		rom.Data[12] = 0;
+		rom.Write();
+
+		Assert.Equal(0.0, a.board.ReturnPhase());                    // both channels see the same input
+	}
+}
