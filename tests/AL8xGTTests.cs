@@ -6,10 +6,11 @@ using Xunit;
 
 // The 8xGT family (AL8xGT, AL8xGT_RTG) on the board stand-in: boards 8003 (1.5 GHz style, feature
 // map with interleave, dual channel and both PLLs), 8005 (0.5 GHz style, no feature map) and 8010
-// (the unsupported 1 GHz style), whose inputs see wave8.txt on both channels.
+// (the unsupported 1 GHz style), whose inputs see wave8.txt on both channels, and 8004 (1.5 GHz
+// style) whose inputs see cal8.txt, a calibration sine.
 public class AL8xGTTests
 {
-	static readonly int GT3 = Boards.Index(8003), GT05 = Boards.Index(8005), D1000 = Boards.Index(8010);
+	static readonly int GT3 = Boards.Index(8003), GT05 = Boards.Index(8005), D1000 = Boards.Index(8010), CAL = Boards.Index(8004);
 
 	static AcqParams_AL8xGT Params(AcqParams_AL8xGT ap)
 	{
@@ -113,6 +114,9 @@ public class AL8xGTTests
 		Assert.Contains("Brd  Temperature : 35 deg C", d);
 		Assert.Contains("+5 Volts bus Supply   4.99 Volts", d);       // the ADS7830 test A/Ds
 		Assert.Contains("Dual Channel", d);                          // the feature map of the user EEPROM
+		Assert.Contains("TDC Init      : True", d);                   // the TDC-GP2 answered at open
+		a.board.DiagFunction(7);                                     // and answers again
+		Assert.Equal(hw.nsAL8xGT.LedColors.Green, a.board.hardware.FPGA.LED1);
 		Assert.DoesNotContain("Dual Channel", new AL8xGT(GT05, 1).Diagnostics);
 
 		hw.SupportHW.EEPROM_24xx64 rom = a.board.hardware.userEEPROM;
@@ -123,5 +127,53 @@ public class AL8xGTTests
 		rom.Write();
 
 		Assert.Equal(0.0, a.board.ReturnPhase());                    // both channels see the same input
+	}
+
+	[Fact]
+	public void CalibrationKeptInEeprom()
+	{
+		hw.nsAL8xGT.AL8xGT b = new AL8xGT(CAL, 2).board;
+		b.Adjustoffsets("A_FINEOFFSET", "B_FINEOFFSET");
+		ushort offset = b.hardware.dacs["A_FINEOFFSET"];
+		Assert.InRange(offset, 2049, 2400);                           // the input's baseline is 2 codes low
+		Assert.Equal(offset, b.hardware.dacs["B_FINEOFFSET"]);
+		b.AdjustGain();
+		ushort gain = b.hardware.dacs["A_FINEGAIN"];
+		Assert.InRange(gain, 2049, 2400);                             // its sine a little under full scale
+		b.Calibrate();
+		Assert.Equal(0.0, b.ReturnPhase());
+
+		hw.nsAL8xGT.Calibration_Data cal = b.hardware.cal;
+		Assert.True(cal.DefaultedCalibration);
+		cal.ChanA[0] = new hw.nsAL8xGT.Calibration(gain, 8, 1227, offset);
+		Array.Copy(cal.ToEEPROMArray(), b.hardware.userEEPROM.Data, 8192);
+		b.hardware.userEEPROM.Write();
+		cal = new AL8xGT(CAL, 2).board.hardware.cal;
+		Assert.False(cal.DefaultedCalibration);
+		Assert.Equal(new object[] { 8004, gain, offset }, new object[] { cal.serialNumber, cal.ChanA[0].Gain, cal.ChanA[0].AD_Offset });
+	}
+
+	[Fact]
+	public void RTGDmaIntoACallersBuffer()
+	{
+		AL8xGT_RTG rtg = new AL8xGT_RTG(GT3, 1, false);
+		hw.AcqParams_AL8xGT hwap = rtg.StartCollectionWithHWAP(Params(new AcqParams_AL8xGT_RTG()), 0);
+		int size = rtg.DMASize(hwap, 2);
+		IntPtr buf = System.Runtime.InteropServices.Marshal.AllocHGlobal(size);
+		try
+		{
+			// the caller's pointer, as an unsafe caller passes it
+			typeof(AL8xGT_RTG).GetMethod("PerformDMAIntoUserBuffer").Invoke(rtg, new object[] { buf, size, true });
+			byte[] data = new byte[size];
+			System.Runtime.InteropServices.Marshal.Copy(buf, data, 0, size);
+			rtg.StopCollection();
+			int frame = size / 2, wl = (hwap.WaveformLength + 3) / 4 * 4;
+			for (int t = 0; t < 2; t++)
+			{
+				Assert.Equal(0x447B00, BitConverter.ToInt32(data, t * frame + wl) & 0xFFFF00);
+				Assert.Equal(Boards.Sample(7, 100), (sbyte)data[t * frame + 7]);
+			}
+		}
+		finally { System.Runtime.InteropServices.Marshal.FreeHGlobal(buf); }
 	}
 }

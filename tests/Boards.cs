@@ -22,6 +22,7 @@ public static class Boards
 		"device=0x20F7 subsystem=0x0003 serial=8003 revision=1 samples=wave8.txt features=00000000000F0001",
 		"device=0x20F7 subsystem=0x1002 serial=8005 revision=1 samples=wave8.txt",
 		"device=0x20F7 subsystem=0x2001 serial=8010 revision=1 samples=wave8.txt",
+		"device=0x20F7 subsystem=0x0003 serial=8004 revision=1 samples=cal8.txt",
 	};
 
 	/// <summary>The waveform in the sample files: a decaying sine of 50 samples a period.</summary>
@@ -38,6 +39,8 @@ public static class Boards
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "wave16.txt"), string.Join(" ", Enumerable.Range(0, 2000).Select(i => Sample(i, 1500))));
 		File.WriteAllText(Path.Combine(dir, "wave8.txt"), string.Join(" ", Enumerable.Range(0, 2000).Select(i => Sample(i, 100))));
+		// a calibration signal: a steady sine near full scale, 2 codes low
+		File.WriteAllText(Path.Combine(dir, "cal8.txt"), string.Join(" ", Enumerable.Range(0, 6000).Select(i => (int)(126 * Math.Sin(2 * Math.PI * i / 50)) - 2)));
 		File.WriteAllLines(Path.Combine(dir, "boards.txt"), Lines);
 		Environment.SetEnvironmentVariable("PLX_BOARDS", Path.Combine(dir, "boards.txt"));
 		return new ALDriver();

@@ -197,6 +197,7 @@ namespace zaltaRel
             if (MyGate == null)
                 return;
 
+            SuppressGateChangeEventCounter++;
             nudGateStart.Value = MyGate.StartInSeconds * (decimal)1e6;
             nudGateLength.Value = MyGate.LengthInSeconds * (decimal)1e6;
             nudThreshold.Value = MyGate.ThresholdVoltage;
@@ -205,6 +206,7 @@ namespace zaltaRel
             cbChannel.SelectedIndex = MyGate.Channel;
             FillGateMode();
             FillCollectionSettings();
+            SuppressGateChangeEventCounter--;
         }
         #endregion
         /// <summary>

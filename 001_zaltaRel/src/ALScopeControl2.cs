@@ -199,7 +199,7 @@ namespace zaltaRel {
             MyWaveforms[Channel] = wf;
             if (Channel == MyDisplayChannel) {
                 MyWaveform = wf;
-                if (MyWaveform != null && LengthInSamples < 2) ShowFullWaveform();
+                if (MyWaveform != null && Math.Min(StartSample + LengthInSamples, MyWaveform.WaveformData.Length) - Math.Max(StartSample, 0) < 2) ShowFullWaveform();
                 if (MyFFTScope != null && MyWaveform != null) MyFFTScope.SetWaveformForFFT(MyWaveform);
             }
             NewPersistData = true;

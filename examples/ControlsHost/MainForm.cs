@@ -22,7 +22,7 @@ public class MainForm : Form
 		nPoints.Maximum = 100000;
 		nPoints.Value = 10;
 		bar.Controls.Add(nPoints);
-		AddButton(bar, "Collect N", delegate { Multi.AsyncCollectData((int)nPoints.Value, 1, true); });
+		AddButton(bar, "Collect N", delegate { Multi.StartWaveformUpdating(); Multi.AsyncCollectData((int)nPoints.Value, 1, true); });
 		AddButton(bar, "Free Run", delegate { Multi.StartFreeRunning(); });
 		AddButton(bar, "Stop Free Run", delegate { Multi.StopFreeRunning(); });
 		AddButton(bar, "Single Shot", delegate { Multi.CollectSingleShot(); });
@@ -42,7 +42,9 @@ public class MainForm : Form
 			{ ShowStatus("Board " + board + ": " + r.Length + " results, " + triggers + " triggers"); return true; };
 		Multi.eventOpenFFT += delegate(IFormInterface b) { OpenFFT(b); };
 		Multi.eventOpenResults += delegate(IFormInterface b) { OpenResults(b); };
-		Multi.Init(true, true);
+		Multi.Init(false, true);
+		Multi.HideGateControls = false;
+		FormClosing += delegate { Multi.StopWaveformUpdating(); };
 	}
 
 	void AddButton(Control bar, string text, EventHandler click)
@@ -54,8 +56,9 @@ public class MainForm : Form
 		bar.Controls.Add(b);
 	}
 
-	void ShowStatus(string s) { Invoke((MethodInvoker)delegate { Status.ForeColor = Color.Black; Status.Text = s; }); }
-	void ShowError(string s) { Invoke((MethodInvoker)delegate { Status.ForeColor = Color.Red; Status.Text = s; }); }
+	// BeginInvoke: the collection threads report here while the UI thread may be joining them (Stop).
+	void ShowStatus(string s) { BeginInvoke((MethodInvoker)delegate { Status.ForeColor = Color.Black; Status.Text = s; }); }
+	void ShowError(string s) { BeginInvoke((MethodInvoker)delegate { Status.ForeColor = Color.Red; Status.Text = s; }); }
 
 	void AskFile(FileDialog dialog, Action<string> action)
 	{
@@ -75,6 +78,10 @@ public class MainForm : Form
 		f.Text = "FFT " + board.MyName;
 		f.Size = new Size(700, 500);
 		f.Controls.Add(fft);
+		ALGate window = board.GateControl.GateTree.GetGate(ALGateTree.AbsoluteGateName);
+		fft.FFTStartInSeconds = window.AbsoluteStartInSeconds;	// the spectrum of the acquired window
+		fft.FFTLengthInSeconds = window.LengthInSeconds;
+		fft.XLabelsEnabled = fft.YLabelsEnabled = true;	// frequency and dB scales
 		board.GateControl.FFTScope = fft;
 		ALWaveform wf = board.GateControl.GetWaveform(0);
 		if (wf != null) fft.SetWaveformForFFT(wf);
@@ -108,7 +115,7 @@ public class MainForm : Form
 		foreach (string name in tree.GetAllGateNames())
 		{
 			ALGateResults r = tree.GetGate(name).Results;
-			list.Items.Add(string.Format("{0}: +peak {1} V at {2} us, -peak {3} V at {4} us, rising edge {5} at {6} us",
+			list.Items.Add(string.Format("{0}: +peak {1:0.###} V at {2:0.###} us, -peak {3:0.###} V at {4:0.###} us, rising edge {5} at {6:0.###} us",
 				name, r.PositivePeakVoltage, r.PositivePeakTOFSeconds * 1000000, r.NegativePeakVoltage,
 				r.NegativePeakTOFSeconds * 1000000, r.RisingEdgeFound, r.RisingEdgeTOFSeconds * 1000000));
 		}

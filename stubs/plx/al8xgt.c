@@ -4,8 +4,10 @@
  * Plain memory except what the code waits on or checks: FPGA configuration status (FCC), the TIMER
  * countdown, the PLL lock bits (an external reference is present too), the busy bits of the A/D
  * serial port, gains and I/O, the A/D's own calibration (CALCOMMAND), memory ready, A/D power and
- * temperature alarm (PCR), the armed state (ARM, ACS), the peak detector sizes and gates, and the
- * data FIFO (read through DATA with AOFEMPTY, or by DMA). Two I2C buses: the controller at
+ * temperature alarm (PCR), the armed state (ARM, ACS), the peak detector sizes and gates, the A/D's
+ * offset and full-scale registers (written through ADSERIAL) acting on its samples, the TDC-GP2's
+ * serial port (TDCDATA, TDCCMD: configuration kept, register 5 echoes configuration 1's high byte,
+ * results zero; never busy), and the data FIFO (read through DATA with AOFEMPTY, or by DMA). Two I2C buses: the controller at
  * I2CCMD/I2CDATA (user EEPROM 24xx64, ADM1032, AD5315 DAC, three ADS7830 test A/Ds) and the
  * bit-banged lines of MI2C (ADM1032, two memory module SPD EEPROMs 24xx02).
  */
@@ -15,7 +17,7 @@
 
 enum { MCR = 0, NGPR = 3, PDMODE = 14, PDTRANS = 15, DATA = 64, TRIGCNT = 104, TIMER = 108, ACR = 128, AMR = 129, ATC = 148,
 	MEMORY = 152, WDEC = 157, I2CCMD = 172, I2CDATA = 173, AGAIN = 192, BGAIN = 193, IOCR = 208, DEMUX = 209,
-	IOANALOG = 216, ADCTL = 224, PLLRST = 225, MI2C = 244, PCR = 248, FCC = 252, WDGLEN = 8 };
+	IOANALOG = 216, TDCDATA = 184, TDCCMD = 188, ADCTL = 224, PLLRST = 225, ADSERIAL = 228, MI2C = 244, PCR = 248, FCC = 252, WDGLEN = 8 };
 
 /* The supplies and the analog section's temperature as the three ADS7830 see them (codes of
  * TestADConverters' scale): nominal rails, 30 degrees C. */
@@ -32,6 +34,8 @@ struct gt {
 	uint32_t gates, pdoff;     /* enabled gates, peak detector slots already closed */
 	uint8_t *fifo;             /* the data FIFO: frames of triggers not read yet */
 	uint32_t head, len, cap;
+	uint32_t tdc[6];           /* the TDC-GP2's configuration registers */
+	uint16_t adc[16];          /* the A/D's registers: I (channel A) offset 2, full scale 3; Q (B) 10, 11 */
 	/* I2C slaves; bus 0 is the controller's, bus 1 the bit-banged one */
 	uint8_t rom[8192], spd[2][256], ads;
 	int ptr, sptr;
@@ -181,7 +185,12 @@ static void trigger(board *b)
 	memset(f, 0, size);
 	for (k = 0; k < wl; k++)
 		for (i = 0; i < nch; i++) {
-			int s = (int)k < b->nsamples ? b->samples[k] : 0;
+			/* the full-scale word (bits 7..15) gives 0.8 to 1.2 of the input, rising with it; the
+			 * offset word: up to 16 codes (bits 8..15), bit 7 down */
+			uint16_t o = x->adc[i ? 10 : 2], g = x->adc[i ? 11 : 3];
+			double v = ((int)k < b->nsamples ? b->samples[k] : 0) * (560 + 280 * (g >> 7 & 511) / 511.0) / 700
+				+ (o & 0x80 ? -1 : 1) * (o >> 8) / 16.0;
+			int s = v < 0 ? -(int)(0.5 - v) : (int)(v + 0.5);
 			f[k * nch + i] = (uint8_t)(s < -128 ? -128 : s > 127 ? 127 : s);
 		}
 	memcpy(f + (wl * nch + 3) / 4 * 4, "\x00\x7B\x44\x00", 4);
@@ -214,6 +223,7 @@ static void gt_init(board *b)
 	memcpy(x->rom + 5, &b->serial, 4);         /* the user EEPROM holds the serial number */
 	x->rom[9] = b->rev;                        /* and the PCB revision */
 	memcpy(x->rom + 8184, b->features, 8);     /* and the feature map at its end */
+	x->adc[3] = x->adc[11] = 0x807F;           /* A/D at power-up: no offset, mid full scale */
 	for (k = 0; k < 2; k++) {
 		x->spd[k][5] = 0;                      /* a 256 MB module of one rank, SPD version 1 */
 		x->spd[k][31] = 64;
@@ -315,6 +325,14 @@ static void gt_write(board *b, int off, int len)
 	}
 	if (hit(off, len, I2CCMD, 1) && r[I2CCMD] & 0x10)
 		i2c_command(x, r);
+	if (off == TDCCMD && len == 1 && (r[TDCCMD] & 0xF8) == 0x80) /* write a configuration register */
+		x->tdc[(r[TDCCMD] & 7) % 6] = r[TDCDATA] | r[TDCDATA + 1] << 8 | (uint32_t)r[TDCDATA + 2] << 16;
+	if (off == TDCCMD && len == 1 && (r[TDCCMD] & 0xF0) == 0xB0) { /* read a result or status register */
+		uint32_t v = (r[TDCCMD] & 15) == 5 ? x->tdc[1] >> 16 & 0xFF : 0;
+		memcpy(r + TDCDATA, &v, 4);
+	}
+	if (off == ADSERIAL && len == 4 && r[ADSERIAL + 2] & 0x10) /* a command word: 1, address, value */
+		x->adc[r[ADSERIAL + 2] & 15] = (uint16_t)(r[ADSERIAL] | r[ADSERIAL + 1] << 8);
 	if (hit(off, len, MI2C, 1))
 		i2c_lines(x, !(r[MI2C] & 1), r[MI2C] >> 1 & 1);
 	if (hit(off, len, FCC, 1)) {

@@ -731,8 +731,6 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
             board.hardware.dacs["B_FINEOFFSET"] = 2048;
             board.hardware.dacs["A_INPUTOFFSET"] = 2048;
             board.hardware.dacs["B_INPUTOFFSET"] = 2048;
-            board.hardware.dacs["A_FINEDELAY"] = 2048;
-            board.hardware.dacs["B_FINEDELAY"] = 2048;
 
             board.hardware.FPGA.IODELAYA = 0;
             board.hardware.FPGA.IODELAYB = 0;
