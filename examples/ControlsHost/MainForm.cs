@@ -73,11 +73,7 @@ public class MainForm : Form
 	public Form OpenFFT(IFormInterface board)
 	{
 		ALFFTScopeControl2 fft = new ALFFTScopeControl2();
-		fft.Dock = DockStyle.Fill;
-		Form f = new Form();
-		f.Text = "FFT " + board.MyName;
-		f.Size = new Size(700, 500);
-		f.Controls.Add(fft);
+		Form f = NewForm("FFT " + board.MyName, new Size(700, 500), fft);
 		ALGate window = board.GateControl.GateTree.GetGate(ALGateTree.AbsoluteGateName);
 		fft.FFTStartInSeconds = window.AbsoluteStartInSeconds;	// the spectrum of the acquired window
 		fft.FFTLengthInSeconds = window.LengthInSeconds;
@@ -86,7 +82,6 @@ public class MainForm : Form
 		ALWaveform wf = board.GateControl.GetWaveform(0);
 		if (wf != null) fft.SetWaveformForFFT(wf);
 		f.FormClosed += delegate { board.GateControl.FFTScope = null; };
-		f.Show(this);
 		return f;
 	}
 
@@ -94,17 +89,23 @@ public class MainForm : Form
 	public Form OpenResults(IFormInterface board)
 	{
 		ListBox list = new ListBox();
-		list.Dock = DockStyle.Fill;
-		Form f = new Form();
-		f.Text = "Results " + board.MyName;
-		f.Size = new Size(700, 300);
-		f.Controls.Add(list);
+		Form f = NewForm("Results " + board.MyName, new Size(700, 300), list);
 		Timer t = new Timer();
 		t.Interval = 500;
 		t.Tick += delegate { ShowResults(board.GateControl.GateTree, list); };
 		f.FormClosed += delegate { t.Dispose(); };
 		ShowResults(board.GateControl.GateTree, list);
 		t.Start();
+		return f;
+	}
+
+	Form NewForm(string text, Size size, Control content)
+	{
+		Form f = new Form();
+		f.Text = text;
+		f.Size = size;
+		content.Dock = DockStyle.Fill;
+		f.Controls.Add(content);
 		f.Show(this);
 		return f;
 	}
