@@ -35,6 +35,7 @@ class Program
 			AcqParams ap = b.Value;
 			Console.WriteLine("{0} serial {1} FPGA {2:X}", board.BoardType, board.SerialNumber, board.FPGAVersion);
 			Console.WriteLine(board.Diagnostics);
+			ap.NumberOfResultsToAverage = 1; // the gate results are then computed in software
 			ap.AddGate("ABS", new Time(0.0), new Time(20.0), 0, "ABS", eEdgeMode.Rising, 0, false);
 			ap.AddGate("G1", new Time(1.0), new Time(10.0), 0.25, "ABS", eEdgeMode.Rising, 0, false);
 			AcqResult[] results = ((dynamic)board).CollectAcquisition((dynamic)ap, 3);
