@@ -176,4 +176,19 @@ public class AL8xGTTests
 		}
 		finally { System.Runtime.InteropServices.Marshal.FreeHGlobal(buf); }
 	}
+
+	[Fact]
+	public void BoardTabCollectsTheInput()
+	{
+		using (zaltaRel.Acq8xGTBoardControl c = new zaltaRel.Acq8xGTBoardControl())
+		{
+			// the controller's adapter over the board, as AcqMultiControl hands it in
+			c.Board = (zaltaRel.IBoard)Activator.CreateInstance(typeof(zaltaRel.IBoard).Assembly.GetType("zaltaRel.AL8xGTBoard"), new AL8xGT(GT3, 1, false));
+			AcqResult got = null;
+			c.eventFreeRunResult += delegate(AcqResult r) { got = r; };
+			c.CollectAndDisplay();
+			Assert.Equal("", c.gateControl.scope.DiagText);
+			AssertSampleFile(got, 0, 38);
+		}
+	}
 }

@@ -64,6 +64,8 @@ namespace zaltaRel
 		protected override void Dispose(bool disposing)
 		{
 			collectStatus = false;
+			if (disposing && StatusThread != null)
+				StatusThread.Join();	// its board reads stop with the control
 			base.Dispose(disposing);
 		}
 

@@ -193,8 +193,8 @@ namespace nsNorriRix.nsAPI
 			{
 
 				Caps.SampleRates = new Frequency[258];
-				Caps.SampleRates[0] = new Frequency(BaseRate*4);
-				Caps.SampleRates[1] = new Frequency(BaseRate*2);
+				Caps.SampleRates[0] = new Frequency((double)BaseRate*4);
+				Caps.SampleRates[1] = new Frequency((double)BaseRate*2);
 
 				for(int i = 0; i < 256; i++)
 				{
@@ -249,9 +249,9 @@ namespace nsNorriRix.nsAPI
 			{
 				Caps.SampleRates = new Frequency[258];
 
-				Caps.SampleRates[0] = new Frequency(BaseRate*8);
-				Caps.SampleRates[1] = new Frequency(BaseRate*4);
-				Caps.SampleRates[2] = new Frequency(BaseRate*2);
+				Caps.SampleRates[0] = new Frequency((double)BaseRate*8);
+				Caps.SampleRates[1] = new Frequency((double)BaseRate*4);
+				Caps.SampleRates[2] = new Frequency((double)BaseRate*2);
 				int i;
 				for(i = 0; i < divlimit; i++)
 				{
@@ -643,7 +643,7 @@ namespace nsNorriRix.nsAPI
 		/// </summary>
 		public void UseExternal10MHz()
 		{
-			UseExternalClock(new Frequency(10));
+			UseExternalClock(new Frequency(10.0));
 		}
 
 		/// <summary>
