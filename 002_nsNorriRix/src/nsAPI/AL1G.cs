@@ -136,8 +136,8 @@ namespace nsNorriRix.nsAPI
 			Capabilities retVal = new Capabilities();
 
 			retVal.SampleRates = new Frequency[258];
-			retVal.SampleRates[0] = new Frequency(4000);
-			retVal.SampleRates[1] = new Frequency(2000);
+			retVal.SampleRates[0] = new Frequency(4000.0);
+			retVal.SampleRates[1] = new Frequency(2000.0);
 			for(int i=0; i<256; i++)
 			{
 				retVal.SampleRates[i + 2] = new Frequency(1000.0/((double)i+1.0));
