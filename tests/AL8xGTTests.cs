@@ -62,7 +62,8 @@ public class AL8xGTTests
 	public void StreamingPullsFramesAsTheyCome()
 	{
 		AL8xGT a = new AL8xGT(GT3, 2);
-		a.StartCollection(Params(new AcqParams_AL8xGT()), 0);
+		hw.AcqParams_AL8xGT hwap = a.StartCollectionWithHWAP(Params(new AcqParams_AL8xGT()), 0);
+		byte[] raw = a.CollectFreeRunningRawData(2);                  // two frames as the board sends them
 		AcqResult[] r = a.CollectFreeRunning(3);
 		hw.Result[] h = a.CollectFreeRunningHW(3);
 		a.StopCollection();
@@ -70,6 +71,24 @@ public class AL8xGTTests
 		AssertSampleFile(r[2], 1, 38);
 		Assert.Equal(0x447B00, h[2].Status & 0xFFFF00);
 		Assert.Equal(Boards.Sample(5, 100), (sbyte)h[2].Waveforms[0].Data[5]);
+		int frame = raw.Length / 2, wl = (hwap.WaveformLength * 2 + 3) / 4 * 4;
+		for (int t = 0; t < 2; t++)
+		{
+			Assert.Equal(0x447B00, BitConverter.ToInt32(raw, t * frame + wl) & 0xFFFF00);
+			Assert.Equal(Boards.Sample(5, 100), (sbyte)raw[t * frame + 2 * 5 + 1]); // channel B's sample 5
+		}
+
+		AcqParams_AL8xGT full = new AcqParams_AL8xGT();                // a gate reaching past the window
+		full.AddGate("ABS", new Time(0.0), new Time(0.4), 0, "ABS", eEdgeMode.Rising, 0, false);
+		full.AddGate("G1", new Time(0.0), new Time(0.6), 0.01, "ABS", eEdgeMode.Rising, 0, false);
+		a.StartCollection(full, 2);                                  // every second trigger the whole acquisition
+		r = a.CollectFreeRunning(4);
+		a.StopCollection();
+		Assert.Equal(new[] { false, true, false, true }, r.Select(x => x.Waveforms[0].FullWaveform));
+		Assert.Equal(a.FullWFDownloadLength, r[3].Waveforms[1].NumDataPoints);
+		AssertSampleFile(r[2], 1, 38);
+		for (int i = 0; i < 38; i++)
+			Assert.Equal(Boards.Sample(i, 100), r[3].GetWaveformSByte(1, r[3].Waveforms[1].FWDExtraSamplesAtStart + i));
 	}
 
 	[Fact]
@@ -81,10 +100,19 @@ public class AL8xGTTests
 		AcqResult[] rs = new AL8xGT(GT3, 2).CollectAcquisition(ap, 2);
 		Assert.Equal(2, rs.Length);
 		AssertSampleFile(rs[1], 0, 38);                               // the average of four equal frames
+		GateResultElement g = rs[1].GateResults.Single(x => x.Name == "G1"); // peak detected on the average
+		Assert.True(g.PPF);
+		Assert.Equal(Enumerable.Range(1, 5).Max(i => Boards.Sample(i, 100)), g.PPA >> 8); // G1's samples 1 to 5
 
-		AcqResult[] rr = new AL8xGT_RTG(GT3, 1, false).CollectAcquisition(Params(new AcqParams_AL8xGT_RTG()), 2);
-		Assert.IsType<AcqResult_RTG>(rr[1]);
+		AcqParams_AL8xGT_RTG rp = (AcqParams_AL8xGT_RTG)Params(new AcqParams_AL8xGT_RTG());
+		rp.AddGate("R1", new Time(0.01), new Time(0.05), 0.01, "ABS", 0, 0.5, 0.5, 0.5);
+		rp.AveragingMode = AcqParams.eAveragingMode.Hardware;
+		rp.NumberOfResultsToAverage = 2;
+		AcqResult[] rr = new AL8xGT_RTG(GT3, 1, false).CollectAcquisition(rp, 2);
 		AssertSampleFile(rr[1], 0, 38);
+		RTGGateResult rg = ((AcqResult_RTG)rr[1]).RTGGateResults.Single();
+		Assert.Equal(new object[] { "R1", 5, true }, new object[] { rg.Name, rg.Length, rg.APF }); // the RTG gate asked for
+		Assert.Equal(Boards.Sample(rg.TOFAP, 100), rg.APA >> 8);      // its peak: the input at the peak's time
 	}
 
 	[Fact]

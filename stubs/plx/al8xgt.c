@@ -15,9 +15,10 @@
 #include <string.h>
 #include "plxstub.h"
 
-enum { MCR = 0, NGPR = 3, PDMODE = 14, PDTRANS = 15, DATA = 64, TRIGCNT = 104, TIMER = 108, ACR = 128, AMR = 129, ATC = 148,
-	MEMORY = 152, WDEC = 157, I2CCMD = 172, I2CDATA = 173, AGAIN = 192, BGAIN = 193, IOCR = 208, DEMUX = 209,
-	IOANALOG = 216, TDCDATA = 184, TDCCMD = 188, ADCTL = 224, PLLRST = 225, ADSERIAL = 228, MI2C = 244, PCR = 248, FCC = 252, WDGLEN = 8 };
+enum { MCR = 0, NGPR = 3, WDGOFF = 4, WDGLEN = 8, WDGNA = 12, PDMODE = 14, PDTRANS = 15, DATA = 64, TRIGCNT = 104,
+	TIMER = 108, ACR = 128, AMR = 129, ACQLEN = 140, ATC = 148, SAMPLERATE = 151, MEMORY = 152, WDEC = 157,
+	I2CCMD = 172, I2CDATA = 173, TDCDATA = 184, TDCCMD = 188, AGAIN = 192, BGAIN = 193, IOCR = 208, DEMUX = 209,
+	IOANALOG = 216, ADCTL = 224, PLLRST = 225, ADSERIAL = 228, MI2C = 244, PCR = 248, FCC = 252 };
 
 /* The supplies and the analog section's temperature as the three ADS7830 see them (codes of
  * TestADConverters' scale): nominal rails, 30 degrees C. */
@@ -166,13 +167,24 @@ static void i2c_lines(struct gt *x, int scl, int mlow)
 /* One trigger: the waveform window (WDGLEN samples from the sample file's start, 8 bit, channels A
  * and B side by side unless SINGLE_CHAN or INTERLEAVEW) padded to whole dwords, the marker dword
  * 00 7B 44 00, and with PDENABLE 12 bytes of encoder data with EXTFORMAT, 4 follower dwords and 5
- * dwords a gate, results all zero. */
+ * dwords a gate, results all zero. Every WDGNA-th trigger (counted in TRIGCNT) brings the whole
+ * acquisition instead of the window: ACQLEN samples divided down by SAMPLERATE + 1, interpolated by
+ * 2^INTPMODE less the interpolator's loss; in it the window starts at WDGOFF. */
 static void trigger(board *b)
 {
+	static const int loss[4] = { 0, 27, 63, 0 };
 	struct gt *x = b->fs;
 	uint8_t *r = b->reg[1], *f;
-	uint32_t wl, nch = (r[WDEC] & 8) || (r[IOANALOG] & 8) ? 1 : 2, size, k, i;
+	uint32_t wl, woff, acqlen, nch = (r[WDEC] & 8) || (r[IOANALOG] & 8) ? 1 : 2, size, k, i;
+	int full;
 	memcpy(&wl, r + WDGLEN, 4);
+	memcpy(&woff, r + WDGOFF, 4);
+	memcpy(&acqlen, r + ACQLEN, 4);
+	memcpy(&k, r + TRIGCNT, 4);
+	if ((full = r[WDGNA] && (k + 1) % r[WDGNA] == 0)) {
+		int64_t n = (((acqlen ? acqlen - 1 : 0) / (r[SAMPLERATE] + 1) + 1) << (r[MCR] >> 6)) - loss[r[MCR] >> 6];
+		wl = n < 0 ? 0 : (uint32_t)n;
+	}
 	wl = wl > 1 << 24 ? 1 << 24 : wl;
 	size = (wl * nch + 3) / 4 * 4 + 4 + (r[MCR] & 2 ? (r[MCR] & 8 ? 12 : 0) + 16 + 20 * (x->gates < 200 ? x->gates : 200) : 0);
 	if (x->head + x->len + size > x->cap) {
@@ -188,7 +200,8 @@ static void trigger(board *b)
 			/* the full-scale word (bits 7..15) gives 0.8 to 1.2 of the input, rising with it; the
 			 * offset word: up to 16 codes (bits 8..15), bit 7 down */
 			uint16_t o = x->adc[i ? 10 : 2], g = x->adc[i ? 11 : 3];
-			double v = ((int)k < b->nsamples ? b->samples[k] : 0) * (560 + 280 * (g >> 7 & 511) / 511.0) / 700
+			int64_t n = full ? (int64_t)k - woff : k;
+			double v = (n >= 0 && n < b->nsamples ? b->samples[n] : 0) * (560 + 280 * (g >> 7 & 511) / 511.0) / 700
 				+ (o & 0x80 ? -1 : 1) * (o >> 8) / 16.0;
 			int s = v < 0 ? -(int)(0.5 - v) : (int)(v + 0.5);
 			f[k * nch + i] = (uint8_t)(s < -128 ? -128 : s > 127 ? 127 : s);
