@@ -12,8 +12,7 @@ enum { MCR = 0x00, NGPR = 0x03, WDGOFF = 0x04, WDGLEN = 0x08, WDGNA = 0x0C, PDMO
 	TRIGCNT = 0x68, ACR = 0x80, AMR = 0x81, ACQLEN = 0x8C, UPROM = 0x95, SAMPLERATE = 0xA1, FCC = 0xFC };
 
 struct al1g {
-	int conf;                  /* FPGA: 0 in reset, 1 taking its image, 2 running */
-	double tconf;              /* when the last byte of its image came, 0: none yet */
+	fpga_config fpga;
 	int gates, pdoff;          /* enabled gates, peak detectors already closed */
 	/* the 93CS56 on the Microwire lines of UPROM: 128 words, read as bytes high first */
 	uint8_t rom[256];
@@ -76,23 +75,16 @@ static void al1g_reset(board *b)
 {
 	struct al1g *x = b->fs;
 	memset(b->reg[1], 0, sizeof b->reg[1]);
-	x->conf = 0;
+	x->fpga.conf = 0;
 }
 
 static void al1g_read(board *b, int off, int len)
 {
 	struct al1g *x = b->fs;
-	uint8_t *r = b->reg[1], f;
+	uint8_t *r = b->reg[1];
 	int i;
-	if (hit(off, len, FCC, 1)) {
-		if (x->conf == 1 && x->tconf && plx_now() - x->tconf > 0.05) {
-			f = r[FCC];                        /* image complete: the FPGA starts with its registers clear */
-			memset(r, 0, sizeof b->reg[1]);
-			r[FCC] = f;
-			x->conf = 2;
-		}
-		r[FCC] = (r[FCC] & ~0x0C) | (x->conf ? 4 : 0) | (x->conf == 2 ? 8 : 0);
-	}
+	if (hit(off, len, FCC, 1))
+		fpga_fcc_read(&x->fpga, r);
 	if (len == 1 && off == NGPR)
 		r[off] = 7;                            /* NGPR: 7 peak detectors, the linear gate's is the 8th */
 	if (len == 1 && off == PDTRANS)
@@ -112,8 +104,8 @@ static void al1g_write(board *b, int off, int len)
 	uint8_t *r = b->reg[1];
 	int t = r[PDTRANS] & 15;
 	if (hit(off, len, MCR, 1)) {
-		if (x->conf == 1)
-			x->tconf = plx_now();              /* FCCDATA: a byte of the image */
+		if (x->fpga.conf == 1)
+			x->fpga.tconf = plx_now();         /* FCCDATA: a byte of the image */
 		else if (r[MCR] & 1)
 			r[MCR] &= ~1, x->gates = 0, x->pdoff = 0; /* PDADDCLR */
 	}
@@ -126,12 +118,8 @@ static void al1g_write(board *b, int off, int len)
 	}
 	if (hit(off, len, UPROM, 1))
 		microwire(x, r[UPROM] >> 3 & 1, r[UPROM] >> 2 & 1, r[UPROM] & 1); /* UPCS, UPCLK, UPDRIVE */
-	if (hit(off, len, FCC, 1)) {
-		if (!(r[FCC] & 1))
-			x->conf = 0;                       /* FCCCONF low: FPGA reset */
-		else if (!x->conf)
-			x->conf = 1, x->tconf = 0;
-	}
+	if (hit(off, len, FCC, 1))
+		fpga_fcc_write(&x->fpga, r[FCC]);
 }
 
 /* The data FIFO, a frame a trigger: the waveform window (WDGLEN samples from the sample file's

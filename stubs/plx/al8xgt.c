@@ -28,8 +28,7 @@ static const uint8_t rails[24] = { 213, 82, 154, 203, 203, 117, 0, 154, 54, 203,
 struct adm1032 { uint8_t reg[256], ptr; };
 
 struct gt {
-	int conf;                  /* FPGA: 0 in reset, 1 taking its image, 2 running */
-	double tconf;              /* when the last byte of its image came, 0: none yet */
+	fpga_config fpga;
 	int32_t t0v;               /* TIMER: value loaded at t0, counts down every 4 ns */
 	double t0;
 	uint32_t gates, pdoff;     /* enabled gates, peak detector slots already closed */
@@ -252,7 +251,7 @@ static void gt_reset(board *b)
 {
 	struct gt *x = b->fs;
 	memset(b->reg[1], 0, sizeof b->reg[1]);
-	x->conf = 0;
+	x->fpga.conf = 0;
 	x->t0v = 0;
 	x->len = 0;
 }
@@ -260,18 +259,9 @@ static void gt_reset(board *b)
 static void gt_read(board *b, int off, int len)
 {
 	struct gt *x = b->fs;
-	uint8_t *r = b->reg[1], f;
-	if (hit(off, len, FCC, 1)) {
-		if (x->conf == 1 && x->tconf && plx_now() - x->tconf > 0.05) {
-			f = r[FCC];                        /* image complete: the FPGA starts with its registers clear */
-			memset(r, 0, sizeof b->reg[1]);
-			r[FCC] = f;
-			x->conf = 2;
-			x->t0v = 0;
-			x->len = 0;
-		}
-		r[FCC] = (r[FCC] & ~0x0C) | (x->conf ? 4 : 0) | (x->conf == 2 ? 8 : 0);
-	}
+	uint8_t *r = b->reg[1];
+	if (hit(off, len, FCC, 1) && fpga_fcc_read(&x->fpga, r))
+		x->t0v = 0, x->len = 0;
 	if (hit(off, len, TIMER, 4)) {
 		int64_t v = x->t0v - (int64_t)((plx_now() - x->t0) * 250e6);
 		int32_t t = v < -1 ? -1 : (int32_t)v;
@@ -312,8 +302,8 @@ static void gt_write(board *b, int off, int len)
 	struct gt *x = b->fs;
 	uint8_t *r = b->reg[1];
 	if (hit(off, len, MCR, 1)) {
-		if (x->conf == 1)
-			x->tconf = plx_now();              /* FCCDATA: a byte of the image */
+		if (x->fpga.conf == 1)
+			x->fpga.tconf = plx_now();         /* FCCDATA: a byte of the image */
 		else {
 			if (r[MCR] & 1)
 				r[MCR] &= ~1, x->gates = 0, x->pdoff = 0; /* PDADDCLR */
@@ -348,12 +338,8 @@ static void gt_write(board *b, int off, int len)
 		x->adc[r[ADSERIAL + 2] & 15] = (uint16_t)(r[ADSERIAL] | r[ADSERIAL + 1] << 8);
 	if (hit(off, len, MI2C, 1))
 		i2c_lines(x, !(r[MI2C] & 1), r[MI2C] >> 1 & 1);
-	if (hit(off, len, FCC, 1)) {
-		if (!(r[FCC] & 1))
-			x->conf = 0;                       /* FCCCONF low: FPGA reset */
-		else if (!x->conf)
-			x->conf = 1, x->tconf = 0;
-	}
+	if (hit(off, len, FCC, 1))
+		fpga_fcc_write(&x->fpga, r[FCC]);
 }
 
 static void gt_dma(board *b, uint8_t *buf, uint32_t n)

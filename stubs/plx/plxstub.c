@@ -76,6 +76,26 @@ double plx_now(void)
 	return t.tv_sec + t.tv_nsec * 1e-9;
 }
 
+int fpga_fcc_read(fpga_config *c, uint8_t *r)
+{
+	uint8_t f = r[0xFC];
+	int start = c->conf == 1 && c->tconf && plx_now() - c->tconf > 0.05;
+	if (start) {
+		memset(r, 0, 4096);
+		c->conf = 2;
+	}
+	r[0xFC] = (f & ~0x0C) | (c->conf ? 4 : 0) | (c->conf == 2 ? 8 : 0);
+	return start;
+}
+
+void fpga_fcc_write(fpga_config *c, uint8_t fcc)
+{
+	if (!(fcc & 1))
+		c->conf = 0;
+	else if (!c->conf)
+		c->conf = 1, c->tconf = 0;
+}
+
 /* ---- the boards, from the settings file ---- */
 
 static void load_samples(board *b, const char *dir, const char *name)

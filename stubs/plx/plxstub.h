@@ -34,3 +34,14 @@ struct board {
 };
 
 double plx_now(void);           /* seconds on the monotonic clock */
+
+/* The FPGA's configuration port, FCC at BAR 3 0xFC, alike on the families that use it: FCCCONF
+ * (bit 0) low holds the FPGA in reset; raised, the FPGA takes its image a byte at a time and runs
+ * 50 ms after the last byte, with its registers clear. FCC reads bit 2 from then on, bit 3 once it
+ * runs. */
+typedef struct {
+	int conf;                   /* 0 in reset, 1 taking its image, 2 running */
+	double tconf;               /* when the last byte of its image came, 0: none yet */
+} fpga_config;
+int fpga_fcc_read(fpga_config *c, uint8_t *reg); /* a load from FCC; 1: the FPGA has just started */
+void fpga_fcc_write(fpga_config *c, uint8_t fcc);/* a store into FCC */

@@ -22,8 +22,7 @@ static const int adc_div[16] = { 11200, 11200, 1665, 1000, 1000, 1000, 1665, 465
 	1665, 1665, 1100, 1665 };
 
 struct x200 {
-	int conf;                  /* FPGA: 0 in reset, 1 taking its image, 2 running */
-	double tconf;              /* when the last byte of its image came, 0: none yet */
+	fpga_config fpga;
 	int32_t t0v;               /* TIMER: value loaded at t0, counts down every 4 ns */
 	double t0;
 	uint32_t sh[2];            /* the PLL's two serial ports (CCR, MAXPLL): shift register */
@@ -112,24 +111,16 @@ static void x200_reset(board *b)
 {
 	struct x200 *x = b->fs;
 	memset(b->reg[1], 0, sizeof b->reg[1]);
-	x->conf = 0;
+	x->fpga.conf = 0;
 	x->t0v = 0;
 }
 
 static void x200_read(board *b, int off, int len)
 {
 	struct x200 *x = b->fs;
-	uint8_t *r = b->reg[1], f;
-	if (hit(off, len, FCC, 1)) {
-		if (x->conf == 1 && x->tconf && plx_now() - x->tconf > 0.05) {
-			f = r[FCC];                        /* image complete: the FPGA starts with its registers clear */
-			memset(r, 0, sizeof b->reg[1]);
-			r[FCC] = f;
-			x->conf = 2;
-			x->t0v = 0;
-		}
-		r[FCC] = (r[FCC] & ~0x0C) | (x->conf ? 4 : 0) | (x->conf == 2 ? 8 : 0);
-	}
+	uint8_t *r = b->reg[1];
+	if (hit(off, len, FCC, 1) && fpga_fcc_read(&x->fpga, r))
+		x->t0v = 0;
 	if (len == 1 && (off == NGPR || off == PDTRANS))
 		r[off] = 8;                            /* NGPR, PDGATENUM: 8 peak detectors of 8 gates */
 	if (hit(off, len, TIMER, 4)) {
@@ -155,11 +146,11 @@ static void x200_write(board *b, int off, int len)
 	struct x200 *x = b->fs;
 	uint8_t *r = b->reg[1];
 	if (hit(off, len, MCR, 1)) {
-		if (x->conf == 1)
-			x->tconf = plx_now();              /* FCCDATA: a byte of the image */
+		if (x->fpga.conf == 1)
+			x->fpga.tconf = plx_now();         /* FCCDATA: a byte of the image */
 		else if (r[MCR] & 1)
 			r[MCR] &= ~1, x->gates = 0, x->pdoff = 0; /* PDADDCLR */
-		if (x->conf != 1 && r[MCR] & 0x10)
+		if (x->fpga.conf != 1 && r[MCR] & 0x10)
 			x->trig = 0;                       /* FIFOCLR */
 	}
 	if (hit(off, len, ATC, 1) && r[ATC] & 0x80)
@@ -180,12 +171,8 @@ static void x200_write(board *b, int off, int len)
 		pll(x, 1, r[MAXPLL], 0x01, 0x02, 0x04); /* MAXPLLCLK, MAXPLLDAT, MAXPLLLE */
 	if (hit(off, len, UPROM, 1))
 		i2c(x, !(r[UPROM] & 1), r[UPROM] >> 1 & 1); /* UPCLKW low = SCL high; UPDATAW pulls SDA low */
-	if (hit(off, len, FCC, 1)) {
-		if (!(r[FCC] & 1))
-			x->conf = 0;                       /* FCCCONF low: FPGA reset */
-		else if (!x->conf)
-			x->conf = 1, x->tconf = 0;
-	}
+	if (hit(off, len, FCC, 1))
+		fpga_fcc_write(&x->fpga, r[FCC]);
 }
 
 /* The data FIFO, a frame a trigger: the waveform window (WDGLEN samples from the sample file's
