@@ -18,13 +18,14 @@ public class ShellTests
 	}
 
 	[Theory]
-	[InlineData(WFParams_ALShell.WFType.Sine)]
-	[InlineData(WFParams_ALShell.WFType.Triangle)]
-	[InlineData(WFParams_ALShell.WFType.Square)]
-	public void ShellGeneratesTheWaveformAskedFor(WFParams_ALShell.WFType type)
+	[InlineData(WFParams_ALShell.WFType.Sine, 36, 38)]      // 63.75 * sin(36 degrees)
+	[InlineData(WFParams_ALShell.WFType.Triangle, 25, 26)]  // 63.75 * 10 / 25
+	[InlineData(WFParams_ALShell.WFType.Square, 62, 64)]
+	public void ShellGeneratesTheWaveformAskedFor(WFParams_ALShell.WFType type, int low, int high)
 	{
 		AcqResult r = new ALShell(0, 1).CollectAcquisition(Params(type, 2), 1)[0];
 		// 500 mV of a 1 V range is a quarter of the 8-bit full scale of 255.
+		Assert.InRange(r.GetWaveformSByte(0, 10), low, high);
 		Assert.InRange(r.GetWaveformSByte(0, 25), 62, 64);
 		Assert.InRange(r.GetWaveformSByte(0, 75), -64, -62);
 		Assert.Equal(0, r.GetWaveformSByte(0, 250)); // the burst of 2 periods has ended

@@ -97,7 +97,6 @@ namespace zaltaRel
 			bOpenFFT = Place(new Button(), "FFT", 0, 72, 76);
 			bOpenFFT.Click += new EventHandler(bOpenFFT_Click);
 			Place(new Button(), "Results", 80, 72, 76).Click += new EventHandler(bOpenResults_Click);
-			Place(new Button(), "Prog. Gates", 0, 100, 156).Click += new EventHandler(bProgGates_Click);
 			cbExtClock = Place(new CheckBox(), "External 10 MHz Clock", 0, 128, 158);
 			cbExtClock.CheckedChanged += new EventHandler(cbExtClock_CheckedChanged);
 			cbExtClock.Visible = false;
@@ -477,13 +476,6 @@ namespace zaltaRel
 		private void bOpenResults_Click(object sender, EventArgs e)
 		{
 			if (eventOpenResults != null) eventOpenResults(this);
-		}
-
-		private void bProgGates_Click(object sender, EventArgs e)
-		{
-			FormProgrammaticGates f = new FormProgrammaticGates(gateControl);
-			f.Text = MyName;
-			f.ShowDialog();
 		}
 
 		private void cbEnable_CheckedChanged(object sender, EventArgs e)

@@ -71,7 +71,7 @@ namespace nsNorriRix
                         // Copy the header info to the new buffer
                         avgBuf[numSamplesOffset + 3] = (sbyte)'A';
                         avgBuf[numSamplesOffset + 2] = (sbyte)'D';
-                        avgBuf[numSamplesOffset + 1] = (sbyte)0x7B; // the 8xGT marker 0x447Bxx that ParseReturnData checks
+                        avgBuf[numSamplesOffset + 1] = (sbyte)0x7B;
                         avgBuf[numSamplesOffset + 0] = 0;
 
                         if (ap.Processing.Enable)

@@ -266,6 +266,9 @@ public class ControlsTests : IDisposable
 		ALShellAcqControl acq = (ALShellAcqControl)Tab.AcqControl;
 		acq.cbInputRange.SelectedItem = "500 mV";
 		Gates.GateTree.GetGate("FSF").ThresholdVoltage = 0.2m;
+		Gates.GateTree.GetGate("Data1").CollectionSettings.CollectPositiveTOF = true;
+		Gates.GateTree.SetResult("Data1", 0.25m, -0.2m, true, 0.0000005m, true, 0.000001m, false, 0, true, 0.0000002m);
+		string xml = Gates.GateTree.ToXML();
 		string path = Path.GetTempFileName();
 		f.SaveState(path);
 
@@ -277,26 +280,8 @@ public class ControlsTests : IDisposable
 
 		Assert.Equal("500 mV", acq.cbInputRange.SelectedItem);
 		Assert.Equal(new[] { "Absolute", "FSF", "Data1", "Data2" }, Gates.GateTree.GetAllGateNames());
-		Assert.Equal(0.2m, Gates.GateTree.GetGate("FSF").ThresholdVoltage);
+		Assert.Equal(xml, Gates.GateTree.ToXML());	// settings, results, collection settings, colours, followed gates
 		Assert.True(Tab.BoardEnabled);
 		Assert.Equal(0.25m, Shot().MaxVoltage);	// the loaded range reaches the acquisition
-	}
-
-	[Fact]
-	public void GateTreeXmlRoundTripKeepsEveryGate()
-	{
-		ALGateTree tree = new ALGateTree();
-		tree.GetGate("Absolute").LengthInSeconds = 0.00002m;
-		tree.GetGate("Absolute").CollectionSettings.CollectWF = true;
-		tree.AddGate(new ALGateSettings(0.000001m, 0.000002m, 0.15m, true, ALPeakMode.FallingEdgeCrossing, 1), "F", "Absolute", Color.Yellow);
-		ALGate g = tree.AddGate(new ALGateSettings(0.000003m, 0.000004m, -0.1m, false, ALPeakMode.Data, 0), "D", "F", Color.Blue);
-		g.CollectionSettings.CollectPositiveTOF = true;
-		tree.SetResult("D", 0.25m, -0.2m, true, 0.0000005m, true, 0.000001m, false, 0, true, 0.0000002m);
-
-		ALGateTree back = new ALGateTree();
-		back.FromXML(tree.ToXML());
-
-		Assert.Equal(tree.ToXML(), back.ToXML());	// settings, results, collection settings, colour, followed gate
-		Assert.Equal(new[] { "Absolute", "F", "D" }, back.GetAllGateNames());
 	}
 }

@@ -10,13 +10,6 @@ namespace nsNorriRix.nsAPI
 		int SerialNumber {get;}
 		int FPGAVersion {get;}
 		string Diagnostics {get;}
-		string DiagnosticsBurnin {get;}
-		string DumpFPGARegs {get;}
 		int BitsPerSample {get;}
-		uint TriggerCount {get;}
-		uint NumWFInMemory {get;}
-		void EncTrigMultiShotStart();
-		AcqResult[] CollectFreeRunning(int triggerCount);
-		void StopCollection();
 	}
 }

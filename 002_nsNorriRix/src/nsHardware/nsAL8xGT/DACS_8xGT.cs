@@ -36,7 +36,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 					SettleTime = d.SettleTime;
 				d.SettleTime = 0;
 			}
-			//Dac SettleTime is in ns, as the DACs' own waits take it
+			//Dac SettleTime is in us
 			if (SettleTime>0)
 			{
 				TimeSpan ts = new TimeSpan(10*SettleTime);
