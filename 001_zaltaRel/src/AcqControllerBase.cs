@@ -309,7 +309,9 @@ namespace zaltaRel
 						int n1 = total;
 						this.boards[i].StartCollection(AcqParams[i],n);
 						boards[i].EncTrigMultiShotStart();
-						collectThread[i] = boards[i].CreateDataCollection(i,AcqParams[i],n1,n,true,true,this.hardwareEvents);
+						// In the software trigger modes the triggers come from the collection itself, so it can't wait for them first.
+						bool softwareTrigger = AcqParams[i].TriggerMode == nsNorriRix.nsAPI.AcqParams.eTriggerMode.Software || AcqParams[i].TriggerMode == nsNorriRix.nsAPI.AcqParams.eTriggerMode.SoftwareSMCOutDisable;
+						collectThread[i] = boards[i].CreateDataCollection(i,AcqParams[i],n1,n,!softwareTrigger,true,this.hardwareEvents);
                         collectThread[i].dataEvent += new delegateProcessDataAll(AcqControllerAll_dataevent);
                         collectThread[i].dataEventHW += new delegateDataReadyHW(AcqControllerBase_dataEventHW);
 						collectThread[i].DisplayErrorEvent += new delegateDisplayError(AcqControllerAll_DisplayErrorEvent);

@@ -155,8 +155,8 @@ namespace zaltaRel
 
 		public string GetKey(string key, string defaultvalue)
 		{
-			try {return this[key];}
-			catch {return defaultvalue;}
+			string val = this[key];
+			return val == "" ? defaultvalue : val;
 		}
 
 		// Private Functions and Members

@@ -2819,8 +2819,8 @@ namespace nsNorriRix
       else
       {
        f = cfg["RBFPath"];
-       if ( f == "" ) f = ".\\";
-       FileInfo fi = new FileInfo(f + "\\" + cfg[ConfigTagName(Option)]);
+       if ( f == "" ) f = ".";
+       FileInfo fi = new FileInfo(Path.Combine(f, cfg[ConfigTagName(Option)]));
        if ( !fi.Exists ) 
        {
         throw new exRBFFile(fi.FullName);

@@ -311,7 +311,8 @@ static void gt_write(board *b, int off, int len)
 				x->len = 0;                    /* FIFOCLR */
 		}
 	}
-	if (off == PDTRANS && len == 1 && !(x->pdoff >> (r[PDTRANS] & 31) & 1)) {
+	/* slots 0..7: the peak detectors; from 8 on, each RTG detector's parameters, then its threshold table */
+	if (off == PDTRANS && len == 1 && !(x->pdoff >> (r[PDTRANS] & 31) & 1) && (r[PDTRANS] < 8 || !(r[PDTRANS] & 1))) {
 		if (r[PDMODE] & 2)
 			x->gates++;                        /* a gate enabled on this peak detector */
 		else

@@ -763,12 +763,12 @@ namespace nsNorriRix.nsAPI
 
         public void StartCollection(AcqParams_AL1G ap, int trigsBetweenWFs)
         {
+            m_AP = ap;
             if (m_AP.ApplyWaveFormFIRFilter)
             {
                 if (m_AP.NumberOfResultsToAverage == 0) m_AP.NumberOfResultsToAverage = 1;
             }
 
-            m_AP = ap;
             SWGateTree = m_AP.GateTree;
             m_APHW = AP_To_HW(m_AP);
             SetupPeakDetectors();

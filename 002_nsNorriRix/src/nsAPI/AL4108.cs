@@ -353,7 +353,7 @@ namespace nsNorriRix.nsAPI
 					{
 						AcqResult res = new AcqResult(m_AP);
 
-						r[i] = MiscFunctions.SWPeakDetect(AvgResult[0], m_AP, SWGateTree, ref res);
+						r[i] = MiscFunctions.SWPeakDetect(AvgResult[i], m_AP, SWGateTree, ref res);
 					}
 				}
 				return r;

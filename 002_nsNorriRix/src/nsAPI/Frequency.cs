@@ -36,7 +36,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_Freq = (long)value;
+				_Freq = (long)System.Math.Round(value);
 			}
 		}//	mHz
 
@@ -60,7 +60,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_Freq = (long)(value * 1000.0);
+				_Freq = (long)System.Math.Round(value * 1000.0);
 			}
 		}//	Hz
 
@@ -72,7 +72,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_Freq = (long)(value * 1000.0 * 1000.0);
+				_Freq = (long)System.Math.Round(value * 1000.0 * 1000.0);
 			}
 		}//	KHz
 
@@ -84,7 +84,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_Freq = (long)(value * 1000.0 * 1000.0 * 1000.0);
+				_Freq = (long)System.Math.Round(value * 1000.0 * 1000.0 * 1000.0);
 			}
 		}//	MHz
 
@@ -96,7 +96,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_Freq = (long)(value * 1000.0 * 1000.0 * 1000.0 * 1000.0);
+				_Freq = (long)System.Math.Round(value * 1000.0 * 1000.0 * 1000.0 * 1000.0);
 			}
 		}//	GHz
 	}//	Frequency

@@ -135,9 +135,11 @@ namespace nsNorriRix.nsAPI
                   // 16-bit results need two bytes per point.
                   if (data16bit)
                      size *= 2;
-                  // A new Result is built per block, copying the start-from-trigger offset and
-                  // data type from the first input.
-                  Res = new Result(rHW[0].ap,size,rHW[0].Followers.Length,rHW[0].Gates.Length,rHW[0].Waveforms.Length);
+                  // A new Result is built per block with the first waveform; each waveform copies
+                  // the start-from-trigger offset and data type from the first input.
+                  if (w == 0)
+                     res[n_res] = new Result(rHW[0].ap,size,rHW[0].Followers.Length,rHW[0].Gates.Length,rHW[0].Waveforms.Length);
+                  Res = res[n_res];
                   Res.Waveforms[w].WaveformDataStartFromTrigger = 
                      rHW[0].Waveforms[w].WaveformDataStartFromTrigger;
                   Res.Waveforms[w].DataType = rHW[0].Waveforms[w].DataType;
@@ -173,7 +175,6 @@ namespace nsNorriRix.nsAPI
                         }
                      }
                   }
-                  res[n_res] = Res;
                }
             }
             return res;
@@ -296,7 +297,23 @@ namespace nsNorriRix.nsAPI
 
       public static short[] ApplyFIRFilter16(byte[] wf, double[] h)
       {
-         return ConvertByteAToShortA(wf);
+         int      ntaps   = h.Length;
+         short [] data    = ConvertByteAToShortA(wf);
+         short [] newData = new short[data.Length];
+
+         for (int m = 0; m < data.Length; m++)
+         {   
+            double sum = 0;
+            for (int k = 0; k < ntaps; k++)
+            {
+               int rawdataindex = m + k - (ntaps - 1);
+               if (rawdataindex >= 0)
+                  sum += data[rawdataindex] * (h[k]);
+            }
+            newData[m] = (short) System.Math.Max(short.MinValue, System.Math.Min(short.MaxValue, System.Math.Round(sum)));
+         }
+
+         return newData;
       }
 
       #region SW Peak Detect

@@ -47,7 +47,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_time = (long)(value * 100.0);
+				_time = (long)System.Math.Round(value * 100.0);
 			}
 		}//	ns
 
@@ -59,7 +59,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_time = (long)(value * 100.0 * 1000.0);
+				_time = (long)System.Math.Round(value * 100.0 * 1000.0);
 			}
 		}//	us
 
@@ -71,7 +71,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_time = (long)(value * 100.0 * 1000.0 * 1000.0);
+				_time = (long)System.Math.Round(value * 100.0 * 1000.0 * 1000.0);
 			}
 		}//	ms
 
@@ -83,7 +83,7 @@ namespace nsNorriRix.nsAPI
 			}
 			set
 			{
-				_time = (long)(value * 100.0 * 1000.0 * 1000.0 * 1000.0);
+				_time = (long)System.Math.Round(value * 100.0 * 1000.0 * 1000.0 * 1000.0);
 			}
 		}//	sec
 

@@ -80,14 +80,14 @@ namespace nsNorriRix.nsHardware.SupportHW
                 if (chan == 0)
                 {
                     if(data < 2047)
-                        chip.iOffset(data / 8, 1);
+                        chip.iOffset((2047 - data) / 8, 1);
                     else
                         chip.iOffset((data - 2048) / 8, 0);
                 }
                 else
                 {
                     if(data < 2047)
-                        chip.qOffset(data / 8, 1);
+                        chip.qOffset((2047 - data) / 8, 1);
                     else
                         chip.qOffset((data - 2048) / 8, 0);
                 }

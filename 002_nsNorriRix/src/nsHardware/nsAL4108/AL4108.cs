@@ -1215,7 +1215,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
 
                         CurrGate.Enabled = true;
                         CurrGate.Name = ps.PeakDetectors[j].Gates[x].GateName;
-                        int StartRef = ps.PeakDetectors[j].Gates[x].Channel;
+                        CurrGate.Channel = ps.PeakDetectors[j].Gates[x].Channel;
                         int TOF = 0;
                         if (x == 0)
                         {
