@@ -93,6 +93,15 @@ public class AL1GTests
 			Assert.Equal(Boards.Sample(i, 100), rs[4].GetWaveformSByte(0, i));
 			Assert.Equal(Boards.Sample(i, 100), rs[5].GetWaveformSByte(0, i + 2));	// the acquisition starts 2 samples earlier
 		}
+
+		AcqParams_AL500 fp = Params(new AcqParams_AL500(), 500.0);
+		fp.ApplyWaveFormFIRFilter = true;
+		fp.WaveFormFIRFilter = new[] { 0.5, 0.5 };	// each sample becomes the mean of it and the one before
+		a.StartCollection(fp, 0);
+		AcqResult f = a.CollectFreeRunning(1)[0];
+		a.StopCollection();
+		for (int i = 1; i < 1000; i++)
+			Assert.Equal((int)Math.Round((Boards.Sample(i - 1, 100) + Boards.Sample(i, 100)) / 2.0), f.GetWaveformSByte(0, i));
 	}
 
 	[Fact]	// A8

@@ -49,7 +49,7 @@ public class AL4108Tests
 	public void CollectAcquisitionGivesEveryChannelTheInputWithSoftwareGates()
 	{
 		AcqParams_AL4108 ap = Params(new AcqParams_AL4108());
-		ap.NumberOfResultsToAverage = 1;
+		ap.NumberOfResultsToAverage = 2;
 		AcqResult[] rs = new AL4108(Plain).CollectAcquisition(ap, 2);
 
 		AcqResult r = rs[1];
@@ -166,9 +166,12 @@ public class AL4108Tests
 		AcqParams_AL4108_LG ap = new AcqParams_AL4108_LG();
 		Params(ap);
 		ap.AddGate("L1", new Time(0.5), new Time(1.0), 0.01, "ABS", 1, 5, false);
+		ap.AddGate("G2", new Time(0.5), new Time(1.0), 0.01, "ABS", eEdgeMode.Rising, 1, false);
 		AL4108_LG lg = new AL4108_LG(LG);
 		// hardware results: the linear gate's block follows the gates' in every frame
-		Assert.Contains(lg.CollectAcquisition(ap, 2)[1].GateResults, g => g.Name == "L1");
+		GateResultElement[] hwr = lg.CollectAcquisition(ap, 2)[1].GateResults;
+		Assert.Contains(hwr, g => g.Name == "L1");
+		Assert.Equal(1, hwr.Single(g => g.Name == "G2").Channel);
 		ap.NumberOfResultsToAverage = 1;
 		AcqResult r = lg.CollectAcquisition(ap, 2)[1];
 		GateResultElement g1 = r.GateResults.Single(g => g.Name == "G1"), l1 = r.GateResults.Single(g => g.Name == "L1");

@@ -106,13 +106,20 @@ public class AL8xGTTests
 
 		AcqParams_AL8xGT_RTG rp = (AcqParams_AL8xGT_RTG)Params(new AcqParams_AL8xGT_RTG());
 		rp.AddGate("R1", new Time(0.01), new Time(0.05), 0.01, "ABS", 0, 0.5, 0.5, 0.5);
+		rp.AddGate("R2", new Time(0.1), new Time(0.05), 0.01, "ABS", 0, 0.5, 0.5, 0.5);
 		rp.AveragingMode = AcqParams.eAveragingMode.Hardware;
 		rp.NumberOfResultsToAverage = 2;
-		AcqResult[] rr = new AL8xGT_RTG(GT3, 1, false).CollectAcquisition(rp, 2);
+		AL8xGT_RTG rtg = new AL8xGT_RTG(GT3, 1, false);
+		AcqResult[] rr = rtg.CollectAcquisition(rp, 2);
 		AssertSampleFile(rr[1], 0, 38);
-		RTGGateResult rg = ((AcqResult_RTG)rr[1]).RTGGateResults.Single();
-		Assert.Equal(new object[] { "R1", 5, true }, new object[] { rg.Name, rg.Length, rg.APF }); // the RTG gate asked for
-		Assert.Equal(Boards.Sample(rg.TOFAP, 100), rg.APA >> 8);      // its peak: the input at the peak's time
+		RTGGateResult[] rgs = ((AcqResult_RTG)rr[1]).RTGGateResults;
+		Assert.Equal(new object[] { "R1", "R2", 5 }, new object[] { rgs[0].Name, rgs[1].Name, rgs[0].Length }); // the RTG gates asked for
+		foreach (RTGGateResult rg in rgs)
+		{
+			Assert.True(rg.APF);
+			Assert.Equal(Boards.Sample(rg.TOFAP, 100), rg.APA >> 8);  // its peak: the input at the peak's time
+		}
+		AssertSampleFile(rtg.CollectAcquisition(rp, 1)[0], 0, 38);
 	}
 
 	[Fact]
@@ -165,6 +172,9 @@ public class AL8xGTTests
 		ushort offset = b.hardware.dacs["A_FINEOFFSET"];
 		Assert.InRange(offset, 2049, 2400);                           // the input's baseline is 2 codes low
 		Assert.Equal(offset, b.hardware.dacs["B_FINEOFFSET"]);
+		hw.nsAL8xGT.AL8xGT h = new AL8xGT(GT3, 2).board;
+		h.Adjustoffsets("A_FINEOFFSET", "B_FINEOFFSET");
+		Assert.InRange(h.hardware.dacs["A_FINEOFFSET"], 1900, 2039);    // wave8's baseline is a little high
 		b.AdjustGain();
 		ushort gain = b.hardware.dacs["A_FINEGAIN"];
 		Assert.InRange(gain, 2049, 2400);                             // its sine a little under full scale

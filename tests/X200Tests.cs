@@ -88,6 +88,12 @@ public class X200Tests
 		Assert.Equal(new[] { w.Max(v), w.OrderBy(i => -v(i)).First(), w.Min(v), w.OrderBy(v).First(), w.First(i => v(i) > 0.01 * 32768) },
 			new[] { g.PPA, g.TPP, g.NPA, g.TNP, g.TRE });	// peaks, their times, the rising edge
 		Assert.True(g.REF);
+
+		ap.ApplyWaveFormFIRFilter = true;
+		ap.WaveFormFIRFilter = new[] { 0.5, 0.5 };	// each sample becomes the mean of it and the one before
+		AcqResult f = Open(2120).CollectAcquisition(ap, 1)[0];
+		for (int i = 1; i < 400; i++)
+			Assert.Equal((int)Math.Round((v(i - 1) + v(i)) / 2.0), f.GetWaveformShort(0, i));
 	}
 
 	[Fact]	// A2, A3 on the 8-bit AL8200, without averaging (the board's own results)
@@ -209,6 +215,7 @@ public class X200Tests
 		string dir = Path.Combine(Path.GetTempPath(), "x200-config-" + Guid.NewGuid()), cwd = Environment.CurrentDirectory;
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "AL.NET.config"), "<configuration><ALN_Hardware><add key=\"AL212_RBFFileName\" value=\"x.rbf\"/>" +
+			"<add key=\"AL8xGT_10_RBFFileName\" value=\"y.rbf\"/>" +
 			"<add key=\"RBFPath\" value=\"" + dir + "\"/></ALN_Hardware></configuration>");
 		try
 		{
@@ -216,6 +223,9 @@ public class X200Tests
 			Assert.Contains(Path.Combine(dir, "x.rbf"), Assert.Throws<nsNorriRix.nsHardware.exRBFFile>(() => Open(2120)).Message);
 			File.WriteAllBytes(Path.Combine(dir, "x.rbf"), new byte[] { 0xFF, 0xFF });
 			Assert.Equal(2120, Open(2120).SerialNumber);
+			Assert.Contains(Path.Combine(dir, "y.rbf"), Assert.Throws<nsNorriRix.nsHardware.exRBFFile>(() => new AL8xGT(Boards.Index(8003), 2)).Message);
+			File.WriteAllBytes(Path.Combine(dir, "y.rbf"), new byte[] { 0xFF, 0xFF });
+			Assert.Equal(8003, new AL8xGT(Boards.Index(8003), 2).SerialNumber);
 		}
 		finally { Environment.CurrentDirectory = cwd; Directory.Delete(dir, true); }
 	}
