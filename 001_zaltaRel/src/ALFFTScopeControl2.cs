@@ -797,7 +797,7 @@ namespace zaltaRel {
         public int XLabelHeight {
             get { return MyXLabelHeight; }
             set {
-                if (MyXLabelHeight <= 5)
+                if (value <= 5)
                     MyXLabelsEnabled = false;
                 MyXLabelHeight = value;
                 RedrawData();
@@ -821,7 +821,7 @@ namespace zaltaRel {
         public int YLabelWidth {
             get { return MyYLabelWidth; }
             set {
-                if (MyYLabelWidth <= 5)
+                if (value <= 5)
                     MyYLabelsEnabled = false;
                 MyYLabelWidth = value;
                 RedrawData();
@@ -1403,6 +1403,8 @@ namespace zaltaRel {
                 DoDrawing(LocalGraphics);
 
                 NewBackBuffer.Save(Filename, ImageFormat.Bmp);
+                LocalGraphics.Dispose();
+                NewBackBuffer.Dispose();
 
             }
         }
@@ -1823,7 +1825,7 @@ namespace zaltaRel {
             // The half height uses integer division, so an odd height of 301 gives 150.
             decimal Beta = (decimal)(ScopeDisplayHeight / 2);
             if (Absolute == false) return Pixel / Alpha;
-            else return (Pixel - Beta) / Alpha;
+            else return (Beta - Pixel) / Alpha;
         }
         /// <summary>
         /// Absolute mode puts zero volts at the half height, with positive voltages above it.
@@ -1868,7 +1870,10 @@ namespace zaltaRel {
         /// be cropped or leave gaps.
         /// </summary>
         protected void ALScopeDisplay_Resize(object sender, System.EventArgs e) {
-            if (this.UseBackBuffer) BackBuffer = new Bitmap(this.Width, this.Height, PixelFormat.Format24bppRgb);
+            if (this.UseBackBuffer) {
+                if (BackBuffer != null) BackBuffer.Dispose();
+                BackBuffer = new Bitmap(this.Width, this.Height, PixelFormat.Format24bppRgb);
+            }
             this.RedrawData();
         }
 
@@ -2235,7 +2240,7 @@ namespace zaltaRel {
         }
         protected string GetVoltageString(string Original) {
             string Hold;
-            Hold = string.Format("{0:6}", Original);
+            Hold = string.Format("{0,6}", Original);
             return Hold;
         }
         /// <summary>
@@ -2975,7 +2980,9 @@ namespace zaltaRel {
                 else if (MyReader.Name == "ALGateTree") {
                     // The new tree is assigned to the field directly, not through GateTree, and
                     // only NewGateTreeSelected is raised.
+                    if (MyGateTree != null) MyGateTree.GateTreeGateModified -= new delegateGateTreeGateModified(MyGateTree_GateTreeGateModified);
                     MyGateTree = new ALGateTree();
+                    MyGateTree.GateTreeGateModified += new delegateGateTreeGateModified(MyGateTree_GateTreeGateModified);
                     MyGateTree.FromXML(MyReader.ReadOuterXml());
                     FireNewGateTreeSelected(MyGateTree);
                 } else if (MyReader.Name == "ALWaveform") {
