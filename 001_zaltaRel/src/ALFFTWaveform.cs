@@ -180,7 +180,7 @@ namespace zaltaRel {
 
 		public decimal ConvertFrequencyToSample(decimal FrequencyInHz, bool Absolute) {
 				if (Absolute)
-					return FrequencyInHz / (SamplingRateHz / 2 / MyWaveformData.Length - MyWaveformStartInSeconds);
+					return (FrequencyInHz + MyWaveformStartInSeconds) / (SamplingRateHz / 2 / MyWaveformData.Length);
 				else
 					return FrequencyInHz / (SamplingRateHz / 2 / MyWaveformData.Length);
 		}
@@ -197,7 +197,7 @@ namespace zaltaRel {
 			int Max = int.MinValue;
 			short[] data = MyWaveformData;
 			ArrayList r = new ArrayList();
-			int CurrentBin = 0;
+			int CurrentBin = (int) (((decimal) FirstSample) / BinSize);
 
 			for (long i = FirstSample; i < FirstSample + LengthInSamples; i++) {
 				decimal j = ((decimal) i) / BinSize;
