@@ -672,7 +672,7 @@ namespace zaltaRel
 		public string        ProgrammaticGateSetup = "";
 		public string        BoardInfo = "";
 		protected bool _usePopupMenu = true;		// Enable this ALScopeControl's default popup menu?
-		protected bool _hideGateControls = true;	// Should we show the gate tree control, etc?
+		protected bool _hideGateControls = false;	// Should we show the gate tree control, etc?
 		
 		// =================================================================================================
 		//			IXMLConfig Support Functions
@@ -784,6 +784,7 @@ namespace zaltaRel
 			FormProgrammaticGates GatesForm = new FormProgrammaticGates(this);
 			GatesForm.Text = this.BoardInfo;
 			GatesForm.ShowDialog();
+			GatesForm.Dispose();
 		}
 	}
 }
