@@ -82,6 +82,7 @@ namespace zaltaRel
 			this.tvGateTree.Name = "tvGateTree";
 			this.tvGateTree.ShowRootLines = false;
 			this.tvGateTree.AfterSelect += new System.Windows.Forms.TreeViewEventHandler(this.tvGateTree_AfterSelect);
+			this.tvGateTree.BeforeCollapse += new System.Windows.Forms.TreeViewCancelEventHandler(this.tvGateTree_BeforeCollapse);
 			this.tvGateTree.MouseDown += new System.Windows.Forms.MouseEventHandler(this.tvGateTree_MouseDown);
 			// 
 			// mnuRightClick
