@@ -351,6 +351,7 @@ namespace zaltaRel
         {
             if( disposing )
             {
+                DetachGateChangedHandler();
                 if (components != null) 
                 {
                     components.Dispose();
