@@ -124,6 +124,7 @@ namespace zaltaRel
             ALGateTreeNode ParentNode = MyHeadNode.FindChild(NodeToRemove.FollowedGateName);
             if (ParentNode == null) throw new System.ApplicationException("Unexpected error, unable to find parent node of a child.");
             ParentNode.RemoveChild(GateName);
+            if (MySelectedNode != null && MyHeadNode.FindChild(MySelectedNode.Name) == null) SelectGate("NONE");
             FireGateTreeModified();
         }
 
@@ -168,6 +169,7 @@ namespace zaltaRel
             { // deselects the gate tree
                 bRetVal = true;
                 MySelectedNode = null;
+                FireSelectedGateChanged();
             }
             else if (FoundNode == null) bRetVal=false;
             else 
@@ -319,7 +321,10 @@ namespace zaltaRel
         // Loads in the ALGateTree object from Config
         public void FromXML(string XMLText)
         {            
+            SelectGate("NONE");
             MyHeadNode = null;
+            try
+            {
             StringReader stringReader = new StringReader(XMLText); // construct a StringReader object with our text
             XmlTextReader myXmlTextReader = new XmlTextReader(stringReader); // construct our XmlTextReader with our stringreader
             myXmlTextReader.XmlResolver = null;
@@ -391,6 +396,11 @@ namespace zaltaRel
                 }
 
                 IsMoreGates = myXmlTextReader.Read();
+            }
+            }
+            finally
+            {
+                if (MyHeadNode == null) MyHeadNode = ALGateTreeNode.CreateZeroGateNode();
             }
 			
         }
@@ -647,10 +657,12 @@ namespace zaltaRel
             }
             set
             {
+                ClearResults();
                 if (MyParent == null)
                     MySettings.StartInSeconds = value;
                 else
                     MySettings.StartInSeconds = value - MyParent.FollowOffsetInSeconds;
+                FireGateModified();
             }
         }
 
