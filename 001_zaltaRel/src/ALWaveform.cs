@@ -989,7 +989,7 @@ namespace zaltaRel
                 WaveformDataLength = int.Parse(ConfigData["WaveformDataLength"]);
             }
 
-            bool LoadRealData = false;
+            bool LoadRealData = true;
             if (XMLInput.Name == "UseReal")
             {
                 ConfigData = new Config(XMLInput.ReadOuterXml());
