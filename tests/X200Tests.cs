@@ -266,6 +266,9 @@ public class X200Tests
 			Assert.Equal(16383 - a.board.CalcInputRange(false, false, 1500), (int)(a.board.hardware.FPGA.TGCAPVALUE >> 2 & 0x3FFF));
 			short[] wf = tab.GateControl.GetWaveform(0).WaveformData;
 			AssertSamples(wf.Length, i => wf[i], 1500);
+			acq.cbUseProfile.Checked = false;
+			acq.nInputRangeA.Value = 1000;                              // the linear profile starts at the new range
+			Assert.Equal(1000.0, tab.AcqParams.ChanParams[0].TGC.GainProfile[0].mV);
 		}
 		finally { form.Close(); }
 	}

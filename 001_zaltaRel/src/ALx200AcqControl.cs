@@ -101,6 +101,10 @@ namespace zaltaRel
 				{
 					components.Dispose();
 				}
+				if (profileform != null)
+				{
+					profileform.Dispose();
+				}
 			}
 			base.Dispose( disposing );
 		}
@@ -1128,6 +1132,10 @@ namespace zaltaRel
 			Voltage volt = new Voltage();
 			volt.mV = (double)nInputRangeA.Value;
 			_AP.ChanParams[0].InputRange = volt;
+			if(cbTGCEnable.Checked == true)
+			{
+				ApplyTGC();
+			}
 		}
 
 		private void nInputOffsetA_ValueChanged(object sender, System.EventArgs e)
