@@ -125,6 +125,7 @@ namespace zaltaRel
         protected override void Dispose(bool disposing)
         {
             collectStatus = false;
+            CollectFreeRunning = false;
                 if (disposing)
                 {
 
@@ -370,11 +371,14 @@ namespace zaltaRel
 			MyName = board.BoardType+" SN:"+board.SerialNumber;
 			GateControl.BoardInfo = MyName;
 
-			StatusThread = new Thread(new ThreadStart(CollectStatus));
-			StatusThread.Name=MyName +" Status";
-			StatusThread.Priority = ThreadPriority.Lowest;
-			StatusThread.IsBackground=true;
-			StatusThread.Start();
+			if (StatusThread == null || !StatusThread.IsAlive)
+				{
+				StatusThread = new Thread(new ThreadStart(CollectStatus));
+				StatusThread.Name=MyName +" Status";
+				StatusThread.Priority = ThreadPriority.Lowest;
+				StatusThread.IsBackground=true;
+				StatusThread.Start();
+				}
 
 			}
 
@@ -487,19 +491,19 @@ namespace zaltaRel
 
 		private void CollectStatus()
 			{
-			try
+			while (collectStatus)
 				{
-				while (collectStatus)
+				try
 					{
 					if (BoardEnabled)
 						{
 						UpdateEncPos(String.Format("{0:f3} cnts",board.EncCount));
 						}
-					Thread.Sleep(500);
 					}
-				}
-			catch
-				{
+				catch
+					{
+					}
+				Thread.Sleep(500);
 				}
 
 			}
@@ -649,9 +653,13 @@ namespace zaltaRel
 								}
 							}
 						}
-					catch
+					catch (System.Exception ex)
 						{
 						Collecting=false;
+						if (CollectFreeRunning)
+							{
+							FireeventFreeRunError(ex.ToString());
+							}
 						}
 					finally
 						{
