@@ -405,20 +405,20 @@ namespace zaltaRel
 		}
 		private void CollectStatus()
 		{
-			try
+			while (collectStatus)
 			{
-				while (collectStatus)
+				try
 				{
 					if (BoardEnabled)
 					{
 						UpdateEncPos(string.Format("{0:f3} cnts", board.EncCount));
 						UpdateTemp(string.Format("{0:f0} deg C", board.Temperature));
 					}
-					Thread.Sleep(500);
 				}
-			}
-			catch
-			{
+				catch
+				{
+				}
+				Thread.Sleep(500);
 			}
 		}
 		public void CollectAndDisplay()
@@ -545,9 +545,14 @@ namespace zaltaRel
 					}
 				}
 			}
+			catch (ThreadAbortException)
+			{
+			}
 			catch (Exception e) 
 			{
 				string s = e.ToString(); 
+				CollectFreeRunning = false;
+				FireeventFreeRunError(e.Message);
 			}
 
 			Collecting = false;
