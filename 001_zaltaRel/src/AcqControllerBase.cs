@@ -22,6 +22,7 @@ namespace zaltaRel
 		public bool useExternalTrigger;		// Flag that all boards should use external trigger
 		private IAsyncResult AsyncResult;
 		public object CollectAllRunning = false;
+		private readonly object collectAllLock = new object();
         public TraceSwitch tsMainTrace = new TraceSwitch("AcqControllerSwitch","AcqController Trace Switch");
         private Thread[] threads;
         private bool hardwareEvents = false;
@@ -282,7 +283,7 @@ namespace zaltaRel
             // Test to verify a previous async call has completed.
 
             if (total > 1) GC.Collect();
-            lock (CollectAllRunning)
+            lock (collectAllLock)
             {
                 if ((bool)CollectAllRunning)
                 {
@@ -340,9 +341,25 @@ namespace zaltaRel
 				}
                 if (total > 1) GC.Collect();
 			}
+			catch
+			{
+				for(int i=0;i<NumBoards;i++)
+				{
+					if(threads != null && threads[i] != null && threads[i].IsAlive)
+					{
+						collectThread[i].OKtoContinue = false;
+						threads[i].Join();
+					}
+				}
+				for(int i=0;i<NumBoards;i++)
+				{
+					boards[i].StopCollection();
+				}
+				throw;
+			}
 			finally
 			{
-				lock (this.CollectAllRunning)
+				lock (this.collectAllLock)
 				{
 					CollectAllRunning = false;
 				}
@@ -374,16 +391,23 @@ namespace zaltaRel
 		private void AsyncCollectCallbackMethod(IAsyncResult ar)
 		{
 			// be sure to capture the return value here as well as cleanup!
+			bool collectError = false;
+			string collectMessage = "";
 			try
 			{
 				delegateCollect dc = (delegateCollect)ar.AsyncState;
 				dc.EndInvoke(ar);
 			}
+			catch(Exception ex)
+			{
+				collectError = true;
+				collectMessage = ex.Message;
+			}
 			finally
 			{
 				if(this.CollectDoneEvent != null)
 				{
-					this.CollectDoneEvent(false,"");
+					this.CollectDoneEvent(collectError,collectMessage);
 				}
 			}
 		}
@@ -401,9 +425,10 @@ namespace zaltaRel
 		}
 		private void FireDataReadyEvent(int BoardNum,AcqResult[] b,UInt32 Triggers,UInt32 MaxAcq)
 		{
-			if(this.DataEvent != null)
+			delegateDataReady handler = this.DataEvent;
+			if(handler != null)
 			{
-				this.DataEvent(BoardNum,b,Triggers,MaxAcq);
+				handler(BoardNum,b,Triggers,MaxAcq);
 			}
 		}
 		private void AcqControllerAll_DisplayErrorEvent(string error)
