@@ -167,6 +167,7 @@ namespace zaltaRel
                 {
                     components.Dispose();
                 }
+                updateTimer_new.Dispose();
             }
             base.Dispose(disposing);
         }
@@ -518,9 +519,10 @@ namespace zaltaRel
                 // we got a new scan to display.
                 DisplayWaveformDuringAsync(BoardNum, b[numPoints - 1]);
             }
-            if (dataHandler != null)
+            delegateDataReady handler = dataHandler;
+            if (handler != null)
             {
-                dataHandler(BoardNum, b, Triggers, MaxAcq);
+                handler(BoardNum, b, Triggers, MaxAcq);
             }
 
             return true; // return true so the hardware object doesn't free the memory (it will be freed later when the buffer is actually freed).
@@ -658,7 +660,7 @@ namespace zaltaRel
                     boardControls[sel].DisplayWaveform(AR);
                 }
                 // Clearing the slot means each parked result is drawn at most once.
-                waveformUpdates[sel] = null;
+                System.Threading.Interlocked.CompareExchange(ref waveformUpdates[sel], null, AR);
             }
         }
         void UpdateWaveformsHW()
@@ -675,7 +677,7 @@ namespace zaltaRel
                 {
                     boardControls[sel].DisplayWaveformHW(AR);
                 }
-                waveformUpdatesHW[sel] = null;
+                System.Threading.Interlocked.CompareExchange(ref waveformUpdatesHW[sel], null, AR);
             }
         }
 
@@ -693,6 +695,7 @@ namespace zaltaRel
                 else
                 {
                     UpdateWaveforms();
+                    UpdateWaveformsHW();
                 }
             }
             // Re-arming only after the work is done keeps ticks from overlapping; the next tick
