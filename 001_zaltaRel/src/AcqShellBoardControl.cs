@@ -145,6 +145,7 @@ namespace zaltaRel
         protected override void Dispose(bool disposing)
         {
             this.collectStatus = false;
+            this.CollectFreeRunning = false;
             if (disposing)
             {
                 if (this.StatusThread != null)
@@ -444,6 +445,10 @@ namespace zaltaRel
             this.acqControl.Init(this.board);
             this.MyName = this.board.BoardType + " SN:" + this.board.SerialNumber;
             this.GateControl.BoardInfo = this.MyName;
+            if (this.StatusThread != null)
+            {
+                this.StatusThread.Abort();
+            }
             this.StatusThread = new Thread(new ThreadStart(this.CollectStatus));
             this.StatusThread.Name = this.MyName + " Status";
             this.StatusThread.Priority = ThreadPriority.Lowest;
@@ -557,9 +562,9 @@ namespace zaltaRel
 
         private void CollectStatus()
         {
-            try
+            while (this.collectStatus)
             {
-                while (this.collectStatus)
+                try
                 {
                     if (this.BoardEnabled)
                     {
@@ -567,11 +572,11 @@ namespace zaltaRel
                         this.ADCTemp = this.board.board.ADCTemperature;
                         this.UpdateTemp(string.Format("{0:f0} deg C", this.ADCTemp));
                     }
-                    Thread.Sleep(500);
                 }
-            }
-            catch
-            {
+                catch
+                {
+                }
+                Thread.Sleep(500);
             }
         }
 
