@@ -117,6 +117,7 @@ namespace zaltaRel
 					{	StatusThread.Abort();	}
 					catch {}
 				}
+				CollectFreeRunning = false;
 				if (components != null) 
 					components.Dispose();
 			}
@@ -289,9 +290,15 @@ namespace zaltaRel
       {
         while (collectStatus)
         {
-          if (BoardEnabled)
+          try
           {
-            UpdateEncPos(String.Format("{0:f3} cnts", board.EncCount));
+            if (BoardEnabled)
+            {
+              UpdateEncPos(String.Format("{0:f3} cnts", board.EncCount));
+            }
+          }
+          catch
+          {
           }
           Thread.Sleep(500);
         }
@@ -618,6 +625,12 @@ namespace zaltaRel
             this.GateControl.BoardInfo = MyName;
 
 			// Create thread to poll board for status, encoder count, etc...
+			if (StatusThread != null)
+			{
+				try
+				{	StatusThread.Abort();	}
+				catch {}
+			}
             StatusThread = new Thread(new ThreadStart(CollectStatus));
 			StatusThread.Name = MyName+" Status";
 			StatusThread.Priority = ThreadPriority.Lowest;
