@@ -95,8 +95,9 @@ namespace zaltaRel
         /// <param name="error">Error string to send to the reveiver.</param>
         protected virtual void FireDisplayErrorEvent(string error)
         {
-            if (displayErrorHandler != null)
-                displayErrorHandler(error);
+            zaltaRel.delegateDisplayError handler = displayErrorHandler;
+            if (handler != null)
+                handler(error);
         }
 
         /// <summary>Fires the data event if there are any data receivers.</summary>
@@ -108,9 +109,10 @@ namespace zaltaRel
         protected bool FireDataEvent(int BoardNumber, AcqResult[] R, UInt32 AcceptedTriggers, 
             UInt32 MaxAcqInMemory)
         {
-            if (dataEventHandler != null)
+            zaltaRel.delegateProcessDataAll handler = dataEventHandler;
+            if (handler != null)
             {
-                return dataEventHandler(BoardNumber, R, AcceptedTriggers, MaxAcqInMemory);
+                return handler(BoardNumber, R, AcceptedTriggers, MaxAcqInMemory);
             }
             else
             {
@@ -128,9 +130,10 @@ namespace zaltaRel
         protected bool FireDataEventHW(int BoardNumber, nsNorriRix.nsHardware.Result[] R,
             UInt32 AcceptedTriggers, UInt32 MaxAcqInMemory)
         {
-            if (dataEventHWHandler != null)
+            zaltaRel.delegateDataReadyHW handler = dataEventHWHandler;
+            if (handler != null)
             {
-                return dataEventHWHandler(BoardNumber, R, AcceptedTriggers, MaxAcqInMemory);
+                return handler(BoardNumber, R, AcceptedTriggers, MaxAcqInMemory);
             }
             else
             {
@@ -185,9 +188,10 @@ namespace zaltaRel
 
                         NumTotalFired = NumTotalFired + Current;   // Update count
                         bool ok = false;
-                        if (dataEventHandler != null)  // Any outside link?????
+                        zaltaRel.delegateProcessDataAll handler = dataEventHandler;
+                        if (handler != null)  // Any outside link?????
                         {
-                            ok = dataEventHandler(BoardNumber, R, AcceptedTriggers, MaxAcqInMemory);
+                            ok = handler(BoardNumber, R, AcceptedTriggers, MaxAcqInMemory);
                             if (ok == false)  // Indicates user does NOT want any more data
                             {
                                 OKtoContinue = false;
