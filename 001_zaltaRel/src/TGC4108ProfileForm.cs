@@ -1271,7 +1271,7 @@ namespace zaltaRel
 		private void CalculateProfile()
 		{
 			int last = GetLastEnableIndex();
-			if(last<1)
+			if(last<1 || GetTime(last) < GetTime(0))
 			{
 				dtimes = new decimal[0];
 				dgains = new decimal[0];
@@ -1305,7 +1305,7 @@ namespace zaltaRel
 					startIndex+=1;
 					start = gains[phase].Value;
 					end = gains[j].Value;
-					sum = (end-start)/(ltimes[j] - ltimes[phase]);
+					sum = (ltimes[j] == ltimes[phase]) ? 0 : (end-start)/(ltimes[j] - ltimes[phase]);
 
 					sout = start;
 				}
