@@ -1283,6 +1283,7 @@ namespace zaltaRel
 
           // calculate maximum possible resolution...
           int maxlength = (int)(ttime / ProfileSteps) + 1;
+          if (maxlength < 0) maxlength = 0;
 
           // allocate output array of ProfileSteps time increments of gain
           dgains = new decimal [maxlength];
@@ -1324,7 +1325,7 @@ namespace zaltaRel
 
               lgain = gains[aidx].Value;
               sgain = gains[di1].Value;
-              ystep = ((sgain - lgain)/(di[di1] - di[aidx]));
+              ystep = (di[di1] == di[aidx]) ? 0 : ((sgain - lgain)/(di[di1] - di[aidx]));
 
               cgain = lgain;
             }
