@@ -101,7 +101,7 @@ namespace nsNorriRix
 										hprRTG.APF = true;
 										if(Math.Abs(hprRTG.NPA) > hprRTG.APA) // new HighPeak
 										{
-											hprRTG.APA = hprRTG.NPA;
+											hprRTG.APA = Math.Abs(hprRTG.NPA);
 											hprRTG.TOFAP = hprRTG.TNP; 
 										}
 									}
