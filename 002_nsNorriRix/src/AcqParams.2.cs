@@ -133,6 +133,7 @@ namespace nsNorriRix
         /// <summary>
         /// Description of AcqParams_AL1G.
         /// </summary>
+        [Serializable]
         public class AcqParams_AL1G : AcqParams
         {
             // defines the number of channels for this type of board
@@ -208,8 +209,8 @@ namespace nsNorriRix
             }
             public AcqParams_AL81G_LG(AcqParams_AL81G_LG ap) : base(ap)
             {
-                this.LG_Processing = ap.LG_Processing;
-                this.Processing = ap.LG_Processing;
+                this.LG_Processing = new LG_ProcessingSetup(ap.LG_Processing);
+                this.Processing = this.LG_Processing;
             }
             public override object Clone()
             {
