@@ -100,6 +100,8 @@ namespace nsNorriRix
                     DisableAveraging = a.DisableAveraging;
                     AcqStart_Samples = a.AcqStart_Samples;
                     WaveformStart_Samples = a.WaveformStart_Samples;
+                    AcqStart = a.AcqStart;
+                    WaveformStart = a.WaveformStart;
                     AveragingMode = a.AveragingMode;
                     GateTree = (GateNode)a.GateTree.Clone();
                 }
@@ -154,7 +156,7 @@ namespace nsNorriRix
                             TriggerMode = eTriggerMode.Advanced; 
                             break;
                         default: 
-                            TriggerMode = eTriggerMode.Software; 
+                            TriggerMode = (value != null && Enum.IsDefined(typeof(eTriggerMode), value)) ? (eTriggerMode)Enum.Parse(typeof(eTriggerMode), value) : eTriggerMode.Software; 
                             break;
                     }
                 }
