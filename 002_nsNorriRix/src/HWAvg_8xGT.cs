@@ -81,7 +81,7 @@ namespace nsNorriRix
                                 // the extended header file of the HW processing is always a copy of raw data from the board
                                 for (int i = 0; i < 12; i++)
                                 {
-                                    avgBuf[dmaInfoEndOffset + i] = data[dmaInfoEndOffset + i];
+                                    avgBuf[dmaInfoEndOffset + i] = data[(ap.isDMAWaveformLength + ap.isDMAResultSize) * numRes * ap.NumberOfResultsToHWAverage + ap.isDMAWaveformLength + 4 + i];
                                 }
                             }
                         }
