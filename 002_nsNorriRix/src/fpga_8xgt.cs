@@ -2826,9 +2826,15 @@ namespace nsNorriRix
         throw new exRBFFile(fi.FullName);
        }
        FileStream RBFFile = new FileStream(fi.FullName,FileMode.Open,FileAccess.Read);
-       ByteArray = new byte[fi.Length];
-       RBFFile.Read(ByteArray,0,(int)fi.Length);
-       RBFFile.Close();
+       try
+       {
+        ByteArray = new byte[fi.Length];
+        RBFFile.Read(ByteArray,0,(int)fi.Length);
+       }
+       finally
+       {
+        RBFFile.Close();
+       }
       }
      }
      catch ( Exception e )
@@ -2888,7 +2894,7 @@ namespace nsNorriRix
 
      if ( !FastRBFLoad )
      {
-      for ( int i = 0; i < RBFArray.Length-1; i++ )
+      for ( int i = 0; i < RBFArray.Length; i++ )
       {
        if ( (FCC&constMask) != ProgramMatch )
         throw new exFPGALoadFailed(string.Format("FPGA Load Failed during Loading. {0:X} @ {1}",FCC,i));
@@ -2897,7 +2903,7 @@ namespace nsNorriRix
      }
      else
      {
-      for ( int i = 0; i < RBFArray.Length-1; i++ )
+      for ( int i = 0; i < RBFArray.Length; i++ )
       {
        FCCDATA = RBFArray[i];
       }
@@ -3099,6 +3105,7 @@ namespace nsNorriRix
      _PLLD = new TReg3Byte(P,212);
      _IOPOWER = new TRegByte(P,215); 
      _TESTPWRFAULT  = new TRegister(P,215,eREG_SIZE.RBW_BYTE,0x80,7); 
+     _FANPWRFAULT = new TRegister(P,215,eREG_SIZE.RBW_BYTE,0x40,6); 
      _ENCPWRFAULT = new TRegister(P,215,eREG_SIZE.RBW_BYTE,0x20,5); 
      _ENCHIDIR2 = new TRegister(P,215,eREG_SIZE.RBW_BYTE,0x10,4); 
      _ENCLOWDIR2 = new TRegister(P,215,eREG_SIZE.RBW_BYTE,0x08,3); 
