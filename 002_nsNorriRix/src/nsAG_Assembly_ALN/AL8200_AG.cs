@@ -48,6 +48,8 @@ namespace nsAG_Assembly_ALN
 		}
 
 		private UInt32 CalcTOFScale(Int32 Len){
+			if (Len <= 1)
+				return 0;
 			Double x = 65280.0 / (Len - 1.0);
 			Int32 l2 = (Int32) Math.Floor(Math.Log(x, 2) - 7);  
 			Int32 Shift = l2 + 10;
