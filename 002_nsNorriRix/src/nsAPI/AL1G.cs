@@ -127,7 +127,7 @@ namespace nsNorriRix.nsAPI
 
 		protected double GetSampRate(int d)
 		{
-			return BaseRate / (d+1);
+			return (double)BaseRate / (d+1);
 		}
 
         
@@ -370,9 +370,9 @@ namespace nsNorriRix.nsAPI
 				{
 					if((pds.EndingOffset+2) < start)
 					{
-						start -= pds.EndingOffset;
 						if(numGates < pds.Gates.Length)
 						{
+							start -= pds.EndingOffset;
 							return pds;
 						}
 					}
@@ -561,7 +561,7 @@ namespace nsNorriRix.nsAPI
 			int test = 0;
 			for(int i=0; i<pdar.Length; i++)
 			{
-				int fsfNum = 0;
+				int fsfNum = -1;
 				switch(pdar[i].Reference)
 				{
 					case nsHardware.eReference.FSF1:
@@ -704,12 +704,12 @@ namespace nsNorriRix.nsAPI
 
         public AcqResult[] CollectAcquisition(AcqParams_AL1G ap, int NumTriggers)
         {
+            if (Collecting)
+            {
+                throw new exAPI("Already Collecting, Can't start another collection.");
+            }
             try
             {
-                if (Collecting)
-                {
-                    throw new exAPI("Already Collecting, Can't start another collection.");
-                }
                 Collecting = true;
                 m_AP = ap;
                 SWGateTree = m_AP.GateTree;
