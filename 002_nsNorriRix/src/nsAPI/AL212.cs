@@ -382,9 +382,9 @@ namespace nsNorriRix.nsAPI
                 {
                     if (pd.EndingOffset + 2 < start)
                     {
-                        start = start - pd.EndingOffset;  //subtract the front side delay so the next element starts after this one
                         if (gateCount < pd.Gates.Length)
                         {
+                            start = start - pd.EndingOffset;  //subtract the front side delay so the next element starts after this one
                             return pd;
                         }
                     }
@@ -521,6 +521,10 @@ namespace nsNorriRix.nsAPI
                         throw new nsNorriRix.nsAPI.exAPI("Can't set up peak detectors");
                     }
                 }
+                catch (nsNorriRix.nsAPI.exAPI)
+                {
+                    throw;
+                }
                 catch { }
             }
             ValidatePeakDetectors(m_APHW);
@@ -534,7 +538,7 @@ namespace nsNorriRix.nsAPI
             int end;
             for (int i = 0; i < pds.Length; i++)
             {
-                followerIndex = 0;
+                followerIndex = -1;
                 switch (pds[i].Reference)
                 {
                     case eReference.FSF1:
@@ -684,12 +688,12 @@ namespace nsNorriRix.nsAPI
         }
         public AcqResult[] CollectAcquisition(AcqParams_AL212 ap, int NumTriggers)
         {
+            if (Collecting) 
+            { 
+                throw new nsNorriRix.nsAPI.exAPI("Already Collecting, Can't start another collection.");
+            } 
             try
             {
-                if (Collecting) 
-                { 
-                    throw new nsNorriRix.nsAPI.exAPI("Already Collecting, Can't start another collection.");
-                } 
                 Collecting = true;
                 m_AP = ap;
                 if (m_AP.ApplyWaveFormFIRFilter)
@@ -862,7 +866,7 @@ namespace nsNorriRix.nsAPI
                     }
                 }
                 //Round and store data
-                filteredData[n] = RoundAndSaturateByte(temp);
+                filteredData[n] = (Int16)Math.Max(Int16.MinValue, Math.Min(Int16.MaxValue, Math.Round(temp)));
             }
 
             return filteredData;
