@@ -337,12 +337,12 @@ namespace nsNorriRix.nsAPI
 		/// <returns>The result of all the acquistions made.</returns>
 		public AcqResult[] CollectAcquisition(AcqParams_AL8xGT ap, int NumTriggers)
 		{
+			//Make sure we aren't already collecting
+			if(Collecting)
+				throw new exAPI("Already Collecting, Can't start another collection.");
+
 			try
 			{
-				//Make sure we aren't already collecting
-				if(Collecting)
-					throw new exAPI("Already Collecting, Can't start another collection.");
-
 				Collecting = true;
 
 				//Save the user sent parameters
@@ -1202,12 +1202,11 @@ namespace nsNorriRix.nsAPI
 					//Determine if the offset that we're requesting can even be scheduled in this PD.
 					if((pds.EndingOffset + 2 ) < start)
 					{
-						//Set the offset relative to the start of this gate.
-						start -= pds.EndingOffset;
-
 						//Check to make sure we have enough room available for another gate
 						if(PDGates < pds.Gates.Length)
 						{
+							//Set the offset relative to the start of this gate.
+							start -= pds.EndingOffset;
 							return pds;
 						}
 					}
@@ -1355,6 +1354,7 @@ namespace nsNorriRix.nsAPI
 			}
 
 			int followerNum = 0;
+			bool scheduleFailed = false;
 			while(followerNum < children.Length)
 			{
 				//the gate has tof offset included within it?
@@ -1398,11 +1398,14 @@ namespace nsNorriRix.nsAPI
 					}
 					catch
 					{
+						scheduleFailed = true;
 						throw new exAPI("Can't set up peak detectors");
 					}
 				}
 				catch
 				{
+					if(scheduleFailed)
+						throw;
 				}
 				followerNum++;
 			}
