@@ -30,6 +30,20 @@ public class ShellTests
 		Assert.InRange(r.GetWaveformSByte(0, 75), -64, -62);
 		Assert.Equal(0, r.GetWaveformSByte(0, 250)); // the burst of 2 periods has ended
 	}
+
+	[Fact]	// a collection asked for while one runs is refused, and the running one stays busy
+	public void ACollectionWhileOneRunsIsRefused()
+	{
+		ALShell s = new ALShell(0, 1);
+		AcqParams_ALShell ap = Params(WFParams_ALShell.WFType.Sine, 2);
+		s.StartCollection(ap, 0);
+		try
+		{
+			for (int i = 0; i < 2; i++)
+				Assert.Contains("Already Collecting", Assert.Throws<exAPI>(() => s.CollectAcquisition(ap, 1)).Message);
+		}
+		finally { s.StopCollection(); }
+	}
 }
 
 public class ShellProcessingTests

@@ -225,8 +225,8 @@ namespace nsNorriRix.nsAPI {
 		}
 
 		public AcqResult[] CollectAcquisition(AcqParams_ALShell ap, int NumTriggers) {
+			if(Collecting) throw new exAPI("Already Collecting, Can't start another collection.");
 			try{
-				if(Collecting) throw new exAPI("Already Collecting, Can't start another collection.");
 				Collecting = true;
 
 				m_AP = ap;
@@ -731,9 +731,10 @@ namespace nsNorriRix.nsAPI {
 				else{
 					if(ret.Reference == r){
 						if((ret.EndingOffset + 2) < start){
-							start = start - ret.EndingOffset;
-							if(num < ret.Gates.Length)
+							if(num < ret.Gates.Length){
+								start = start - ret.EndingOffset;
 								return ret;
+							}
 						}
 					}
 				}
@@ -858,6 +859,8 @@ namespace nsNorriRix.nsAPI {
 					}catch{
 						throw new exAPI("Can't set up peak detectors");
 					}
+				}catch(exAPI){
+					throw;
 				}catch{}
 				gCounter++;
 			}
