@@ -30,7 +30,9 @@ namespace nsNorriRix.nsAPI
 		#region Constructors
 		public EncTrigger () {}
 		public EncTrigger (EncTrigger e) {
-			
+			ClearCounters = e.ClearCounters;
+			DirectionControl = e.DirectionControl;
+			DirectionPol = e.DirectionPol;
 			Increment = e.Increment;
 			LowerLimitPosition = e.LowerLimitPosition;
 			UpperLimitPosition = e.UpperLimitPosition;
