@@ -126,7 +126,7 @@ namespace nsNorriRix.nsAPI
         {
             GateNode_LG g = new GateNode_LG(id, alias, start, length, thresh, channel, Increment, EncoderLogic);
 
-            if (this.ID == parent)
+            if (this.ID == parent || this.Alias == parent)
             {
                 AddChild(g);
                 return true;
@@ -158,7 +158,7 @@ namespace nsNorriRix.nsAPI
 
         protected void cloneTree(GateNode_LG source, ref GateNode_LG dest)
         {
-            string id = source.ID;
+            string id = source.Alias;
             GateNode_LG g;
 
             GateNode[] nodes = source.Children;
