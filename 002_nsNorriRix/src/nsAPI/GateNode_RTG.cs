@@ -68,7 +68,7 @@ namespace nsNorriRix.nsAPI
         {
 
             GateNode_RTG newNode = new GateNode_RTG(id, alias, start, length, thresh, channel, ThresA, ThresB, ThresC);
-            if (ID == parent)
+            if (ID == parent || Alias == parent)
             {
                 AddChild(newNode);
                 return true;
@@ -96,7 +96,7 @@ namespace nsNorriRix.nsAPI
         {
             // target gets parent alias info
 
-            string tmpAlias = source.ID;
+            string tmpAlias = source.Alias;
 
             GateNode_RTG tmpn;
             foreach (GateNode_RTG tmpgn in source.Children)
