@@ -170,7 +170,7 @@ namespace nsNorriRix.nsAPI
                 // if follower edge not found, set to start time of gate
                 if ((item.NegEdgeFound == false) && (item.PosEdgeFound == false))
                 {
-                    item.FollowerTime.us = ((double)(Start) / samplerate) - absStart;
+                    item.FollowerTime.us = ((double)(Start) / samplerate) + absStart;
                 }
             }
             else
