@@ -21,7 +21,7 @@ namespace nsNorriRix.nsHardware
 
         public AcqParams_AL4108_LG(AcqParams_AL4108_LG ap) : base(ap)
         {
-            LG_Processing = ap.LG_Processing;
+            LG_Processing = new LG_ProcessingSetup(ap.LG_Processing);
             Processing = LG_Processing;
         }
         public override object Clone()
