@@ -59,8 +59,8 @@ namespace nsNorriRix.nsHardware
         public bool RevB_DualProfile;
 
         /// <summary>
-        /// Both TGC profiles start non-null here; the copy constructor takes them from the source
-        /// instead of building new ones.
+        /// Both TGC profiles start non-null here; the copy constructor builds copies of the
+        /// source's profiles.
         /// </summary>
         public ChanParams_AL212()
         {
@@ -82,13 +82,13 @@ namespace nsNorriRix.nsHardware
             ACCoupled = c.ACCoupled;
             VideoENA = c.VideoENA;
             SignalThreshold = c.SignalThreshold;
-            // The primary profile goes through TGC's copy constructor, while
-            // RevB_SecondaryTGCProfile below is assigned directly.
+            // The primary profile goes through TGC's copy constructor, as does
+            // RevB_SecondaryTGCProfile below.
             _tgc = new TGC(c._tgc);
             RevB_AlternateChannels = c.RevB_AlternateChannels;
             RevB_Attenuate = c.RevB_Attenuate;
             RevB_DirectMode = c.RevB_DirectMode;
-            RevB_SecondaryTGCProfile = c.RevB_SecondaryTGCProfile;
+            RevB_SecondaryTGCProfile = c.RevB_SecondaryTGCProfile == null ? null : new TGC(c.RevB_SecondaryTGCProfile);
             RevB_DualProfile = c.RevB_DualProfile;
         }
 
