@@ -249,15 +249,18 @@ namespace nsNorriRix.nsHardware
 		/// </summary>
 		public int EndingOffset
 		{
-			// Adds Offset+Length over the first NumberOfEnabledGates entries, because each gate is
+			// Adds Offset+Length over the first NumberOfEnabledGates non-null entries, because each gate is
 			// placed relative to the one before. For example, gates (10,20) and (5,15) give 50.
 			get
 			{
 				int NumEnabled=NumberOfEnabledGates;
 				int EndingGateOffset=0; //all are relative
-				for (int i=0;i<NumEnabled;i++)
+				for (int i=0, n=0;i<Gates.Length && n<NumEnabled;i++)
 				{
+					if (Gates[i]==null)
+						continue;
 					EndingGateOffset+=Gates[i].Offset+Gates[i].Length;
+					n++;
 				}					
 				return EndingGateOffset;
 			}
