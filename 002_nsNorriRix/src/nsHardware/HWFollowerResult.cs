@@ -43,6 +43,8 @@ namespace nsNorriRix.nsHardware
 		{
 			Found = r.Found;
 			TOF = r.TOF;
+			Name = r.Name;
+			ParentName = r.ParentName;
 		}
 
 		/// <summary>
