@@ -50,6 +50,10 @@ namespace nsNorriRix.nsHardware
 			ThresholdA = r.ThresholdA;
 			ThresholdB = r.ThresholdB;
 			APA = r.APA;
+			APF = r.APF;
+			EAF = r.EAF;
+			EBF = r.EBF;
+			ECF = r.ECF;
 			TOFAP = r.TOFAP;
 			TOFTC = r.TOFTC;
 			TOFTA = r.TOFTA;
