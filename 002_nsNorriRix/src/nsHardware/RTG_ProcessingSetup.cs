@@ -21,7 +21,7 @@ namespace nsNorriRix.nsHardware
 			RTG_PeakDetectors = new RTG_PeakDetectorSetup[s.RTG_PeakDetectors.Length];
 			for (int i=0;i<RTG_PeakDetectors.Length;i++) 
 			{
-				RTG_PeakDetectors[i] = s.RTG_PeakDetectors[i];
+				RTG_PeakDetectors[i] = new RTG_PeakDetectorSetup(s.RTG_PeakDetectors[i]);
 			}
 		}
 
