@@ -23,7 +23,11 @@ namespace nsNorriRix.nsHardware
 					XmlDocument doc=new XmlDocument();
 					XmlTextReader reader = new XmlTextReader(filename);
 					reader.XmlResolver = null;
-					doc.Load(reader);
+					try {
+						doc.Load(reader);
+					} finally {
+						reader.Close();
+					}
 					XmlNodeList nodes=doc.GetElementsByTagName("ALN_Hardware");
 
 					foreach (XmlNode node in nodes) {
