@@ -85,10 +85,10 @@ namespace nsNorriRix.nsHardware.SupportHW
 		}
 
 		/// <summary>
-		/// Accepts 0 to 512 and caches the encoded word, so setting 4 makes the getter return 127 |
+		/// Accepts 0 to 511 and caches the encoded word, so setting 4 makes the getter return 127 |
 		/// 512 = 639.
 		/// </summary>
-		public int iFSVA{get{return ifsva;}		set{if (value > 512 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
+		public int iFSVA{get{return ifsva;}		set{if (value > 511 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
 																ushort t = 127;	t |= (ushort)(value << 7); ifsva = t;
 																WriteRegister(I_FSVA, t);}}
 
@@ -103,7 +103,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 			WriteRegister(Q_OFFSET, t);
 		}
 
-		public int qFSVA{get{return qfsva;}		set{if (value > 512 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
+		public int qFSVA{get{return qfsva;}		set{if (value > 511 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
 																ushort t = 127;	t |= (ushort)(value << 7); qfsva = t;
 																WriteRegister(Q_FSVA, t);}}
 
@@ -135,7 +135,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 		/// <summary>
 		/// Uses the same encoding and getter behavior as iFSVA.
 		/// </summary>
-		public int DESFine {get{return desfine;}set{if (value > 512 || value < 0) {throw new exHardware("<ADC08D1500> Invalid DES Fine");} 
+		public int DESFine {get{return desfine;}set{if (value > 511 || value < 0) {throw new exHardware("<ADC08D1500> Invalid DES Fine");} 
 														ushort t = 127;	t |= (ushort)(value << 7); desfine = t;
 														WriteRegister(DES_FINE, t);}}
 
@@ -232,7 +232,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 			WriteRegister(I_OFFSET, t);
 		}
 
-		public int iFSVA{get{return ifsva;}		set{if (value > 512 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
+		public int iFSVA{get{return ifsva;}		set{if (value > 511 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
 			ushort t = 127;	t |= (ushort)(value << 7); ifsva = t;
 			WriteRegister(I_FSVA, t);}}
 
@@ -260,15 +260,15 @@ namespace nsNorriRix.nsHardware.SupportHW
 			WriteRegister(Q_OFFSET, t);
 		}
 
-		public int qFSVA{get{return qfsva;}		set{if (value > 512 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
+		public int qFSVA{get{return qfsva;}		set{if (value > 511 || value < 0) {throw new exHardware("<ADC08D1500> Invalid FSVA");} 
 														ushort t = 127;	t |= (ushort)(value << 7); qfsva = t;
 														WriteRegister(Q_FSVA, t);}}
 
 		/// <summary>
-		/// Accepts 0 to 256 and shifts it into the high byte. The getter returns the shifted word,
+		/// Accepts 0 to 255 and shifts it into the high byte. The getter returns the shifted word,
 		/// so setting 3 reads back as 768.
 		/// </summary>
-		public int FinePhaseAdjust {get{return finephaseadjust;}set{if (value > 256 || value < 0) {throw new exHardware("<ADC08D1500> Invalid DES Fine");} 
+		public int FinePhaseAdjust {get{return finephaseadjust;}set{if (value > 255 || value < 0) {throw new exHardware("<ADC08D1500> Invalid DES Fine");} 
 																ushort t = (ushort)(value<<8); finephaseadjust = t;
 																WriteRegister(SCP_FINE, t);}}
 
