@@ -44,7 +44,7 @@ namespace nsNorriRix.nsHardware.SupportHW
                 case RETURN_CODE_52.ApiConfigAccessFailed: rc = RETURN_CODE.ApiConfigAccessFailed; break;
                 case RETURN_CODE_52.ApiDmaChannelInvalid: rc = RETURN_CODE.ApiDmaChannelInvalid; break;
                 case RETURN_CODE_52.ApiDmaChannelUnavailable: rc = RETURN_CODE.ApiDmaChannelUnavailable; break;
-                case RETURN_CODE_52.ApiDmaCommandInvalid: rc = RETURN_CODE.ApiDmaChannelInvalid; break;
+                case RETURN_CODE_52.ApiDmaCommandInvalid: rc = RETURN_CODE.ApiDmaCommandInvalid; break;
                 case RETURN_CODE_52.ApiDmaDone: rc = RETURN_CODE.ApiDmaDone; break;
                 case RETURN_CODE_52.ApiDmaInProgress: rc = RETURN_CODE.ApiDmaInProgress; break;
                 case RETURN_CODE_52.ApiDmaInvalidChannelPriority: rc = RETURN_CODE.ApiDmaInvalidChannelPriority; break;
