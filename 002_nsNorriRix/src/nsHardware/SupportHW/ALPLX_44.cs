@@ -432,12 +432,13 @@ namespace nsNorriRix.nsHardware.SupportHW
          }
 
          RETURN_CODE res = DmaStatus(0);
-         DmaClose(0);
          if (res != RETURN_CODE.ApiDmaDone)
          {
             DmaControl(0, eDMA_COMMAND.DmaAbort);
+            DmaClose(0);
             throw new exIDMA("DMA TimeOut");
          }
+         DmaClose(0);
          ////// End DMA transfer
       }
       /// <summary>
@@ -465,17 +466,18 @@ namespace nsNorriRix.nsHardware.SupportHW
          }
 
          RETURN_CODE res = DmaStatus(0);
-         DmaClose(0);
          if (res != RETURN_CODE.ApiDmaDone)
          {
             DmaControl(0, eDMA_COMMAND.DmaAbort);
+            DmaClose(0);
             throw new exIDMA("DMA TimeOut");
          }
+         DmaClose(0);
          ////// End DMA transfer
       }
       /// <summary>
       /// Packs each 4 bytes back into a dword as the inverse of SerialRead. For example, BB, AA,
-      /// DD, CC are written as 0xAABBCCDD at offset i. Native statuses are ignored.
+      /// DD, CC are written as 0xAABBCCDD at offset i.
       /// </summary>
       private void SerialWrite(byte[] pBuff, int size)
       {
@@ -486,7 +488,8 @@ namespace nsNorriRix.nsHardware.SupportHW
             lBuff += (uint) pBuff[i+1] << 24;
             lBuff += (uint) pBuff[i+2];
             lBuff += (uint) pBuff[i+3] << 8;
-            PlxSerialEepromWriteByOffset (Handle, i, lBuff);
+            if (PlxSerialEepromWriteByOffset (Handle, i, lBuff) != RETURN_CODE.ApiSuccess)
+               throw new exPLXEEPROM("EEPROM write failed.");
          }
       }
 
