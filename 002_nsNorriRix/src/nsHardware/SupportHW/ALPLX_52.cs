@@ -192,7 +192,7 @@ namespace nsNorriRix.nsHardware.SupportHW
                 case RETURN_CODE_52.ApiConfigAccessFailed: retRC = RETURN_CODE.ApiConfigAccessFailed;       break;
                 case RETURN_CODE_52.ApiDmaChannelInvalid:   retRC = RETURN_CODE.ApiDmaChannelInvalid;       break;
                 case RETURN_CODE_52.ApiDmaChannelUnavailable: retRC = RETURN_CODE.ApiDmaChannelUnavailable; break;
-                case RETURN_CODE_52.ApiDmaCommandInvalid:   retRC = RETURN_CODE.ApiDmaChannelInvalid;       break;
+                case RETURN_CODE_52.ApiDmaCommandInvalid:   retRC = RETURN_CODE.ApiDmaCommandInvalid;       break;
                 case RETURN_CODE_52.ApiDmaDone:             retRC = RETURN_CODE.ApiDmaDone;                 break;
                 case RETURN_CODE_52.ApiDmaInProgress:       retRC = RETURN_CODE.ApiDmaInProgress;           break;
                 case RETURN_CODE_52.ApiDmaInvalidChannelPriority: retRC = RETURN_CODE.ApiDmaInvalidChannelPriority; break;
@@ -566,9 +566,8 @@ namespace nsNorriRix.nsHardware.SupportHW
 
 
                 // Success is decided by the channel status read after the transfer call, and
-                // channel 0 is closed before that status is tested.
+                // channel 0 is closed only after that status is tested.
                 RETURN_CODE rc = DmaStatus(0);
-                DmaClose(0);
 
 
             // Any status other than ApiDmaDone, for example ApiDmaInProgress, triggers an abort on
@@ -576,8 +575,10 @@ namespace nsNorriRix.nsHardware.SupportHW
             if (rc != RETURN_CODE.ApiDmaDone)
             {
                 DmaControl(0,eDMA_COMMAND.DmaAbort);
+                DmaClose(0);
                 throw new exIDMA(string.Format("DMA Error/TimeOut {0}",rc));
             }
+            DmaClose(0);
         }
 
 
@@ -609,14 +610,15 @@ namespace nsNorriRix.nsHardware.SupportHW
 
 
                 RETURN_CODE rc = DmaStatus(0);
-                DmaClose(0);
 
 
             if (rc != RETURN_CODE.ApiDmaDone)
             {
                 DmaControl(0,eDMA_COMMAND.DmaAbort);
+                DmaClose(0);
                 throw new exIDMA("DMA TimeOut");
             }
+            DmaClose(0);
         }
 
 
@@ -694,7 +696,8 @@ namespace nsNorriRix.nsHardware.SupportHW
                tempReg += (((UInt32)pBuff[addr+1]) << 24);
                tempReg += pBuff[addr+2];
                tempReg += (((UInt32)pBuff[addr+3]) << 8);
-               PlxPci_EepromWriteByOffset(ref this.Device,addr,tempReg);
+               if (PlxPci_EepromWriteByOffset(ref this.Device,addr,tempReg) != RETURN_CODE_52.ApiSuccess)
+                   throw new exPLXEEPROM("EEPROM write failed.");
            }
         }
 
