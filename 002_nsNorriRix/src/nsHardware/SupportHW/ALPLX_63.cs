@@ -221,7 +221,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 					r = RETURN_CODE.ApiDmaChannelUnavailable;
 					break;
 				case RETURN_CODE_63.ApiDmaCommandInvalid:
-					r = RETURN_CODE.ApiDmaChannelInvalid;
+					r = RETURN_CODE.ApiDmaCommandInvalid;
 					break;
 				case RETURN_CODE_63.ApiDmaDone:
 					r = RETURN_CODE.ApiDmaDone;
@@ -556,7 +556,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 			}
 			// This raises the same exception as a failed search, so callers cannot tell the two
 			// cases apart.
-			if (DeviceKey.ApiIndex == 9)
+			if (DeviceKey.ApiIndex == 10)
 			{
 				// found a NT 
 				throw new exPLXNotFound();
@@ -718,19 +718,20 @@ namespace nsNorriRix.nsHardware.SupportHW
 					timeout = 0;
 				}
 			}
-			// Success is judged by the channel status read before the close, not by the transfer's
-			// return code; anything other than ApiDmaDone fails.
+			// Success is judged by the channel status read before the abort and close, not by the
+			// transfer's return code; anything other than ApiDmaDone fails.
 			RETURN_CODE ret2 = DmaStatus(0);
-			DmaClose(0);
 
 			// wait done or timeout then abort DMA transfer
 			if (ret2 != RETURN_CODE.ApiDmaDone)
 			{
 				// Abort DMA transfer
 				DmaControl(0, eDMA_COMMAND.DmaAbort);
+				DmaClose(0);
 				// The message carries the converted status, for example ApiDmaInProgress.
 				throw new exIDMA(string.Format("DMA Error/TimeOut {0}", ret2));
 			}
+			DmaClose(0);
 		}
 
 		/// <summary>
@@ -756,16 +757,17 @@ namespace nsNorriRix.nsHardware.SupportHW
 			UInt64 timeout = 1000;
 			PlxPci_DmaTransferUserBuffer(ref Device, 0, &dparams, timeout);
 			RETURN_CODE ret = DmaStatus(0);
-			DmaClose(0);
 
 			// wait done or timeout then abort DMA transfer
 			if (ret != RETURN_CODE.ApiDmaDone)
 			{
 				// Abort DMA transfer
 				DmaControl(0, eDMA_COMMAND.DmaAbort);
+				DmaClose(0);
 				// The message is the same whatever status caused the failure.
 				throw new exIDMA("DMA TimeOut");
 			}
+			DmaClose(0);
 		}
 
 		public void SerialEepromRead(byte[] buffer)
@@ -853,12 +855,13 @@ namespace nsNorriRix.nsHardware.SupportHW
 				// Packs bytes into the word as [i+2] bits 0–7, [i+3] bits 8–15, [i] bits 16–23 and
 				// [i+1] bits 24–31. For example, bytes 11 22 33 44 become 0x22114433. SerialRead
 				// unpacks in the same order, so a write followed by a read returns the original
-				// buffer. Write status is ignored.
+				// buffer.
 				W = ((UInt32)pBuff[i]) << 16;
 				W = W + ((UInt32)(pBuff[i + 1]) << 24);
 				W = W + pBuff[i + 2];
 				W = W + ((UInt32)(pBuff[i + 3]) << 8);
-				PlxPci_EepromWriteByOffset(ref Device, i, W);
+				if (PlxPci_EepromWriteByOffset(ref Device, i, W) != RETURN_CODE_63.ApiSuccess)
+					throw new exPLXEEPROM("EEPROM write failed.");
 			}
 		}
 
