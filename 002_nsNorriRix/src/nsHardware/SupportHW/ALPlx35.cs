@@ -143,15 +143,15 @@ namespace nsNorriRix.nsHardware.SupportHW
                 }
             }
 
-            // For each k from 0 to 7, k is written to byte 0x10 of the current memory map, then 16
-            // bytes from the snapshot read at entry are appended.
+            // For each k from 0 to 7, k is written to byte 0x10 of the PLX region, then the 16
+            // bytes at PLX offset 0x10 are read live and appended.
             for (byte k = 0; k <= 7; k++)
             {
                 tempData += "\n010: ";
-                Set_byte(0x10, k); //reset TIMEOUT_SELECTION_REGISTER3 register selector
+                unsafe { _PLXMemoryMapAddress[0x10] = k; } //reset TIMEOUT_SELECTION_REGISTER3 register selector
                 for (int i = 0; i < 16; i++)
                 {
-                    tempData += data[i].ToString("X2") + " ";
+                    tempData += PLXReadByte(0x10 + i).ToString("X2") + " ";
 
                     if (((i + 1) % 8) == 0 && ((i + 1) % 16) != 0)
                         tempData += "- ";
@@ -650,14 +650,15 @@ namespace nsNorriRix.nsHardware.SupportHW
                 PlxDmaSglTransfer(Handle, chan, &trans, false);
             }
             RETURN_CODE r = DmaStatus(0);
-            DmaClose(0);
-            // Any status other than ApiDmaDone aborts channel 0 and throws exIDMA. Because the
-            // channel is closed before this check, the abort runs on a closed channel.
+            // Any status other than ApiDmaDone aborts channel 0 and throws exIDMA. The abort runs
+            // while the channel is still open, and the channel is closed afterwards.
             if (r != RETURN_CODE.ApiDmaDone)
             {
                 DmaControl(0, eDMA_COMMAND.DmaAbort);
+                DmaClose(0);
                 throw new exIDMA("DMA TimeOut");
             }
+            DmaClose(0);
         }
 
         /// <summary>
@@ -680,12 +681,13 @@ namespace nsNorriRix.nsHardware.SupportHW
             PlxDmaSglTransfer(Handle, chan, &trans, false);
             
             RETURN_CODE r = DmaStatus(0);
-            DmaClose(0);
             if (r != RETURN_CODE.ApiDmaDone)
             {
                 DmaControl(0, eDMA_COMMAND.DmaAbort);
+                DmaClose(0);
                 throw new exIDMA("DMA TimeOut");
             }
+            DmaClose(0);
         }
 
         /// <summary>
@@ -700,7 +702,8 @@ namespace nsNorriRix.nsHardware.SupportHW
             }
             fixed (byte* pBuff = buffer)
             {
-                PlxSerialEepromWrite(Handle, eEEPROM_TYPE.Eeprom93CS56, pBuff, 0x100);
+                if (PlxSerialEepromWrite(Handle, eEEPROM_TYPE.Eeprom93CS56, pBuff, 0x100) != RETURN_CODE.ApiSuccess)
+                    throw new exPLXEEPROM("SerialEepromWrite failed.");
             }
         }
 
