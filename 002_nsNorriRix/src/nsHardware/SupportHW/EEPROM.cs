@@ -209,9 +209,9 @@ namespace nsNorriRix.nsHardware.SupportHW
 		{
 			if (IsValid)
 			{
-                int offset = 2 + index * 6;
+                int offset = 4 + index * 6;
 
-                if ((offset >= 2) && (offset < (2 + this.CrCount)))
+                if ((offset >= 4) && (offset < (4 + this.CrCount)))
 				{
 					EEPROM[offset] = (byte) (address & 0xff);
 					EEPROM[offset+1] = (byte) ((address&0xff00)>>8);
@@ -231,7 +231,8 @@ namespace nsNorriRix.nsHardware.SupportHW
 
                 if ((offset >= 4) && (offset < (4 + this.CrCount)))
 				{
-					for (int i=offset; i<4+this.CrCount+2+SmCount; i++)
+					int end = 4+this.CrCount+2+SmCount;
+					for (int i=offset; i<end; i++)
 					{
 						EEPROM[i] = EEPROM[i+6];
 						EEPROM[i+6] = 0;
@@ -278,13 +279,13 @@ namespace nsNorriRix.nsHardware.SupportHW
 						EEPROM[offset+length] = 0;
 						length++;
 					}
-					for (int i=offset+value.Length; i<this.SmCount; i++)
+					for (int i=offset+value.Length; i<Math.Min(offset+this.SmCount, EEPROM_SIZE); i++)
 						EEPROM[i] = 0; // clear out rest of sm
 					this.SmCount = (short) value.Length;
 				}
 				else
 				{
-					for (int i=offset; i<this.SmCount; i++)
+					for (int i=offset; i<offset+this.SmCount; i++)
 						EEPROM[i] = 0; // clear out rest of sm
 					this.SmCount = 0;
 				}
