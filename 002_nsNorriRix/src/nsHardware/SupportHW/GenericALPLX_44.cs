@@ -171,7 +171,10 @@ namespace nsNorriRix.nsHardware.SupportHW
 			UInt32 uiVal;
 			for(Int16 i = 0; i < size; i += 4)
 			{
-				PlxSerialEepromReadByOffset(Handle, i, &uiVal);
+				if(PlxSerialEepromReadByOffset(Handle, i, &uiVal) != RETURN_CODE.ApiSuccess)
+				{
+					throw new exPLXEEPROM("Serial EEPROM read failed.");
+				}
 
 				pBuff[i] = (byte)((uiVal & 0x00ff0000) >> 16);
 				pBuff[i+1] = (byte)((uiVal & 0xff000000) >> 24);
@@ -193,7 +196,8 @@ namespace nsNorriRix.nsHardware.SupportHW
 				uiVal += (pBuff[i+2]);
 				uiVal += ((uint)pBuff[i+3] << 8);
 
-				PlxSerialEepromWriteByOffset(Handle, i, uiVal);
+				if (PlxSerialEepromWriteByOffset(Handle, i, uiVal) != RETURN_CODE.ApiSuccess)
+					throw new exPLXEEPROM("Serial EEPROM write failed.");
 			}
 		}
 		/// <summary>
