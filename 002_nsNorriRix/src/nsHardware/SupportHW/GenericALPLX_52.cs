@@ -254,7 +254,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 				case RETURN_CODE_52.ApiConfigAccessFailed: rt = RETURN_CODE.ApiConfigAccessFailed; break;
 				case RETURN_CODE_52.ApiDmaChannelInvalid: rt = RETURN_CODE.ApiDmaChannelInvalid; break;
 				case RETURN_CODE_52.ApiDmaChannelUnavailable: rt = RETURN_CODE.ApiDmaChannelUnavailable; break;
-				case RETURN_CODE_52.ApiDmaCommandInvalid: rt = RETURN_CODE.ApiDmaChannelInvalid; break;
+				case RETURN_CODE_52.ApiDmaCommandInvalid: rt = RETURN_CODE.ApiDmaCommandInvalid; break;
 				case RETURN_CODE_52.ApiDmaDone: rt = RETURN_CODE.ApiDmaDone; break;
 				case RETURN_CODE_52.ApiDmaInProgress: rt = RETURN_CODE.ApiDmaInProgress; break;
 				case RETURN_CODE_52.ApiDmaInvalidChannelPriority: rt = RETURN_CODE.ApiDmaInvalidChannelPriority; break;
@@ -429,7 +429,8 @@ namespace nsNorriRix.nsHardware.SupportHW
 			uint Val = 0;
 			for (short i =0; i< size;i += 4)
 			{
-				PlxPci_EepromReadByOffset(ref Device,i,(UIntPtr) (&Val));
+				if (PlxPci_EepromReadByOffset(ref Device,i,(UIntPtr) (&Val)) != RETURN_CODE_52.ApiSuccess)
+					throw new exPLXEEPROM("EEPROM read failed.");
 				pBuff[i] = (byte)((Val & 0x00FF0000) >> 16);
 				pBuff[i+1] = (byte)((Val & 0xFF000000) >> 24);
 				pBuff[i+2] = (byte)((Val & 0x000000FF));
@@ -451,7 +452,8 @@ namespace nsNorriRix.nsHardware.SupportHW
 					(((uint)pBuff[i+1]) << 24) +
 					(pBuff[i+2]) +
 					(((uint)pBuff[i+3])<< 8);
-				PlxPci_EepromWriteByOffset(ref Device,i,Val);
+				if (PlxPci_EepromWriteByOffset(ref Device,i,Val) != RETURN_CODE_52.ApiSuccess)
+					throw new exPLXEEPROM("EEPROM write failed.");
 			}
 		}
 
