@@ -275,7 +275,7 @@ namespace nsNorriRix.nsHardware.SupportHW
                 case RETURN_CODE_63.ApiConfigAccessFailed: retValue = RETURN_CODE.ApiConfigAccessFailed; break;
                 case RETURN_CODE_63.ApiDmaChannelInvalid: retValue = RETURN_CODE.ApiDmaChannelInvalid; break;
                 case RETURN_CODE_63.ApiDmaChannelUnavailable: retValue = RETURN_CODE.ApiDmaChannelUnavailable; break;
-                case RETURN_CODE_63.ApiDmaCommandInvalid: retValue = RETURN_CODE.ApiDmaChannelInvalid; break;
+                case RETURN_CODE_63.ApiDmaCommandInvalid: retValue = RETURN_CODE.ApiDmaCommandInvalid; break;
                 case RETURN_CODE_63.ApiDmaDone: retValue = RETURN_CODE.ApiDmaDone; break;
                 case RETURN_CODE_63.ApiDmaInProgress: retValue = RETURN_CODE.ApiDmaInProgress; break;
                 case RETURN_CODE_63.ApiDmaInvalidChannelPriority: retValue = RETURN_CODE.ApiDmaInvalidChannelPriority; break;
@@ -433,7 +433,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 
         /// <summary>
         /// Counts devices by searching with index 0, 1, 2 and so on until a search fails. For
-        /// example, if indices 0 to 2 succeed, index 3 fails and one of the three has ApiIndex 9,
+        /// example, if indices 0 to 2 succeed, index 3 fails and one of the three has ApiIndex 10,
         /// the result is 2.
         /// </summary>
         static public Int64 GetNumberofBoards()
@@ -466,9 +466,9 @@ namespace nsNorriRix.nsHardware.SupportHW
                     if (ret == RETURN_CODE.ApiSuccess)
                     {
                         i++;
-                        // The index still advances past a device with ApiIndex 9, but that device
+                        // The index still advances past a device with ApiIndex 10, but that device
                         // is left out of the count.
-                        if (key.ApiIndex != 9)
+                        if (key.ApiIndex != 10)
                             Count++;
                     }
                 }
@@ -508,7 +508,8 @@ namespace nsNorriRix.nsHardware.SupportHW
             // The offset steps by 4 from 0 to 252, so 64 words fill the 256-byte buffer.
             for (Int16 index = 0; index < size; index += 4)
             {
-                PlxPci_EepromReadByOffset(ref Device, index, (System.UIntPtr)(&i));
+                if (PlxPci_EepromReadByOffset(ref Device, index, (System.UIntPtr)(&i)) != RETURN_CODE_63.ApiSuccess)
+                    throw new exPLXEEPROM("EEPROM read failed.");
                 pBuff[index] = (byte)((i & 0xFF0000) >> 16);
                 pBuff[index + 1] = (byte)((i & 0xFF000000) >> 24);
                 pBuff[index + 2] = (byte)(i & 0xFF);
@@ -529,7 +530,8 @@ namespace nsNorriRix.nsHardware.SupportHW
                 i += ((uint)pBuff[index + 1]) << 24;
                 i += pBuff[index + 2];
                 i += ((uint)pBuff[index + 3]) << 8;
-                PlxPci_EepromWriteByOffset(ref Device, index, i);
+                if (PlxPci_EepromWriteByOffset(ref Device, index, i) != RETURN_CODE_63.ApiSuccess)
+                    throw new exPLXEEPROM("EEPROM write failed.");
             }
         }
 
