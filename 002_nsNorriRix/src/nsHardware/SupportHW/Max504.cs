@@ -83,7 +83,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 			if (chan > 0) throw new exInvalidChannel(chan);
 			if (State == eDACState.PoweredDown) throw new exDACPoweredDown();
 
-			if (Value != data)
+			if (Value != data || State == eDACState.Uninitlized)
 			{
 				Value = data;
 				while (RegDac.Busy) ;
