@@ -124,7 +124,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 				throw new exInvalidChannel(chan);
 			if (State[chan]==eDACState.PoweredDown)
 				throw new exDACPoweredDown();
-			if (Value[chan]!=data)
+			if ((Value[chan]!=data) || (State[chan]!=eDACState.Ready))
 			{
 				Value[chan] = data;
 				do {} while(RegDac.Busy);
