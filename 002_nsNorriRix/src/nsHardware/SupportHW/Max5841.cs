@@ -85,7 +85,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 		{
 			if (chan > 3) throw new exInvalidChannel(chan);
 			if (State[chan] == eDACState.PoweredDown) throw new exDACPoweredDown();
-			if (Value[chan] != data)
+			if (Value[chan] != data || State[chan] == eDACState.Uninitlized)
 			{
 				i2c.Data = this.addr;
 				if (!i2c.send_cmd(8)) throw new exMax5841("I2C Addressing of Max5841 address "+this.addr.ToString("X2")+" Failed");
