@@ -73,6 +73,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 					n = ALPLX52_8111.GetNumberofBoards();
 					for (ii = 0; ii < n; ii++)
 					{
+						iP = null;
 						try
 						{
 							iP = new ALPLX52_8111(ii);
@@ -92,9 +93,13 @@ namespace nsNorriRix.nsHardware.SupportHW
 								else
 									iP.Dispose();
 							}
+							else
+								iP.Dispose();
 						}
 						catch
 						{
+							if ((iP != null) && !object.ReferenceEquals(iP, P8111))
+								iP.Dispose();
 						}
 					}
 				}
@@ -108,9 +113,9 @@ namespace nsNorriRix.nsHardware.SupportHW
 					n = ALPLX63_8111.GetNumberofBoards();
 					for (ii = 0; ii < n; ii++)
 					{
+						ALPLX63_8111 iPA = null;
 						try
 						{
-							ALPLX63_8111 iPA;
 							iPA = new ALPLX63_8111(ii);
 							iEeprom = new EEPROM_AT25640(iPA);
 							n1 = iEeprom.SharedMemory;
@@ -128,9 +133,13 @@ namespace nsNorriRix.nsHardware.SupportHW
 								else
 									iPA.Dispose();
 							}
+							else
+								iPA.Dispose();
 						}
 						catch
 						{
+							if ((iPA != null) && !object.ReferenceEquals(iPA, P8111))
+								iPA.Dispose();
 						}
 					}
 				}
@@ -601,9 +610,15 @@ namespace nsNorriRix.nsHardware.SupportHW
 					if (!f.Exists)
 						throw new exRBFFile(f.FullName);
 					FileStream fs = new FileStream(f.FullName, FileMode.Open, FileAccess.Read);
-					m = new Byte[f.Length];
-					fs.Read(m, 0, (int) f.Length);
-					fs.Close();
+					try
+					{
+						m = new Byte[f.Length];
+						fs.Read(m, 0, (int) f.Length);
+					}
+					finally
+					{
+						fs.Close();
+					}
 
 				}
 				
