@@ -920,7 +920,7 @@ namespace nsNorriRix.nsHardware.nsAL1G
 			_GPRS5 = new TRegister(P, 0x13, eREG_SIZE.RBW_BYTE, 0x70, 4);
 			_GPRS4 = new TRegister(P, 0x13, eREG_SIZE.RBW_BYTE, 0x07, 0);
 			_GPRS7 = new TRegister(P, 0x14, eREG_SIZE.RBW_BYTE, 0x70, 4);
-			_GPRS6 = new TRegister(P, 0x15, eREG_SIZE.RBW_BYTE, 0x07, 0);
+			_GPRS6 = new TRegister(P, 0x14, eREG_SIZE.RBW_BYTE, 0x07, 0);
 
 			_FOLOFF = new TRegLong(P, 0x14);
 			_FOLLEN = new TRegLong(P, 0x18);
@@ -1021,7 +1021,7 @@ namespace nsNorriRix.nsHardware.nsAL1G
 			_BNCOUT = new TRegister(P, 0x9F, eREG_SIZE.RBW_BYTE, 0x30, 4);
 			_BNCPOL = new TRegister(P, 0x9F, eREG_SIZE.RBW_BYTE, 0x08, 3);
 			_BNCSRC = new TRegister(P, 0x9F, eREG_SIZE.RBW_BYTE, 0x07, 0);
-			_DACBUSY = new TRegister(P, 0x96, eREG_SIZE.RBW_BYTE, 0x80, 7);
+			_DACBUSY = new TRegister(P, 0x97, eREG_SIZE.RBW_BYTE, 0x80, 7);
 
 			_SMCCON = new TRegByte(P, 0xA0);
 			_SMCOUT = new TRegister(P, 0xA0, eREG_SIZE.RBW_BYTE, 0x30, 4);
