@@ -83,6 +83,10 @@ namespace nsNorriRix.nsHardware.nsAL212
 					DumpString=(i+1).ToString("X6")+": ";
 				}
 			}
+			if (length % 16 != 0)
+			{
+				Trace.WriteLine(DumpString, "Data Dump");
+			}
 		}
 
 		/// <summary>
@@ -2230,6 +2234,7 @@ namespace nsNorriRix.nsHardware.nsAL212
 		/// </summary>
 		public virtual void CollectRawData(byte[] data, int Amount)
 		{
+			bool acquired = false;
 			try
 			{
 				if (hardware.FPGA.registerMutex != null)
@@ -2238,6 +2243,7 @@ namespace nsNorriRix.nsHardware.nsAL212
 					{
 						throw new ApplicationException("Timeout Waiting for registerMutex");
 					}
+					acquired = true;
 				}
 				hardware.FPGA.DoDMATransferWithSize(data, Amount);
 				if (hardware.FPGA.registerMutex != null)
@@ -2247,7 +2253,7 @@ namespace nsNorriRix.nsHardware.nsAL212
 			}
 			catch
 			{
-				if (hardware.FPGA.registerMutex != null)
+				if (acquired && hardware.FPGA.registerMutex != null)
 				{
 					hardware.FPGA.registerMutex.Set();
 				}
