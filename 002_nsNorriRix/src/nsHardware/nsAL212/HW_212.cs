@@ -348,7 +348,7 @@ namespace nsNorriRix.nsHardware.nsAL212
             double oldgain = InitialGain;
             for (int i = 0; i < Gains.Length; i++)
             {
-                corrected[i] = (short)((Gains[i] - oldgain) * gscale + oldgain + .5);
+                corrected[i] = (short)Math.Max(gmin, Math.Min(gmax, (Gains[i] - oldgain) * gscale + oldgain + .5));
                 if (corrected[i] > gmax) corrected[i] = gmax;
                 if (corrected[i] < gmin) corrected[i] = gmin;
                 oldgain += (corrected[i] - oldgain) / gscale;
