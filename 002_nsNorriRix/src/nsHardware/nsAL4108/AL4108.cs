@@ -51,6 +51,8 @@ namespace nsNorriRix.nsHardware.nsAL4108
                     s = (i + 1).ToString("X6") + ": ";
                 }
             }
+            if ((length % 16) != 0)
+                Trace.WriteLine(s, "Data Dump");
         }
 
         public void DisplayLogLevels()
@@ -719,7 +721,8 @@ namespace nsNorriRix.nsHardware.nsAL4108
             }
 
 
-            if (ap.TriggerMode == eTriggerMode.BNC || ap.TriggerMode == eTriggerMode.BNC_Sync)
+            if (ap.TriggerMode == eTriggerMode.BNC || ap.TriggerMode == eTriggerMode.BNC_Sync ||
+                ap.TriggerMode == eTriggerMode.BNC_wSMC_Enable || ap.TriggerMode == eTriggerMode.BNC_QTRIGtoSMC)
             {
                 hardware.dacs["BNCTriggerRef"] = (UInt16)ap.BNCThreshold;
             }
