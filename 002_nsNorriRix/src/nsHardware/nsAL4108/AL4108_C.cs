@@ -9,7 +9,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
 
 		public AL4108_C() : this(0) { }
 		public AL4108_C(long BoardNumber) : this(BoardNumber, true) { }
-		public AL4108_C(long BoardNumber, bool LoadRBF) : base(BoardNumber, true) { }
+		public AL4108_C(long BoardNumber, bool LoadRBF) : base(BoardNumber, LoadRBF) { }
 
 		protected override void CreateHardware(long BoardNumber, bool LoadRBF)
 		{
