@@ -6,7 +6,7 @@ namespace nsNorriRix.nsHardware.nsAL500
 	public class AL500 : AL1G
 	{
 		public AL500(long BoardNumber) : this(BoardNumber, true){}
-		public AL500(long BoardNumber, bool LoadRBF) : base(BoardNumber, true)
+		public AL500(long BoardNumber, bool LoadRBF) : base(BoardNumber, LoadRBF)
 		{		}
 
 		protected override void CreateHardware(long BoardNumber, bool LoadRBF)
