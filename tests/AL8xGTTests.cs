@@ -56,6 +56,8 @@ public class AL8xGTTests
 		GateResultElement g = rs[1].GateResults.Single(x => x.Name == "G1");
 		Assert.True(g.PPF);
 		Assert.Equal(Enumerable.Range(g.Start, g.Length).Max(i => Boards.Sample(i, 100)), g.PPA >> 8);
+		ap.TriggerMode = AcqParams.eTriggerMode.InternalRepRate;     // the board's own repetition rate
+		AssertSampleFile(new AL8xGT(GT3, 2).CollectAcquisition(ap, 1)[0], 1, 38);
 	}
 
 	[Fact]
@@ -89,6 +91,10 @@ public class AL8xGTTests
 		AssertSampleFile(r[2], 1, 38);
 		for (int i = 0; i < 38; i++)
 			Assert.Equal(Boards.Sample(i, 100), r[3].GetWaveformSByte(1, r[3].Waveforms[1].FWDExtraSamplesAtStart + i));
+		a.StartCollection(full, 2);                                  // one trigger at a time: each result as long as its data
+		int[] n = Enumerable.Range(0, 3).Select(i => a.CollectFreeRunning(1)[0].Waveforms[1].NumDataPoints).ToArray();
+		a.StopCollection();
+		Assert.Equal(new[] { r[2].Waveforms[1].NumDataPoints, a.FullWFDownloadLength, r[2].Waveforms[1].NumDataPoints }, n);
 	}
 
 	[Fact]
@@ -149,7 +155,7 @@ public class AL8xGTTests
 		Assert.Contains("Brd  Temperature : 35 deg C", d);
 		Assert.Contains("+5 Volts bus Supply   4.99 Volts", d);       // the ADS7830 test A/Ds
 		Assert.Contains("Dual Channel", d);                          // the feature map of the user EEPROM
-		Assert.Contains("TDC Init      : True", d);                   // the TDC-GP2 answered at open
+		Assert.Contains("TDC Init      : False", d);                  // the stand-in measures no TDC range
 		a.board.DiagFunction(7);                                     // and answers again
 		Assert.Equal(hw.nsAL8xGT.LedColors.Green, a.board.hardware.FPGA.LED1);
 		Assert.DoesNotContain("Dual Channel", new AL8xGT(GT05, 1).Diagnostics);

@@ -605,6 +605,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
 				// thing since they cant access hardware directly in release mode.
 				switch (value) 
 				{
+					case eTriggerMode.InternalRepRate:
 					case eTriggerMode.Software:
 						hardware.FPGA.TRIGSRC    = 0;
 						hardware.FPGA.BNCSRC     = 0;
@@ -1739,7 +1740,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
 
             // The top byte of the marker holds the overrun count.
 
-			if (Result == null) 
+			if (Result == null || Result.Waveforms[0].Data.Length != Size) 
 			{
 				SetProfile(eProfileRegister.S1);
 				Result = BuildNewResult(ap, Size, NumGatesCache);
@@ -2916,6 +2917,8 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
                     dump = (line + 1).ToString("X6") + ": ";
                 }
             }
+            if (length % 16 != 0)
+                Trace.WriteLine(dump, "Data Dump");
 
         }
 
@@ -2940,6 +2943,8 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
                     dump = (line + 1).ToString("X6") + ": ";
                 }
             }
+            if (length % 16 != 0)
+                Trace.WriteLine(dump, "Data Dump");
 
         }
         /// <summary>
@@ -3136,6 +3141,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
             {
                 hardware.gp2.SetAutomaticMode(false);
                 hardware.FPGA.TDCCONTROL &= 0xFD;
+                throw;
             }
         }
         #endregion
