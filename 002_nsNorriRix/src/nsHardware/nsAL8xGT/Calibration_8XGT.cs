@@ -160,7 +160,8 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 
             // Starting acquisition is not quite synchronous, so we must delay to let this take effect
             TimeSpan t = new TimeSpan(50);
-            System.Threading.Thread.Sleep(t); 
+            System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+            while (sw.Elapsed < t) ;
             
             // Fire the trigger and start an acquisition
             board.hardware.FPGA.SWTRIG = 1;
