@@ -48,7 +48,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 		#region Helper Functions
 		int GetDacNumber (byte chan)
 		{
-			if (chan > 8 )
+			if (chan > 7 )
 				throw new exInvalidChannel(chan);
 			byte ret = 0;
 			if (chan < 4 )
