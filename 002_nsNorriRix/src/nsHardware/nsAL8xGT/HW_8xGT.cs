@@ -420,8 +420,6 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 				wdt++;
 			}
 
-			ProgramPLL(BoardStyle, RefFrequenceInHz);
-			locked			= FPGA.PLLSTATUS == 1;
 			if( locked == false )
 			{
 				//
@@ -585,7 +583,7 @@ namespace nsNorriRix.nsHardware.nsAL8xGT
 				throw new exHardware("<HW_8xGT> Memory Module 0 requires an updated software driver version.\n Version Type is " + spd_Memory0.Data[255].ToString());
 			}
 
-			if( (spd_Memory1.Data[255] == 0xFF) || ( spd_Memory0.Data[255] == 0x00) )
+			if( (spd_Memory1.Data[255] == 0xFF) || ( spd_Memory1.Data[255] == 0x00) )
 			{
 				throw new exHardware("<HW_8xGT> Invalid Memory Module 1.");
 			}
