@@ -121,8 +121,8 @@ namespace nsNorriRix.nsHardware.nsALDriver
                   switch (p.subSystemID)
                   {
                      // Values 1 to 5 and 0x0101 to 0x0105 map to the same speed grades, so 2 and
-                     // 0x0102 both give AL8xGT2. 0x1001 and 0x1101 both give AL8xGT10A, while 0
-                     // alone gives AL83G.
+                     // 0x0102 both give AL8xGT2. 0x1001 gives AL8xGT10A and 0x1101 gives
+                     // AL8xGTS10A, while 0 alone gives AL83G.
                      case 0:
                         boards[i].BoardType = eBoardType.AL83G;
                         break;
@@ -166,7 +166,7 @@ namespace nsNorriRix.nsHardware.nsALDriver
                         boards[i].BoardType = eBoardType.AL8xGT052A;
                         break;
                      case 0x1101:
-                        boards[i].BoardType = eBoardType.AL8xGT10A;
+                        boards[i].BoardType = eBoardType.AL8xGTS10A;
                         break;
                      case 0x1102:
                         boards[i].BoardType = eBoardType.AL8xGTS05A;
