@@ -107,9 +107,9 @@ namespace nsNorriRix.nsHardware.nsALShell
 
         private System.Threading.Thread TriggerSimulationThread = null;
         private byte[] cacheDMABuffer = new byte[0];
-        private bool triggerSimulating = false;
-        private uint requestedTriggers = 0;
-        private uint _trigCnt = 0;
+        private volatile bool triggerSimulating = false;
+        private volatile uint requestedTriggers = 0;
+        private volatile uint _trigCnt = 0;
 
         public uint TrigCnt
         {
@@ -302,7 +302,7 @@ namespace nsNorriRix.nsHardware.nsALShell
             }
             else if (LocalRange < -128)
             {
-                LocalRange = 128;
+                LocalRange = -128;
             }
 
             return LocalRange;
@@ -714,7 +714,7 @@ namespace nsNorriRix.nsHardware.nsALShell
             }
 
             // Build Result from Params and Data
-			if (Result == null)
+			if (Result == null || Result.Waveforms[0].Data.Length != WaveformLen)
 			{
 				Result = BuildNewResult(ap, WaveformLen, NumGatesCache);
 			}
@@ -927,6 +927,7 @@ namespace nsNorriRix.nsHardware.nsALShell
             }
             TriggerSimulationThread = new System.Threading.Thread(this.TriggerSimulator);
             TriggerSimulationThread.Name = "Trigger Simulator";
+            triggerSimulating = true;
             TriggerSimulationThread.Start();
             TimeSpan tssleep = new TimeSpan(50);
             System.Threading.Thread.Sleep(tssleep);
@@ -944,7 +945,7 @@ namespace nsNorriRix.nsHardware.nsALShell
         {
             if (this.tsMainTrace.TraceVerbose)
             {
-                int trigCnt = 0;
+                int trigCnt = (int)this._trigCnt;
                 int numProcessedTriggers = ValidAP.ProcessedTriggers;
                 int BoardCnt = trigCnt - numProcessedTriggers;
                 this.LogMessage(this.tsMainTrace.TraceVerbose, string.Format("numTriggers={0}", numTriggers),
@@ -1038,7 +1039,6 @@ namespace nsNorriRix.nsHardware.nsALShell
 
         private void TriggerSimulator()
         {
-            triggerSimulating = true;
             while (triggerSimulating)
             {
                 if (requestedTriggers > 0)
@@ -1102,13 +1102,13 @@ namespace nsNorriRix.nsHardware.nsALShell
 				data[MarkerDWordOffset + 0] = (byte)(0x00);
 
 				int ReturnFTIndex = MarkerDWordOffset + 4;
-				if (ap.isExtendedFormat)
+				if (ap.Processing.Enable && ap.isExtendedFormat)
 				{
 					ReturnFTIndex += 12;
 				}
-				ReturnFTIndex += 4 * 4;
+				ReturnFTIndex += ap.Processing.Enable ? 4 * 4 : 0;
 				ProcessingSetup pSetup = ap.Processing; // readonly ref
-				int pdarrayRank = pSetup.PeakDetectors.Length;
+				int pdarrayRank = ap.Processing.Enable ? pSetup.PeakDetectors.Length : 0;
 				for (int j0 = 0; j0 < pdarrayRank; j0++)
 				{
 					int PeakDetectorEnabledGates = pSetup.PeakDetectors[j0].NumberOfEnabledGates;
@@ -1243,6 +1243,10 @@ namespace nsNorriRix.nsHardware.nsALShell
                     sText = (i + 1).ToString("X6") + ": ";
                 }
             }
+            if (length % 16 != 0)
+            {
+                System.Diagnostics.Trace.WriteLine(sText, "Data Dump");
+            }
         }
 
         protected void LogDataBlock(byte[] data, int start, int length)
@@ -1263,6 +1267,10 @@ namespace nsNorriRix.nsHardware.nsALShell
                         System.Diagnostics.Trace.WriteLine(sText, "Data Dump");
                         sText = (i + 1).ToString("X6") + ": ";
                     }
+                }
+                if (length % 16 != 0)
+                {
+                    System.Diagnostics.Trace.WriteLine(sText, "Data Dump");
                 }
             }
         }
