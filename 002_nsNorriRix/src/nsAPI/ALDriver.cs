@@ -164,7 +164,7 @@ namespace nsNorriRix.nsAPI
 								boards[n].BoardType = eBoardType.AL8xGT052A; 
 								break;
 							case 0x1101:
-								boards[n].BoardType = eBoardType.AL8xGT10A; 
+								boards[n].BoardType = eBoardType.AL8xGTS10A; 
 								break;
 							case 0x1102:
 								boards[n].BoardType = eBoardType.AL8xGTS05A; 
