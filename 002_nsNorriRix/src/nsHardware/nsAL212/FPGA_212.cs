@@ -95,7 +95,7 @@ namespace nsNorriRix.nsHardware.nsAL212
             _GPRS5 = new TRegister(this.registerMutex, P, 19, eREG_SIZE.RBW_BYTE, 0x70, 4);
             _GPRS4 = new TRegister(this.registerMutex, P, 19, eREG_SIZE.RBW_BYTE, 0x07, 0);
             _GPRS7 = new TRegister(this.registerMutex, P, 20, eREG_SIZE.RBW_BYTE, 0x70, 4);
-            _GPRS6 = new TRegister(this.registerMutex, P, 21, eREG_SIZE.RBW_BYTE, 0x07, 0);
+            _GPRS6 = new TRegister(this.registerMutex, P, 20, eREG_SIZE.RBW_BYTE, 0x07, 0);
 
             _FOLOFF = new TRegLong(this.registerMutex, P, 20);
             _FOLLEN = new TRegLong(this.registerMutex, P, 24);
