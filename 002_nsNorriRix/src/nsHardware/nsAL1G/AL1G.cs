@@ -1046,7 +1046,8 @@ namespace nsNorriRix.nsHardware.nsAL1G
 			}
 
 			// Fix function for the Trigger
-			if (ap.TriggerMode == eTriggerMode.BNC || ap.TriggerMode == eTriggerMode.BNC_Sync)
+			if (ap.TriggerMode == eTriggerMode.BNC || ap.TriggerMode == eTriggerMode.BNC_Sync ||
+				ap.TriggerMode == eTriggerMode.BNC_wSMC_Enable || ap.TriggerMode == eTriggerMode.BNC_QTRIGtoSMC)
 				hardware.dacs["ThresholdTrigRef"] = (ushort) ap.BNCThreshold;
 			else if (ap.TriggerMode == eTriggerMode.Threshold)
 				hardware.dacs["ThresholdTrigRef"] = (ushort) ap.SignalThreshold;

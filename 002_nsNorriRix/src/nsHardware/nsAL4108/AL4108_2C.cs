@@ -109,7 +109,8 @@ namespace nsNorriRix.nsHardware.nsAL4108
 			hardware.FPGA.BADSRC = 2;
 			hardware.FPGA.DADSRC = 2;
 
-			if (ap.TriggerMode == eTriggerMode.BNC)
+			if (ap.TriggerMode == eTriggerMode.BNC || ap.TriggerMode == eTriggerMode.BNC_Sync ||
+				ap.TriggerMode == eTriggerMode.BNC_wSMC_Enable || ap.TriggerMode == eTriggerMode.BNC_QTRIGtoSMC)
 			{
 				hardware.dacs["BNCTriggerRef"] = (ushort)(ap.BNCThreshold);
 			}
