@@ -1477,7 +1477,8 @@ namespace nsNorriRix.nsHardware.nsAL1G
 			hardware.FPGA.AENABLE = 1;
 
 			TimeSpan ts = new TimeSpan(50);	// synthetic delay of 50 ticks
-			System.Threading.Thread.Sleep(ts);
+			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+			while (sw.Elapsed < ts) ;
 
 			if (ap.TriggerMode == eTriggerMode.InternalRepRate)
 			{

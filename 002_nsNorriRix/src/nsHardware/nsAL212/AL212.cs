@@ -2035,7 +2035,8 @@ namespace nsNorriRix.nsHardware.nsAL212
 			hardware.FPGA.AENABLE = 1; //Turn Acquisition on at this point
             
             System.TimeSpan ts = new TimeSpan(50);
-            System.Threading.Thread.Sleep(ts);
+            System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+            while (sw.Elapsed < ts) ;
 
 			return dataAp;
 		}

@@ -1339,7 +1339,8 @@ namespace nsNorriRix.nsHardware.nsAL4108
             hardware.FPGA.GENABLE = 1;
             hardware.FPGA.AENABLE = 1;
             System.TimeSpan TS = new System.TimeSpan(50);
-            System.Threading.Thread.Sleep(TS);
+            System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+            while (sw.Elapsed < TS) ;
 
             if (ValidAP.TriggerMode == eTriggerMode.BNC_wSMC_Enable)
                 hardware.FPGA.SMCSRC = 6;

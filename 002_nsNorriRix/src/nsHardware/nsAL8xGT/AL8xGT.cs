@@ -2004,7 +2004,8 @@ namespace nsNorriRix.nsHardware.nsAL8xGT {
 
 			// issue software trigger for internal reprate only
 			System.TimeSpan st = new TimeSpan(50);
-			System.Threading.Thread.Sleep(st);
+			System.Diagnostics.Stopwatch sw = System.Diagnostics.Stopwatch.StartNew();
+			while (sw.Elapsed < st) ;
 			if (ap.TriggerMode == eTriggerMode.InternalRepRate)
 			{
 				hardware.FPGA.SWTRIG = 1;
