@@ -86,6 +86,7 @@ namespace zaltaRel
 		protected override void Dispose( bool disposing )
 		{
 			collectStatus = false;
+			CollectFreeRunning = false;
 			if( disposing )
 			{
 				if (StatusThread != null)
@@ -300,6 +301,10 @@ namespace zaltaRel
 			MyName = board.BoardType + " SN:" + board.SerialNumber;
 			GateControl.BoardInfo = MyName;
 
+			if (StatusThread != null)
+			{
+				StatusThread.Abort();
+			}
 			StatusThread = new Thread(CollectStatus);
 			StatusThread.Name = MyName + " Status";
 			StatusThread.Priority = System.Threading.ThreadPriority.Lowest;

@@ -64,6 +64,7 @@ namespace zaltaRel
 		protected override void Dispose(bool disposing)
 		{
 			collectStatus = false;
+			CollectFreeRunning = false;
 			if (disposing && StatusThread != null)
 				StatusThread.Join();	// its board reads stop with the control
 			base.Dispose(disposing);
@@ -233,7 +234,8 @@ namespace zaltaRel
 			ap = (AcqParams_AL8xGT)acqControl.AcqParams;
 			MyName = board.BoardType + " SN:" + board.SerialNumber;
 			gateControl.BoardInfo = MyName;
-			StatusThread = StartThread(CollectStatus, "Status");
+			if (StatusThread == null || !StatusThread.IsAlive)
+				StatusThread = StartThread(CollectStatus, "Status");
 		}
 
 		private Thread StartThread(ThreadStart body, string what)
@@ -386,20 +388,20 @@ namespace zaltaRel
 
 		private void CollectStatus()
 		{
-			try
+			while (collectStatus)
 			{
-				while (collectStatus)
+				try
 				{
 					if (boardEnabled)
 					{
 						SetText(tbEncoderPosition, string.Format("{0:f3} cnts", board.EncCount));
 						SetText(tbTemp, string.Format("{0:f0} deg C", board.board.ADCTemperature));
 					}
-					Thread.Sleep(500);
 				}
-			}
-			catch
-			{
+				catch
+				{
+				}
+				Thread.Sleep(500);
 			}
 		}
 
