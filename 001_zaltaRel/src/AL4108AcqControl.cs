@@ -48,6 +48,16 @@ namespace zaltaRel
 			InitializeComponent();
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				foreach (TGC4108ProfileForm f in profileforms)
+					f.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		#region Layout
 		void InitializeComponent()
 		{
