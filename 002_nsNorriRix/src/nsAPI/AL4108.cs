@@ -154,7 +154,7 @@ namespace nsNorriRix.nsAPI
 		/// </summary>
 		protected double GetSampRate(int d)
 		{
-			return (double) (BaseRate / (d + 1));
+			return (double)BaseRate / (d + 1);
 		}
 
 		/// <summary> Given a Float Sample Rate
@@ -319,13 +319,13 @@ namespace nsNorriRix.nsAPI
 		/// </summary>
 		public AcqResult[] CollectAcquisition(AcqParams_AL4108 ap, int NumTriggers)
 		{
+			if(Collecting)
+			{
+				throw new exAPI("Already Collecting, Can't start another collection.");
+			}
+
 			try
 			{
-				if(Collecting)
-				{
-					throw new exAPI("Already Collecting, Can't start another collection.");
-				}
-
 				Collecting	= true;
 
 				m_AP		= ap;
@@ -756,8 +756,11 @@ namespace nsNorriRix.nsAPI
 				{
 					if(rval.EndingOffset + 2 < start)
 					{
-						start		= start - rval.EndingOffset;
-						if(j < rval.Gates.Length) return rval;
+						if(j < rval.Gates.Length)
+						{
+							start		= start - rval.EndingOffset;
+							return rval;
+						}
 					}
 				}
 			}
