@@ -279,7 +279,7 @@ namespace nsNorriRix.nsAPI
 
 				if (!r.NegEdgeFound && !r.PosEdgeFound)
 				{
-					r.FollowerTime.us = (start/MSPS)-refAdjustTime;
+					r.FollowerTime.us = (start/MSPS)+refAdjustTime;
 				}
 			}
 			else
