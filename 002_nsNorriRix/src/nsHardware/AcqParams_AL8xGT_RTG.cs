@@ -27,7 +27,7 @@ namespace nsNorriRix.nsHardware
         public AcqParams_AL8xGT_RTG(AcqParams_AL8xGT_RTG ap)
             : base ( (AcqParams_AL8xGT) ap)
         {
-            _RTG_Processing = ap.RTG_Processing;
+            _RTG_Processing = new RTG_ProcessingSetup(ap.RTG_Processing);
             Processing = _RTG_Processing;
         }
 

@@ -138,6 +138,7 @@ namespace nsNorriRix.nsHardware
 			TOFRE=r.TOFRE;
 			FEF=r.FEF;
 			TOFFE=r.TOFFE;
+			Channel=r.Channel;
 			Name=r.Name;
 			ParentName=r.ParentName;
 			Enabled=r.Enabled;
