@@ -591,6 +591,7 @@ namespace zaltaRel {
             string Key = string.Format("{0} {1} {2} {3} {4} {5} {6} {7} {8}", MyScopeDisplayStartTimeInSeconds, MyScopeDisplayLengthInSeconds,
                 MyScopeMinimumVoltage, MyScopeMaximumVoltage, this.Width, this.Height, MyDisplayMode, MyDisplayChannel, MyScopeMode);
             if (PersistBuffer == null || Key != PersistKey) {
+                if (PersistBuffer != null) PersistBuffer.Dispose();
                 PersistBuffer = new Bitmap(Math.Max(1, this.Width), Math.Max(1, this.Height));
                 using (Graphics PG = Graphics.FromImage(PersistBuffer)) PG.Clear(MyScopeBackgroundColor);
                 PersistKey = Key;
