@@ -285,3 +285,26 @@ public class ControlsTests : IDisposable
 		Assert.Equal(0.25m, Shot().MaxVoltage);	// the loaded range reaches the acquisition
 	}
 }
+
+// Parts of the controls on their own.
+public class ControlPartsTests
+{
+	[Fact]	// a waveform's own XML loads back its samples
+	public void WaveformXmlKeepsItsSamples()
+	{
+		ALWaveform w = new ALWaveform(new short[] { 1, -2, 300, -32768 }, 0.000001m, 1m, 100000000m);
+		Assert.Equal(w.WaveformData, new ALWaveform(w.ToXML()).WaveformData);
+	}
+
+	[Fact]	// two profile points at the same time: a step, then the ramp
+	public void TgcProfileWithTwoPointsAtTheSameTimeIsComputed()
+	{
+		using (TGC4108ProfileForm p = new TGC4108ProfileForm())
+		{
+			p.FromXML("<TGCProfile><add key=\"enable0\" value=\"True\" /><add key=\"time0\" value=\"0.1\" /><add key=\"gain0\" value=\"500\" />"
+				+ "<add key=\"enable1\" value=\"True\" /><add key=\"time1\" value=\"0.1\" /><add key=\"gain1\" value=\"800\" />"
+				+ "<add key=\"enable2\" value=\"True\" /><add key=\"time2\" value=\"0.2\" /><add key=\"gain2\" value=\"1000\" /></TGCProfile>");
+			Assert.Equal(new[] { 500m, 800m, 840m, 880m, 920m, 1000m }, p.Profile);
+		}
+	}
+}
