@@ -68,7 +68,7 @@ namespace nsNorriRix.nsHardware.SupportHW
                     return RETURN_CODE.ApiDmaChannelUnavailable;
 
                 case RETURN_CODE_63.ApiDmaCommandInvalid:
-                    return RETURN_CODE.ApiDmaChannelInvalid;
+                    return RETURN_CODE.ApiDmaCommandInvalid;
 
                 case RETURN_CODE_63.ApiDmaDone:
                     return RETURN_CODE.ApiDmaDone;
