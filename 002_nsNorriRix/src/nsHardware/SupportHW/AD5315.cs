@@ -211,7 +211,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 				throw new exInvalidChannel(chan);
 			if (State[chan]==eDACState.PoweredDown)
 				throw new exDACPoweredDown();
-			if (Value[chan]!=data)
+			if ((Value[chan]!=data) || (State[chan]==eDACState.Uninitlized))
 			{
 				i2c.Data = addr;
 				if (!i2c.send_cmd(I2C_START))

@@ -72,7 +72,7 @@ namespace nsNorriRix.nsHardware.SupportHW
                 throw new exInvalidChannel(chan);
             if (State[chan] == eDACState.PoweredDown)
                 throw new exDACPoweredDown();
-            if (Value[chan] != data)
+            if (Value[chan] != data || State[chan] == eDACState.Uninitlized)
             {
                 Value[chan] = data;
                 
@@ -210,7 +210,7 @@ namespace nsNorriRix.nsHardware.SupportHW
                 throw new exInvalidChannel(chan);
             if (State[chan] == eDACState.PoweredDown)
                 throw new exDACPoweredDown();
-            if (Value[chan] != data)
+            if (Value[chan] != data || State[chan] == eDACState.Uninitlized)
             {
                 Value[chan] = data;
                                
