@@ -57,8 +57,14 @@ namespace zaltaRel
 				doc.XmlResolver = null;
 				XmlTextReader reader = new XmlTextReader(cfgFile);
 				reader.XmlResolver = null;
-				doc.Load(reader);
-				reader.Close();
+				try
+				{
+					doc.Load(reader);
+				}
+				finally
+				{
+					reader.Close();
+				}
 
 				// Read in the configuration file
 				XmlNodeList list = doc.GetElementsByTagName(nodeName);
