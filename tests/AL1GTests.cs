@@ -31,14 +31,14 @@ public class AL1GTests
 		return ap;
 	}
 
-	[Fact]	// A1
+	[Fact]
 	public void DriverReportsTheKinds()
 	{
 		Assert.Equal(new[] { eBoardType.AL1G, eBoardType.AL1G, eBoardType.AL500 },
 			new[] { 1001, 1004, 5001 }.Select(s => Boards.Driver.boards[Boards.Index(s)].BoardType).ToArray());
 	}
 
-	[Theory]	// A2, A15
+	[Theory]
 	[InlineData("AL1G", 1001, "AL81G", 258)]
 	[InlineData("AL1G_D", 1001, "AL81G", 258)]
 	[InlineData("AL500", 5001, "AL500", 255)]
@@ -64,7 +64,7 @@ public class AL1GTests
 		Assert.Contains("LinearGates", Assert.Throws<exHardware>(() => new AL81G_LG(Boards.Index(1001))).Message);
 	}
 
-	[Fact]	// A3
+	[Fact]
 	public void CollectAcquisitionReturnsTheWaveformWithSoftwareGateResults()
 	{
 		AcqParams_AL1G ap = Params(new AcqParams_AL1G(), 1000.0);
@@ -79,7 +79,7 @@ public class AL1GTests
 		Assert.Equal(new[] { 95 * 256 + 128, -88 * 256 + 128 }, new int[] { g.PPA, g.NPA });	// the first period's peaks
 	}
 
-	[Fact]	// A4
+	[Fact]
 	public void StreamsWithFullWaveformDownloads()
 	{
 		AL1G a = Board("AL500", 5001);
@@ -104,7 +104,7 @@ public class AL1GTests
 			Assert.Equal((int)Math.Round((Boards.Sample(i - 1, 100) + Boards.Sample(i, 100)) / 2.0), f.GetWaveformSByte(0, i));
 	}
 
-	[Fact]	// A8
+	[Fact]
 	public void EncoderSettingsAndDigitalIOReachTheBoard()
 	{
 		AL1G a = Board("AL1G", 1001);
@@ -139,7 +139,7 @@ public class AL1GTests
 		Assert.Equal((byte)eReference.FSF1, f.GPRS7);	// the peak detector after the NGPR = 7 others follows F
 	}
 
-	[Fact]	// A16
+	[Fact]
 	public void EepromsKeepWhatIsWritten()
 	{
 		nsNorriRix.nsHardware.nsAL1G.AL1G hw = Board("AL1G_D", 1001).board;
@@ -154,7 +154,7 @@ public class AL1GTests
 		bus.Dispose();
 	}
 
-	[Fact]	// U3, U4: the AL1G tab as AcqMultiControl builds it
+	[Fact]	// the AL1G tab as AcqMultiControl builds it
 	public void TabEditsTheParametersAndShowsTheWaveform()
 	{
 		AL1G a = Board("AL1G", 1001);

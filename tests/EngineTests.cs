@@ -6,7 +6,7 @@ using nsNorriRix.nsAPI;
 using zaltaRel;
 using Xunit;
 
-// U1: the controls' engine (AcqControllerBase) as the panel's Collect N runs it, on a stand-in board
+// The controls' engine (AcqControllerBase) as the panel's Collect N runs it, on a stand-in board
 // of each family, in the tabs' default trigger mode (Auto-Software).
 public class EngineTests
 {

@@ -2,7 +2,7 @@ using System;
 using nsNorriRix.nsAPI;
 using Xunit;
 
-// A12 and A5: the simulated board through nsAPI, as a caller uses it.
+// The simulated board through nsAPI, as a caller uses it.
 public class ShellTests
 {
 	static AcqParams_ALShell Params(WFParams_ALShell.WFType type, uint burst)

@@ -1,7 +1,7 @@
 using nsNorriRix.nsAPI;
 using Xunit;
 
-// A11: the physical units.
+// The physical units.
 public class UnitsTests
 {
 	[Fact]

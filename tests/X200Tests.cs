@@ -32,7 +32,7 @@ public class X200Tests
 		AssertSamples(r.Waveforms[0].NumDataPoints, i => amplitude > 127 ? r.GetWaveformShort(0, i) : r.GetWaveformSByte(0, i), amplitude);
 	}
 
-	[Fact]	// A1
+	[Fact]
 	public void DriverListsTheBoardsWithTheirKindsAndSerialNumbers()
 	{
 		ALBoardDesc[] b = Boards.Driver.boards;
@@ -41,7 +41,7 @@ public class X200Tests
 		Assert.Equal(eBoardType.AL8200, b[Boards.Index(8200)].BoardType);
 	}
 
-	[Theory]	// A2: revision 2 (RevB, 250 MHz) and revision 1 (its PLL link test, 200 MHz)
+	[Theory]	// revision 2 (RevB, 250 MHz) and revision 1 (its PLL link test, 200 MHz)
 	[InlineData(2120, "AL12250", 250)]
 	[InlineData(2110, "AL12200", 200)]
 	public void OpenReadsIdentityCapabilitiesAndDiagnostics(int serial, string type, int baseRate)
@@ -55,13 +55,13 @@ public class X200Tests
 		Assert.StartsWith("000: ", a.DumpFPGARegs);
 	}
 
-	[Fact]	// A2: the FPGA class checks the device id
+	[Fact]	// the FPGA class checks the device id
 	public void OpeningABoardOfAnotherKindThrows()
 	{
 		Assert.Contains("does not match an AL212", Assert.Throws<nsNorriRix.nsHardware.exHardware>(() => Open(8200)).Message);
 	}
 
-	[Fact]	// A15
+	[Fact]
 	public void TestAdReadsTheSuppliesWithinTheirLimits()
 	{
 		AL212 a = Open(2120);
@@ -73,7 +73,7 @@ public class X200Tests
 		Assert.Throws<nsNorriRix.nsHardware.exHardware>(() => hw.ReadTestAD(16));
 	}
 
-	[Fact]	// A3, A5: software averaging and peak detection on the sample waveform
+	[Fact]	// software averaging and peak detection on the sample waveform
 	public void CollectAcquisitionReturnsTheWaveformAndGateResultsComputedFromIt()
 	{
 		AcqParams_AL212 ap = Window(new AcqParams_AL212(), 4.0);
@@ -96,7 +96,7 @@ public class X200Tests
 			Assert.Equal((int)Math.Round((v(i - 1) + v(i)) / 2.0), f.GetWaveformShort(0, i));
 	}
 
-	[Fact]	// A2, A3 on the 8-bit AL8200, without averaging (the board's own results)
+	[Fact]	// the 8-bit AL8200, without averaging (the board's own results)
 	public void AL8200CollectsItsEightBitSamples()
 	{
 		AL8200 a = new AL8200(Boards.Index(8200));
@@ -105,7 +105,7 @@ public class X200Tests
 		AssertSamples(a.CollectAcquisition(Window(new AcqParams_AL8200(), 4.0), 1)[0], 100);
 	}
 
-	[Fact]	// A4, A15 trigger counter
+	[Fact]	// trigger counter
 	public void StreamingDeliversAFramePerSoftwareTriggerAndEveryNthTheWholeAcquisition()
 	{
 		AL212 a = Open(2120);
@@ -123,7 +123,7 @@ public class X200Tests
 		a.StopCollection();
 	}
 
-	[Theory]	// A7: the primary profile, and with RevB_DualProfile the secondary one after it
+	[Theory]	// the primary profile, and with RevB_DualProfile the secondary one after it
 	[InlineData(false)]
 	[InlineData(true)]
 	public void TgcProfilesAreProgrammed(bool dual)
@@ -143,7 +143,7 @@ public class X200Tests
 		Assert.Equal(16383 - a.board.CalcInputRange(false, false, (short)(dual ? 2000 : 1000)), (int)(f.TGCAPVALUE >> 2 & 0x3FFF));
 	}
 
-	[Fact]	// A8
+	[Fact]
 	public void EncoderSettingsAndDigitalIOReachTheBoard()
 	{
 		AL212 a = Open(2120);
@@ -167,7 +167,7 @@ public class X200Tests
 		Assert.Equal(0x40, f.ReadByte(32) & 0x40);	// ENCCLRCNT
 	}
 
-	[Fact]	// A13
+	[Fact]
 	public void AnalogueGateVariantProgramsItsGatesAndCollects()
 	{
 		nsAG_Assembly.AL8200_AG a = new nsAG_Assembly.AL8200_AG(Boards.Index(8200));
@@ -185,7 +185,7 @@ public class X200Tests
 			f.AG0_LENGTH, f.AG0_SCALE, f.AG1_ENABLE, f.AG1_FOLLOW, f.AG1_START, f.AG_AGRECTIFICATION });
 	}
 
-	[Fact]	// A16: PCI EEPROM identity and OEM number, user EEPROM feature map (which sets the base rate)
+	[Fact]	// PCI EEPROM identity and OEM number, user EEPROM feature map (which sets the base rate)
 	public void EepromsKeepTheOemNumberAndTheFeatureMap()
 	{
 		AL212 a = Open(2121);
@@ -209,7 +209,7 @@ public class X200Tests
 		Assert.Equal(250, Open(2121).GetCapabilities.SampleRates[0].MHz);
 	}
 
-	[Fact]	// A17: AL.NET.config in the working folder names the image, else the embedded one loads
+	[Fact]	// AL.NET.config in the working folder names the image, else the embedded one loads
 	public void FpgaImageComesFromTheFileThatALNetConfigNames()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "x200-config-" + Guid.NewGuid()), cwd = Environment.CurrentDirectory;
@@ -230,7 +230,7 @@ public class X200Tests
 		finally { Environment.CurrentDirectory = cwd; Directory.Delete(dir, true); }
 	}
 
-	[Fact]	// U3, U4, U5: the AL212 tab as AcqMultiControl builds it
+	[Fact]	// the AL212 tab as AcqMultiControl builds it
 	public void X200TabEditsTheParametersDrawsATgcProfileAndShowsTheWaveform()
 	{
 		AL212 a = Open(2120);

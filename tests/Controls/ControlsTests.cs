@@ -8,7 +8,7 @@ using nsNorriRix.nsAPI;
 using zaltaRel;
 using Xunit;
 
-// U1-U9: the controls as the controls example (MainForm) joins them, on the simulated board that its
+// The controls as the controls example (MainForm) joins them, on the simulated board that its
 // ALN_Controls_Config.xml (UseShell=1) adds. In a process of their own: there the stand-in of
 // stubs/plx offers no board, so the simulated board has the only tab.
 public class ControlsTests : IDisposable
