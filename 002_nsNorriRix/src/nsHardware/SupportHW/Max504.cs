@@ -20,7 +20,7 @@ namespace nsNorriRix.nsHardware.SupportHW
 			this.RegDac	= RegDac;
 			this.Value  = 0;
 			SettleTimes = new int[1];
-			SettleTimes[0] = 80000;  //in ns
+			SettleTimes[0] = 80000;  //in us
 		}//	Max504
 
 		public void		SetSettleTime(byte chan, int value)
