@@ -1,5 +1,5 @@
 // Stand-in for the Exocortex.DSP library (outside code that can't be had): only the members
-// that 001_zaltaRel calls. The complex numbers that ComplexMath works on.
+// that zaltaRel calls. The complex numbers that ComplexMath works on.
 namespace Exocortex.DSP
 {
 	public struct Complex
