@@ -33,14 +33,14 @@ namespace nsAG_Assembly
 
 		public AcqParams_AL8200_AG(AcqParams_AL8200_AG ap) : base(ap) 
 		{		
-			AnalogueFSF = ap.AnalogueFSF;
+			AnalogueFSF = new nsAG_Assembly_ALN.AG_GateSetup(ap.AnalogueFSF);
 			// The new array takes the source's length, so a copy keeps however many gates the
 			// source holds rather than resetting to two.
 			AnalogueGates = new nsAG_Assembly_ALN.AG_GateSetup[ap.AnalogueGates.Length];
 
 			for (int ii = 0; ii < AnalogueGates.Length; ii++) 
 			{
-				AnalogueGates[ii] = ap.AnalogueGates[ii];
+				AnalogueGates[ii] = new nsAG_Assembly_ALN.AG_GateSetup(ap.AnalogueGates[ii]);
 			}
 			AGRectification = ap.AGRectification;
 			WFRectification = ap.WFRectification;

@@ -27,9 +27,9 @@ namespace nsAG_Assembly_ALN
 		/// <param name="ap"></param>
 		public AcqParams_AL8200_AG (AcqParams_AL8200_AG ap) : base (ap) {
 
-			AnalogueFSF = ap.AnalogueFSF;
+			AnalogueFSF = new AG_GateSetup (ap.AnalogueFSF);
 			AnalogueGates = new AG_GateSetup [ap.AnalogueGates.Length];
-			for (int i = 0; i < AnalogueGates.Length; i++) AnalogueGates[i] = ap.AnalogueGates[i];
+			for (int i = 0; i < AnalogueGates.Length; i++) AnalogueGates[i] = new AG_GateSetup (ap.AnalogueGates[i]);
 			AGRectification = ap.AGRectification;
 			WFRectification = ap.WFRectification;
 			WaveformBinaryMode = ap.WaveformBinaryMode;
