@@ -119,6 +119,9 @@ public class AL1GTests
 		nsNorriRix.nsHardware.nsAL1G.FPGA_1G f = a.board.hardware.FPGA;
 		Assert.Equal(new long[] { 4, -10, 900, 1, 1, 1 }, new long[] { f.ENCINC, (int)f.ENCLLP, f.ENCULP, f.ENCSDMODE, f.ENCCWMODE, f.ENCHIDIR });
 		Assert.Equal(0x5A, a.EncData);
+		f.WriteByte(0x20, 0);
+		f.ENCCP = 0;	// a zero position clears the count
+		Assert.Equal(0x40, f.ReadByte(0x20) & 0x40);
 		a.SetDigitalIO(0xC3, false, true);
 		Assert.Equal(0xC3, a.GetDigitalIO(0));
 		Assert.Equal(new byte[] { 0, 1 }, new[] { f.ENCHIDIR, f.ENCLOWDIR });

@@ -135,6 +135,9 @@ public class AL4108Tests
 		Assert.Equal(new object[] { 4, 4, 1, 1, 0, 0, 1 }, new object[] { (int)f.TRIGSRC, (int)f.TCRSRC, (int)f.TCRLE1E,
 			(int)f.TLE1BMASK, (int)f.TLE1CMASK, (int)f.TLE1CPOL, (int)f.TLE1DPOL });
 		Assert.Equal(new object[] { 1, 0, 7, 300, -20 }, new object[] { (int)f.ENCSDMODE, (int)f.ENCCWMODE, (int)f.ENCINC, (int)f.ENCULP, (int)f.ENCLLP });
+		f.WriteByte(0x20, 0);
+		f.ENCCP = 0;	// a zero position clears the count
+		Assert.Equal(0x40, f.ReadByte(0x20) & 0x40);
 		a.SetDigitalIO(0x1234, true, false);
 		Assert.Equal(new object[] { (ushort)0x1234, 0x1234, 1, 0 }, new object[] { a.GetDigitalIO(0), a.EncData, (int)f.ENCHIDIR, (int)f.ENCLOWDIR });
 	}

@@ -524,7 +524,7 @@ namespace nsNorriRix.nsHardware.nsAL1G
 			get { _ENCREAD.Set(1); return _ENCCP.Get(); }
 			set {
 				if (value == 0)
-					_ENCCLRCNT.Set(value);
+					_ENCCLRCNT.Set(1);
 				else
 					throw new exFPGARegister("Encoder Current Position Register can only be set to zero");
 			}

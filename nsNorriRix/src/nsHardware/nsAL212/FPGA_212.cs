@@ -1598,7 +1598,7 @@ namespace nsNorriRix.nsHardware.nsAL212
             set
             {
                 if (value == 0)
-                    _ENCCLRCNT.Set(value);
+                    _ENCCLRCNT.Set(1);
                 else
                     throw new exFPGARegister("Encoder Current Position Register can only be set to zero");
             }

@@ -1235,7 +1235,7 @@ namespace nsNorriRix.nsHardware.nsAL4108
             }
             set 
             {
-                if( value == 0) _ENCCLRCNT.Set( (uint) value );
+                if( value == 0) _ENCCLRCNT.Set( 1 );
                 else throw new exFPGARegister( "Encoder Current Position Register can only be set to zero" );
             }
         }
