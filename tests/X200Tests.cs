@@ -165,6 +165,11 @@ public class X200Tests
 		Assert.Equal(123, a.EncCount);
 		a.ClearEncCount();
 		Assert.Equal(0x40, f.ReadByte(32) & 0x40);	// ENCCLRCNT
+		f.WriteByte(32, 0);
+		f.ENCCP = 0;	// a zero position clears the count too
+		Assert.Equal(0x40, f.ReadByte(32) & 0x40);
+		f.TCRSRC = 1;
+		Assert.Equal(1, f.TCRSRC);
 	}
 
 	[Fact]
@@ -178,6 +183,11 @@ public class X200Tests
 		ap.AnalogueGates[0] = new nsAG_Assembly_ALN.AG_GateSetup { enable = true, gateStart = 100, gateLength = 200 };
 		ap.AnalogueGates[1] = new nsAG_Assembly_ALN.AG_GateSetup { followFSF = true, gateStart = 10 };
 		ap.AGRectification = nsAG_Assembly.eAG_Rectification.FullWave;
+		nsAG_Assembly.AcqParams_AL8200_AG copy = (nsAG_Assembly.AcqParams_AL8200_AG)ap.Clone();
+		copy.AnalogueFSF.gateStart = copy.AnalogueGates[0].gateStart = 0;	// a copy's gates are its own
+		nsAG_Assembly_ALN.AcqParams_AL8200_AG hw = new nsAG_Assembly_ALN.AcqParams_AL8200_AG(a.board);
+		((nsAG_Assembly_ALN.AcqParams_AL8200_AG)hw.Clone()).AnalogueGates[1].gateStart = 9;
+		Assert.Equal(0, hw.AnalogueGates[1].gateStart);
 		AssertSamples(a.CollectAcquisition(ap, 1)[0], 100);
 		nsAG_Assembly_ALN.FPGA_8200_AG f = ((nsAG_Assembly_ALN.AL8200_AG)a.board).hardware_8200_AG.AL8200_FPGA_AG;
 		Assert.Equal(38u, f.FOLAGOFF);

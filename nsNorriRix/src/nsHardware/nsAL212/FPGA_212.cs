@@ -210,7 +210,7 @@ namespace nsNorriRix.nsHardware.nsAL212
             _TCRLE1E = new TRegister(this.registerMutex, P, 176, eREG_SIZE.RBW_BYTE, 0x20, 5);
             _TCRLE2E = new TRegister(this.registerMutex, P, 176, eREG_SIZE.RBW_BYTE, 0x10, 4);
             _TCRPOL = new TRegister(this.registerMutex, P, 176, eREG_SIZE.RBW_BYTE, 0x08, 3);
-            _TCRSRC = new TRegister(this.registerMutex, P, 176, eREG_SIZE.RBW_BYTE, 0x00, 0);
+            _TCRSRC = new TRegister(this.registerMutex, P, 176, eREG_SIZE.RBW_BYTE, 0x07, 0);
 
             _ETSRATE = new TRegByte(this.registerMutex, P, 188);
             _ETSINC = new TRegByte(this.registerMutex, P, 189);
@@ -3311,11 +3311,11 @@ namespace nsNorriRix.nsHardware.nsAL212
 
                 // Write ACK/NAK
                 if((command & 0x02)!=0)
-                {    // send nak
+                {    // send ack: drive the line low
                     Drive_W.Set(1);
                 }
                 else
-                {   // send ack
+                {   // send nak: release the line
                     Drive_W.Set(0);
                 }
                 
