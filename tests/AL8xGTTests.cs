@@ -144,6 +144,8 @@ public class AL8xGTTests
 		Assert.Equal(hw.nsAL8xGT.LedColors.Black, a.board.hardware.FPGA.LED1);
 		a.SetProfileRegister(hw.nsAL8xGT.eProfileRegister.APIDone);
 		Assert.Equal((byte)hw.nsAL8xGT.eProfileRegister.APIDone, a.board.hardware.FPGA.PROFILE);
+		a.board.hardware.FPGA.WriteByte(209, 0x10);	// B's trigger lock; A's is unlocked
+		Assert.Equal(new[] { 0, 1 }, new int[] { a.board.hardware.FPGA.ATRIGLOCK, a.board.hardware.FPGA.BTRIGLOCK });
 	}
 
 	[Fact]

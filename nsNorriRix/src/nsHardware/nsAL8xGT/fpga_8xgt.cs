@@ -3099,7 +3099,9 @@ namespace nsNorriRix
      _DEMUX = new TRegByte(P,209); 
      _MEMORYLOCK = new TRegister(P,209,eREG_SIZE.RBW_BYTE,0x80,7); 
      _DEMUXSTATUS = new TRegister(P,209,eREG_SIZE.RBW_BYTE,0x60,5); 
+     _BTRIGLOCK = new TRegister(P,209,eREG_SIZE.RBW_BYTE,0x10,4); 
      _BDATALOCK = new TRegister(P,209,eREG_SIZE.RBW_BYTE,0x08,3); 
+     _ATRIGLOCK = new TRegister(P,209,eREG_SIZE.RBW_BYTE,0x04,2); 
      _ADATALOCK = new TRegister(P,209,eREG_SIZE.RBW_BYTE,0x02,1); 
 
      _PLLD = new TReg3Byte(P,212);
