@@ -307,4 +307,15 @@ public class ControlPartsTests
 			Assert.Equal(new[] { 500m, 800m, 840m, 880m, 920m, 1000m }, p.Profile);
 		}
 	}
+
+	[Fact]	// a file's section is saved under its own name; a missing section gives an empty one
+	public void ConfigSavesUnderItsSectionName()
+	{
+		string file = Path.GetTempFileName();
+		File.WriteAllText(file, "<BoardNumbers><add key=\"UseShell\" value=\"2\" /></BoardNumbers>");
+		new Config(file, "BoardNumbers").Save();
+		Assert.Equal("2", new Config(file, "BoardNumbers")["UseShell"]);
+		Assert.Equal("<Other />", new Config(file, "Other").ToXML());
+		File.Delete(file);
+	}
 }

@@ -91,9 +91,10 @@ namespace zaltaRel
 		{
 			// create the XML document that contains the settings
 			XmlDocument doc = new XmlDocument();
-			XmlElement root = doc.CreateElement("Settings");
+			XmlElement root = doc.CreateElement(nodeName);
 			doc.AppendChild(root);
 
+			if (settings != null)
 			foreach (System.Collections.DictionaryEntry o in settings)
 			{
 				XmlElement add = doc.CreateElement("add");
@@ -124,6 +125,7 @@ namespace zaltaRel
 			XmlElement root = doc.CreateElement(nodeName);
 			doc.AppendChild(root);
 
+			if (settings != null)
 			foreach (System.Collections.DictionaryEntry o in settings)
 			{
 				XmlElement add = doc.CreateElement("add");
