@@ -45,6 +45,22 @@ public class EngineTests
 		Assert.Equal(new[] { 3, 3, 3, 3 }, points);
 	}
 
+	[Fact]	// hardware events carry the board's results
+	public void HardwareEventsCarryTheResults()
+	{
+		AcqControllerBase engine = Engine(new[] { 41080 });
+		engine.HardwareEvents = true;
+		int points = 0;
+		bool done = false;
+		engine.dataEventHW += delegate(int b, nsNorriRix.nsHardware.Result[] r, uint t, uint m) { points += r.Length; return true; };
+		engine.CollectDoneEvent += delegate { done = true; };
+		engine.AcqParams[0].AddGate("ABS", new Time(0.0), new Time(1.0), 0, "ABS", eEdgeMode.Rising, 0, false);
+		engine.AsyncCollectData(3, 1);
+		for (int i = 0; i < 200 && !done; i++)
+			Thread.Sleep(50);
+		Assert.Equal(3, points);
+	}
+
 	[Fact]	// Collect N again while one runs: the done event reports the error
 	public void SecondCollectNWhileOneRunsIsReportedAsAnError()
 	{

@@ -41,7 +41,11 @@ namespace zaltaRel {
 					if (OKtoContinue) {
 						nsNorriRix.nsHardware.Result[] r = null;
 						nsNorriRix.nsAPI.AcqResult[] a = null;
-						a = board_4108.CollectFreeRunning(CollectNow);
+						if (hardwareReturnType) {
+							r = board_4108.CollectFreeRunningHW(CollectNow);
+						} else {
+							a = board_4108.CollectFreeRunning(CollectNow);
+						}
 						uint Count = board.TriggerCount; //DataTriggerCount
 						uint WFInMemory = (uint) board.NumWFInMemory; //dataWFInMemory
 						SlowDMACollected += CollectNow;

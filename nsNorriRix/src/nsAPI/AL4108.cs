@@ -430,6 +430,28 @@ namespace nsNorriRix.nsAPI
 				throw new exAPI(e.Message);
 			}
 		}
+		/// <summary> Read next accumulated hardware Results, unaveraged
+		/// </summary>
+		public nsHardware.Result[] CollectFreeRunningHW(int triggerCount)
+		{
+			int numAverage = m_AP.NumberOfResultsToAverage;
+			if(numAverage < 1) numAverage = 1;
+			try
+			{
+				nsHardware.Result [] rHW = board.CollectFreeRunData(m_APHW, triggerCount * numAverage );
+				m_APHW.EncTrigger.ClearCounters = false;
+				return rHW;
+			}
+			catch (nsHardware.exDMATimeout t)
+			{	
+				Collecting	= false;
+				throw new exDMATimeout(t.Message);
+			}
+			catch (Exception e)
+			{
+				throw new exAPI(e.Message);
+			}
+		}
 		/// <summary> Halt the collection process.
 		/// </summary>
 		public void StopCollection()
