@@ -56,9 +56,17 @@ public class MainForm : Form
 		bar.Controls.Add(b);
 	}
 
+	void ShowStatus(string s) { ShowMessage(s, Color.Black); }
+	void ShowError(string s) { ShowMessage(s, Color.Red); }
+
 	// BeginInvoke: the collection threads report here while the UI thread may be joining them (Stop).
-	void ShowStatus(string s) { BeginInvoke((MethodInvoker)delegate { Status.ForeColor = Color.Black; Status.Text = s; }); }
-	void ShowError(string s) { BeginInvoke((MethodInvoker)delegate { Status.ForeColor = Color.Red; Status.Text = s; }); }
+	// Mono may run the posted calls out of order, so a message older than the one shown is dropped.
+	int posted, shown;
+	void ShowMessage(string s, Color c)
+	{
+		int n = System.Threading.Interlocked.Increment(ref posted);
+		BeginInvoke((MethodInvoker)delegate { if (n < shown) return; shown = n; Status.ForeColor = c; Status.Text = s; });
+	}
 
 	void AskFile(FileDialog dialog, Action<string> action)
 	{
