@@ -1354,7 +1354,6 @@ namespace nsNorriRix.nsAPI
 			}
 
 			int followerNum = 0;
-			bool scheduleFailed = false;
 			while(followerNum < children.Length)
 			{
 				//the gate has tof offset included within it?
@@ -1398,14 +1397,15 @@ namespace nsNorriRix.nsAPI
 					}
 					catch
 					{
-						scheduleFailed = true;
 						throw new exAPI("Can't set up peak detectors");
 					}
 				}
+				catch(exAPI)
+				{
+					throw;
+				}
 				catch
 				{
-					if(scheduleFailed)
-						throw;
 				}
 				followerNum++;
 			}
