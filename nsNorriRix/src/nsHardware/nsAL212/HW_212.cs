@@ -349,8 +349,6 @@ namespace nsNorriRix.nsHardware.nsAL212
             for (int i = 0; i < Gains.Length; i++)
             {
                 corrected[i] = (short)Math.Max(gmin, Math.Min(gmax, (Gains[i] - oldgain) * gscale + oldgain + .5));
-                if (corrected[i] > gmax) corrected[i] = gmax;
-                if (corrected[i] < gmin) corrected[i] = gmin;
                 oldgain += (corrected[i] - oldgain) / gscale;
             }
             // Make the length of corrected the same as gains to make things simple
