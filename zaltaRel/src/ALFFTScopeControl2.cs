@@ -1817,8 +1817,8 @@ namespace zaltaRel {
 
         /// <summary>
         /// Alpha is pixels per volt. Relative mode divides a pixel distance by it. Absolute mode
-        /// first subtracts the pixel from the half height Beta, so rows above it are positive. Example: a 300 px plot with a 1 V range gives
-        /// Alpha 300, so a 30 px distance is 0.1 V.
+        /// first subtracts the pixel from the half height Beta, so rows above it are positive.
+        /// Example: a 300 px plot with a 1 V range gives Alpha 300, so a 30 px distance is 0.1 V.
         /// </summary>
         protected decimal ConvertScopePixelToVoltage(decimal Pixel, bool Absolute) {
             decimal Alpha = (decimal)ScopeDisplayHeight / (ScopeMaximumVoltage - ScopeMinimumVoltage);
